@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using Windows.Media.Capture;
+using Windows.Storage;
+using Windows.UI.Xaml;
+
+namespace TelmeTia.EUEx
+{
+    public class EUExCamera : EUExBase
+    {
+        private const string OpenCB = "uexCamera.cbOpen";
+        private const string ErrorCB = "uexWidgetOne.cbError";
+
+        /// <summary>
+        /// Shows the system camera UI and reports the saved JPEG path through cbOpen, or an error
+        /// code through cbError.
+        /// </summary>
+        public async void open(string inParameters)
+        {
+            CameraCaptureUI captureUI = new CameraCaptureUI();
+            captureUI.PhotoSettings.Format = CameraCaptureUIPhotoFormat.Jpeg;
+            StorageFile photoFile = await captureUI.CaptureFileAsync(CameraCaptureUIMode.Photo);
+
+            // CaptureFileAsync yields null when the user cancels the capture, so this reports an
+            // error instead of a path.
+            if (photoFile == null)
+            {
+                object[] bo = new object[] { 0, EUExErrCode.ERRCODE_1030108, EUExErrCode.ERRCODE_DESCRIPT_1030108 };
+                ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
+                DispatchEUExCallback(sc);
+                return;
+            }
+
+            if (string.IsNullOrEmpty(photoFile.Path))
+            {
+                object[] bo = new object[] { 0, EUExErrCode.ERRCODE_1030105, EUExErrCode.ERRCODE_DESCRIPT_1030105 };
+                ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
+                DispatchEUExCallback(sc);
+            }
+            else
+            {
+                // The payload here leads with the Int data type where the other callbacks lead
+                // with 0; page scripts read the Text type and then the file path.
+                object[] bo = new object[] { EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackDataType_Text,
+                photoFile.Path };
+                ScriptCallback sc = new ScriptCallback(OpenCB, bo, false);
+                DispatchEUExCallback(sc);
+            }
+        }
+    }
+}

@@ -1,0 +1,296 @@
+using System;
+using System.Xml.Linq;
+
+using Windows.Devices.Enumeration;
+using Windows.Foundation;
+using Windows.Devices;
+using Windows.Devices.Sensors;
+using Windows.ApplicationModel.Resources.Core;
+using Windows.UI.Popups;
+using Windows.Data.Json;
+using Windows.ApplicationModel.Core;
+using Windows.ApplicationModel;
+using Windows.Storage;
+using Windows.Storage.Streams;
+using Windows.UI.Notifications;
+using Windows.Data.Xml.Dom;
+using Windows.ApplicationModel.DataTransfer;
+using Windows.System;
+using Windows.UI.Xaml;
+
+namespace TelmeTia.EUEx
+{
+    /// <summary>
+    /// 传感器处理模块
+    /// </summary>
+    public class EUExSensor : EUExBase
+    {
+        /// <summary>
+        /// 回调加速度传感器变化
+        /// </summary>
+        const string AccelerometerCB = "uexSensor.onAccelerometerChange";
+
+        /// <summary>
+        /// 回调姿态传感器变化
+        /// </summary>
+        const string OrientationCB = "uexSensor.onOrientationChange";
+
+        /// <summary>
+        /// 回调磁力传感器变化
+        /// </summary>
+        const string MagneticCB = "uexSensor.onMagneticChange";
+
+        /// <summary>
+        /// 回调温度传感器变化
+        /// </summary>
+        const string TemperatureCB = "uexSensor.onTemperatureChange";
+
+        /// <summary>
+        /// 回调气压传感器变化
+        /// </summary>
+        const string PressureCB = "uexSensor.onPressureChange";
+
+        /// <summary>
+        /// 回调光线传感器变化
+        /// </summary>
+        const string LightCB = "uexSensor.onLightChange";
+
+        /// <summary>
+        /// 回调单个callback错误信息
+        /// </summary>
+        const string ErrorCB = "uexWidgetOne.cbError";
+
+        /// <summary>
+        /// 加速度传感器
+        /// </summary>
+        Accelerometer accelerometer;
+
+        /// <summary>
+        /// 姿态传感器
+        /// </summary>
+        OrientationSensor orientationSensor;
+
+        /// <summary>
+        /// 倾角传感器
+        /// </summary>
+        Inclinometer inclinometer;
+
+        /// <summary>
+        /// 光线传感器
+        /// </summary>
+        LightSensor lightSensor;
+
+        /// <summary>
+        /// 开启传感器
+        /// </summary>
+        /// <param name="inParameters">参数(JSON格式)[传感器类型，读取频率]</param>
+        public void open(string inParameters)
+        {
+            // Input is a two-element list: sensor type, then rate code. Any other count returns
+            // silently, with no error callback.
+            string[] parameters = GetParameters(inParameters);
+            if (parameters.Length != 2)
+            {
+                return;
+            }
+
+            // Convert.ToInt32 throws on non-numeric text here; unlike close, open does not catch
+            // it, so a bad value surfaces as an exception instead of an error callback.
+            int tmpType = Convert.ToInt32(parameters[0]);
+            int tmpInterval = Convert.ToInt32(parameters[1]);
+
+            // Unknown sensor types report error 1170101 with the offending type as the first
+            // callback argument.
+            if ((tmpType != EUExConstants.Constant_SensorTypeAcclerometer) && (tmpType != EUExConstants.Constant_SensorTypeLight) && (tmpType != EUExConstants.Constant_SensorTypeMagnetic) && (tmpType != EUExConstants.Constant_SensorTypeOrientation) && (tmpType != EUExConstants.Constant_SensorTypePressure) && (tmpType != EUExConstants.Constant_SensorTypeTemperature))
+            {
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                DispatchEUExCallback(cb);
+                return;
+            }
+
+            // Only the four named rate codes are accepted; the rejected value itself is passed
+            // back in the error callback.
+            if ((tmpInterval != EUExConstants.Constant_SensorRateFastest) && (tmpInterval != EUExConstants.Constant_SensorRateGame) && (tmpInterval != EUExConstants.Constant_SensorRateUI) && (tmpInterval != EUExConstants.Constant_SensorRateNormal))
+            {
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpInterval, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                DispatchEUExCallback(cb);
+                return;
+            }
+
+            // Maps the rate code to a ReportInterval in milliseconds: fastest 1, game 17 (about 60
+            // per second), UI 33 (about 30 per second), normal 100 (10 per second). The initial 1
+            // is never kept, because validation above guarantees one branch matches.
+            uint tmpReport = 1;
+            if (tmpInterval == EUExConstants.Constant_SensorRateFastest)
+            {
+                tmpReport = 1;
+            }
+            else if (tmpInterval == EUExConstants.Constant_SensorRateGame)
+            {
+                tmpReport = 17;
+            }
+            else if (tmpInterval == EUExConstants.Constant_SensorRateUI)
+            {
+                tmpReport = 33;
+            }
+            else if (tmpInterval == EUExConstants.Constant_SensorRateNormal)
+            {
+                tmpReport = 100;
+            }
+
+            if (tmpType == EUExConstants.Constant_SensorTypeAcclerometer)
+            {
+                // GetDefault returns null when the device has no such sensor; that case reports
+                // error 1170108 rather than 1170101.
+                accelerometer = Accelerometer.GetDefault();
+                if (accelerometer == null)
+                {
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    DispatchEUExCallback(cb);
+                    return;
+                }
+
+                accelerometer.ReportInterval = tmpReport;
+                // Opening the same type twice replaces the field with the object GetDefault
+                // returns and attaches another handler; nothing here removes the earlier handler.
+                accelerometer.ReadingChanged += (sender, args) =>
+                {
+                    AccelerometerReading tmpReading = args.Reading;
+                    Object[] args2 = new Object[] { tmpReading.AccelerationX, tmpReading.AccelerationY, tmpReading.AccelerationZ };
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.AccelerometerCB, args2, false);
+                    DispatchEUExCallback(cb);
+                };
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeOrientation)
+            {
+                orientationSensor = OrientationSensor.GetDefault();
+                if (orientationSensor == null)
+                {
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    DispatchEUExCallback(cb);
+                    return;
+                }
+
+                orientationSensor.ReportInterval = tmpReport;
+                orientationSensor.ReadingChanged += (sender, args) =>
+                {
+                    // Only X, Y and Z of the quaternion are sent; the W component is dropped, so
+                    // the page receives three values, not a full rotation.
+                    SensorQuaternion tmpReading = args.Reading.Quaternion;
+                    Object[] args2 = new Object[] { tmpReading.X, tmpReading.Y, tmpReading.Z };
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.OrientationCB, args2, false);
+                    DispatchEUExCallback(cb);
+                };
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeMagnetic)
+            {
+                // The magnetic type is served by the inclinometer, so the magnetic callback
+                // carries pitch, roll and yaw in degrees, not field strength.
+                inclinometer = Inclinometer.GetDefault();
+                if (inclinometer == null)
+                {
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    DispatchEUExCallback(cb);
+                    return;
+                }
+
+                inclinometer.ReportInterval = tmpReport;
+                inclinometer.ReadingChanged += (sender, args) =>
+                {
+                    InclinometerReading tmpReading = args.Reading;
+                    Object[] args2 = new Object[] { tmpReading.PitchDegrees, tmpReading.RollDegrees, tmpReading.YawDegrees };
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.MagneticCB, args2, false);
+                    DispatchEUExCallback(cb);
+                };
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeTemperature)
+            {//温度传感器
+                // Temperature and pressure always report "not supported" (1170108); no device is
+                // queried.
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                DispatchEUExCallback(cb);
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypePressure)
+            {//气压传感器
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                DispatchEUExCallback(cb);
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeLight)
+            {//光线传感器
+                lightSensor = LightSensor.GetDefault();
+                if (lightSensor == null)
+                {
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    DispatchEUExCallback(cb);
+                    return;
+                }
+
+                lightSensor.ReportInterval = tmpReport;
+                lightSensor.ReadingChanged += (sender, args) =>
+                {
+                    LightSensorReading tmpReading = args.Reading;
+                    // Illuminance is rounded to a whole number of lux before it is sent, e.g.
+                    // 312.6 becomes 313.
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.LightCB, new Object[] { Convert.ToInt32(tmpReading.IlluminanceInLux) }, false);
+                    DispatchEUExCallback(cb);
+                };
+            }
+        }
+
+        /// <summary>
+        /// 关闭传感器
+        /// </summary>
+        /// <param name="inParameters">参数:传感器类型</param>
+        public void close(string inParameters)
+        {
+            // Stays -1 if parsing fails, so the error callback for bad input always carries -1 as
+            // the type.
+            int tmpType = -1;
+
+            try
+            {
+                // close takes a bare number, not the JSON list used by open.
+                tmpType = Convert.ToInt32(inParameters);
+            }
+            catch (Exception)
+            {
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                DispatchEUExCallback(cb);
+                return;
+            }
+
+            if ((tmpType != EUExConstants.Constant_SensorTypeAcclerometer) && (tmpType != EUExConstants.Constant_SensorTypeLight) && (tmpType != EUExConstants.Constant_SensorTypeMagnetic) && (tmpType != EUExConstants.Constant_SensorTypeOrientation) && (tmpType != EUExConstants.Constant_SensorTypePressure) && (tmpType != EUExConstants.Constant_SensorTypeTemperature))
+            {
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                DispatchEUExCallback(cb);
+                return;
+            }
+
+            if (tmpType == EUExConstants.Constant_SensorTypeAcclerometer)
+            {
+                // Only the field reference is cleared. The ReadingChanged handler and
+                // ReportInterval are left as set, so readings can still arrive if the runtime
+                // keeps the sensor alive.
+                accelerometer = null;
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeOrientation)
+            {
+                orientationSensor = null;
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeMagnetic)
+            {
+                inclinometer = null;
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeTemperature)
+            {//温度传感器
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypePressure)
+            {//气压传感器
+            }
+            else if (tmpType == EUExConstants.Constant_SensorTypeLight)
+            {//光线传感器
+                lightSensor = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,317 @@
+namespace TelmeTia.EUEx
+{
+    #region using
+    using TelmeTia.Data;
+    using TelmeTia.Platform;
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.IO.Compression;
+    using System.Runtime.InteropServices.WindowsRuntime;
+    using System.Threading.Tasks;
+    using Windows.Storage;
+    using Windows.Storage.Streams;
+    using System.Linq;
+    #endregion
+
+    /// <summary>
+    /// zip应用插件类
+    /// </summary>
+    public class EUExZip : EUExBase
+    {
+        #region callbackNames
+        private const string ZipCB = @"uexZip.cbZip";
+        private const string UnZipCB = @"uexZip.cbUnZip";
+        private const string ZipWithPasswordCB = @"uexZip.cbZipWithPassword";
+        private const string UnZipWithPasswordCB = @"uexZip.cbUnZipWithPassWord";
+
+        #endregion
+
+        public async void zip(string inParameters)
+        {
+
+            string inSource = null;
+            string inDest = null;
+
+            string[] parames = GetParameters(inParameters);
+            // With fewer than two parameters the call returns without any callback, so the script
+            // gets no result.
+            if (parames.Length >= 2)
+            {
+                inSource = parames[0];
+                inDest = parames[1];
+            }
+            else
+            {
+                return;
+            }
+            try
+            {
+                string source = FileSystem.GetActualPath(control, inSource);
+                string dest = FileSystem.GetActualPath(control, inDest);
+                // If both checks were true, the folder branch runs second and its bytes replace
+                // the file result.
+                bool isfile = await FileSystem.isFileExitByPath(source), isfolder = await FileSystem.isFolderExitByPath(source);
+                byte[] bytes = null;
+                // A missing source reports failure through the callback, not an exception.
+                if (!(isfile || isfolder))
+                {
+                    // Callback arguments are an empty string, the int data type and the failure
+                    // status.
+                    object[] args = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                    ScriptCallback cb = new ScriptCallback(ZipCB, args, false);
+                    DispatchEUExCallback(cb);
+                    return;
+                }
+                if (isfile)
+                {
+                    StorageFile file = await StorageFile.GetFileFromPathAsync(source);
+                    bytes = await ZipFile(file);
+                }
+                if (isfolder)
+                {
+                    StorageFolder folder = await StorageFolder.GetFolderFromPathAsync(source);
+                    bytes = await ZipFolder(folder);
+                }
+                // CreateFileAsync needs an existing parent folder, so the destination's directory
+                // is created first.
+                string directoryname = Path.GetDirectoryName(dest);
+                bool ex = await FileSystem.isFolderExitByPath(directoryname);
+                if (!ex)
+                {
+                    FileSystem.CreateDir(directoryname);
+                }
+                StorageFolder folder1 = await StorageFolder.GetFolderFromPathAsync(directoryname);
+                // An existing archive at dest is overwritten.
+                StorageFile file1 = await folder1.CreateFileAsync(Path.GetFileName(dest), CreationCollisionOption.ReplaceExisting);
+                await FileIO.WriteBytesAsync(file1, bytes);
+                // Same shape as the failure callback, with the success status.
+                object[] argss = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
+                ScriptCallback cbb = new ScriptCallback(ZipCB, argss, false);
+                DispatchEUExCallback(cbb);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public async void unzip(string inParameters)
+        {
+            string inSource = null;
+            string inDest = null;
+            // Same rule as zip: fewer than two parameters means no callback.
+            string[] parames = GetParameters(inParameters);
+            if (parames.Length >= 2)
+            {
+                inSource = parames[0];
+                inDest = parames[1];
+            }
+            else
+            {
+                return;
+            }
+            try
+            {
+                string source = FileSystem.GetActualPath(control, inSource);
+                string dest = FileSystem.GetActualPath(control, inDest);
+                bool isfile = await FileSystem.isFileExitByPath(source);
+                if (isfile)
+                {
+                    StorageFile file = await StorageFile.GetFileFromPathAsync(source);
+                    // The destination folder is created if needed, so extraction can target a new
+                    // path.
+                    bool ex = await FileSystem.isFolderExitByPath(dest);
+                    if (!ex)
+                    {
+                        FileSystem.CreateDir(dest);
+                    }
+                    StorageFolder folder1 = await StorageFolder.GetFolderFromPathAsync(dest);
+                    await UnZipFile(file, folder1);
+                    object[] argss = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
+                    ScriptCallback cbb = new ScriptCallback(UnZipCB, argss, false);
+                    DispatchEUExCallback(cbb);
+                }
+                else
+                {
+                    object[] args = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                    ScriptCallback cb = new ScriptCallback(UnZipCB, args, false);
+                    DispatchEUExCallback(cb);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void zipWithPassword(string inParameters)
+        {
+            string Source = null, Dest, Pwd;
+            string[] parames = GetParameters(inParameters);
+            // The password is read but only the paths are resolved; nothing is written and no
+            // callback is sent.
+            if (parames.Length >= 3)
+            {
+                Source = parames[0];
+                Dest = parames[1];
+                Pwd = parames[2];
+            }
+            else
+            {
+                return;
+            }
+            try
+            {
+                string source = FileSystem.GetActualPath(control, Source);
+                string dest = FileSystem.GetActualPath(control, Dest);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void unzipWithPassword(string inParameters)
+        {
+            string Source = null, Dest, Pwd;
+            string[] parames = GetParameters(inParameters);
+            if (parames.Length >= 3)
+            {
+                Source = parames[0];
+                Dest = parames[1];
+                Pwd = parames[2];
+            }
+            else
+            {
+                return;
+            }
+            try
+            {
+                string source = FileSystem.GetActualPath(control, Source);
+                string dest = FileSystem.GetActualPath(control, Dest);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private async Task<byte[]> ZipFile(StorageFile file)
+        {
+            using (MemoryStream m = new MemoryStream())
+            {
+                // The archive must be disposed before m.ToArray() below, because ZipArchive writes
+                // the central directory only on dispose; reading the buffer inside this block
+                // would give an archive without its directory.
+                using (ZipArchive archive = new ZipArchive(m, ZipArchiveMode.Create))
+                {
+                    // The whole file is buffered in memory before it is written into the single
+                    // entry named after the file.
+                    IBuffer stream = await FileIO.ReadBufferAsync(file);
+                    byte[] buffer = stream.ToArray();
+                    // The entry has only the file name, so extracting it gives one file at the
+                    // destination root.
+                    ZipArchiveEntry entry1 = archive.CreateEntry(file.Name);
+                    using (Stream sEstream = entry1.Open())
+                    {
+                        await sEstream.WriteAsync(buffer, 0, buffer.Length);
+                    }
+                }
+                byte[] buff = m.ToArray();
+                return buff;
+            }
+        }
+
+        private async Task<byte[]> ZipFolder(StorageFolder folder)
+        {
+            using (MemoryStream m = new MemoryStream())
+            {
+                // Disposing the archive here writes the central directory into m, so ToArray below
+                // sees a complete zip.
+                using (ZipArchive zipArchive = new ZipArchive(m, ZipArchiveMode.Create))
+                {
+                    await AddZipFolderToEntry(zipArchive, folder, "");
+                }
+                byte[] buff = m.ToArray();
+                return buff;
+            }
+        }
+
+        /// <summary>
+        /// 压缩根目录里的文件
+        /// </summary>
+        /// <param name="entryFirst">里层文件与根目录的相对路径</param>
+        private async Task<bool> AddZipFolderToEntry(ZipArchive zipArchive, StorageFolder folder, string entryFirst)
+        {
+            // Files are added before subfolders, so each folder's files precede its nested entries
+            // in the archive.
+            IReadOnlyList<StorageFile> files = await folder.GetFilesAsync();
+            foreach (StorageFile fileinfo in files)
+            {// 压缩文件
+                // Each file is read fully into memory; the archive also grows in the MemoryStream
+                // until ZipFolder returns.
+                IBuffer sFileStream = await FileIO.ReadBufferAsync(fileinfo);
+                byte[] bytesin = sFileStream.ToArray();
+                ZipArchiveEntry entry1 = zipArchive.CreateEntry(entryFirst + fileinfo.Name);
+                using (Stream entryStream = entry1.Open())
+                {
+                    await entryStream.WriteAsync(bytesin, 0, bytesin.Length);
+                }
+            }
+            IReadOnlyList<StorageFolder> folders = await folder.GetFoldersAsync();// 压缩文件夹
+            foreach (StorageFolder folderinfo in folders)
+            {
+                // The prefix grows one folder per level. A file "a.png" in "docs\img" becomes
+                // "docs/img/a.png". Files directly in the root get no prefix, and the root
+                // folder's own name never appears in entry names.
+                await AddZipFolderToEntry(zipArchive, folderinfo, entryFirst + folderinfo.Name + "/");
+            }
+            return true;
+        }
+
+        private async Task UnZipFile(StorageFile file, StorageFolder folder)
+        {
+            // The whole archive is loaded into memory before it is read.
+            IBuffer stream = await FileIO.ReadBufferAsync(file);
+            byte[] buffer = stream.ToArray();
+            using (MemoryStream m = new MemoryStream(buffer))
+            {
+                using (ZipArchive archive = new ZipArchive(m, ZipArchiveMode.Read))
+                {
+                    foreach (var entry in archive.Entries)
+                    {
+                        // Names ending in "/" are directory entries with no data; empty names have
+                        // nothing to create, so both are skipped.
+                        if (string.IsNullOrEmpty(entry.FullName) || entry.FullName.EndsWith("/")) continue;
+                        // Zip names use "/", while Windows Storage paths use "\".
+                        string name = entry.FullName.Replace(@"/", @"\");
+                        // IsRelativeEntryPath keeps every write under the destination folder;
+                        // entries with a root, a drive colon or a ".." segment are skipped
+                        // silently and the callback still reports success.
+                        if (!IsRelativeEntryPath(name)) continue;
+                        using (var ss = entry.Open())
+                        {
+                            // ReplaceExisting lets an archive entry overwrite a file of the same
+                            // name already in the destination.
+                            StorageFile sFile = await folder.CreateFileAsync(name, CreationCollisionOption.ReplaceExisting);
+                            using (var sEstream = await sFile.OpenAsync(FileAccessMode.ReadWrite))
+                            {
+                                Stream sstream = sEstream.AsStreamForWrite();
+                                await ss.CopyToAsync(sstream);
+                                // Flushing before dispose makes sure buffered bytes reach the file
+                                // before the underlying random-access stream closes.
+                                await sstream.FlushAsync();
+                                sstream.Dispose();
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private static bool IsRelativeEntryPath(string name)
+        {
+            if (Path.IsPathRooted(name) || name.IndexOf(':') >= 0) return false;
+            // Only whole segments equal to ".." are rejected, after trimming. For example,
+            // "a\..\b" and "a\ ..\b" are refused, while "a\b..c" is accepted.
+            return !name.Split('\\').Any(part => part.Trim() == "..");
+        }
+    }
+}
