@@ -1,7 +1,6 @@
 using System;
 using TelmeTia.Engineer;
 using TelmeTia.Engineer.WindowControl;
-using TelmeTia.Engineer.SocketKits;
 using TelmeTia.EUEx;
 using TelmeTia.Platform;
 using System.Reflection;

@@ -3,10 +3,8 @@ using System.Linq;
 using TelmeTia.Utilities.Dialog;
 using Windows.Storage;
 using Windows.Storage.Pickers;
-using TelmeTia.Manager;
 using TelmeTia.Platform;
 using TelmeTia.Utilities;
-using TelmeTia.Model;
 
 
 namespace TelmeTia.EUEx {

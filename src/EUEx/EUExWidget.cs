@@ -6,7 +6,6 @@ using TelmeTia.Utilities;
 using TelmeTia.Platform;
 using Windows.Storage;
 using TelmeTia.Engineer;
-using TelmeTia.Script;
 using Windows.Networking.PushNotifications;
 using Windows.Foundation;
 using Windows.Data.Xml.Dom;

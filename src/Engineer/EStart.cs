@@ -3,7 +3,6 @@ using Windows.Storage.Streams;
 using System.Xml.Linq;
 using TelmeTia.Utilities;
 using TelmeTia.Platform;
-using TelmeTia.Platform.SQLite;
 using Windows.Security.Cryptography;
 using Windows.Security.Cryptography.Core;
 using Windows.Security.Cryptography.DataProtection;

@@ -18,7 +18,6 @@ using Windows.UI.Xaml.Controls.Primitives;
 using TelmeTia.Engineer.WindowControl;
 using TelmeTia.EUEx;
 using TelmeTia.Platform;
-using TelmeTia.Functions;
 
 namespace TelmeTia.Engineer
 {

@@ -173,7 +173,7 @@ namespace TelmeTia.Platform
             {
                 resultPath = path;
             }
-            resultPath = resultPath.Replace('/', '\\');
+            resultPath = resultPath.Replace('/', Path.DirectorySeparatorChar);
             return resultPath;
         }
 
@@ -216,7 +216,7 @@ namespace TelmeTia.Platform
             {
                 resultPath = path;
             }
-            resultPath = resultPath.Replace('/', '\\');
+            resultPath = resultPath.Replace('/', Path.DirectorySeparatorChar);
             return resultPath;
         }
 

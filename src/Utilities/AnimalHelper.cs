@@ -15,16 +15,9 @@ using Windows.UI.Xaml.Navigation;
 using Windows.UI.Xaml.Media.Animation;
 
 //TelmeTia
-using TelmeTia.LoadImg;
 using TelmeTia.Engineer;
 using TelmeTia.EUEx;
-using TelmeTia.Astro;
 using TelmeTia.Platform;
-using TelmeTia.Tasklib;
-using TelmeTia.Data;
-using TelmeTia.Core;
-using TelmeTia.ThreeP;
-using TelmeTia.Control;
 //WindowControl
 using TelmeTia.Engineer.WindowControl;
 
@@ -33,6 +26,8 @@ using TelmeTia.Utilities;
 
 namespace TelmeTia.Utilities
 {
+    public delegate void AnimalCallback(EWindow oldWin, EWindow newWin);
+
     /// <summary>
     /// The class builds and runs the storyboards for one window replacing another. Each builder
     /// resets the transform or projection it animates, adds tracks only for the windows that are

@@ -9,6 +9,8 @@ using Windows.UI.Xaml.Media.Animation;
 
 namespace TelmeTia.Engineer.WindowControl
 {
+    public delegate void LoadCompleteCallback(FrameControl control, int result);
+
     public sealed partial class FrameControl : UserControl
     {
         

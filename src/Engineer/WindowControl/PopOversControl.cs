@@ -9,6 +9,8 @@ using TelmeTia.Platform;
 
 namespace TelmeTia.Engineer.WindowControl
 {
+    public delegate void PreLoadFinishCallback();
+
     public sealed partial class PopOversControl : UserControl
     {
         /// <summary>
