@@ -135,6 +135,8 @@ namespace TelmeTia.EUEx
                         //控制显示隐藏
                         return;
                     }
+                    // The window reopens with the new data, animation and flags.
+                    eWindow.openParams = eWindowOpenParams;
                 }
                 //打开窗口
                 eWindow.open();

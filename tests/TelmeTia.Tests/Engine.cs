@@ -14,6 +14,7 @@ public sealed class Engine : IDisposable
 {
     public readonly string Pkg, Ls;
     readonly Thread ui;
+    readonly CoreDispatcher dispatcher;
 
     /// <summary>The fixture package (jobs 0.10); prepare may change it before the start.</summary>
     public Engine(Action<Engine> prepare = null, string configExtra = "")
@@ -39,6 +40,7 @@ public sealed class Engine : IDisposable
         ui = new Thread(() => Application.Start(p => new App())) { IsBackground = true };
         ui.Start();
         while (CoreDispatcher.Main == previous) Thread.Sleep(5);
+        dispatcher = CoreDispatcher.Main;
         Pump();
     }
 
@@ -59,12 +61,12 @@ public sealed class Engine : IDisposable
         }
     }
 
-    public void Pump() => Assert.True(CoreDispatcher.Main.WaitIdle());
+    public void Pump() => Assert.True(dispatcher.WaitIdle());
 
     public T OnUI<T>(Func<T> work)
     {
         T result = default;
-        CoreDispatcher.Main.RunAsync(CoreDispatcherPriority.Normal, () => result = work()).AsTask().Wait();
+        dispatcher.RunAsync(CoreDispatcherPriority.Normal, () => result = work()).AsTask().Wait();
         return result;
     }
 

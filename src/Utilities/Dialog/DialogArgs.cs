@@ -1,6 +1,27 @@
 namespace TelmeTia.Utilities.Dialog
 {
     /// <summary>
+    /// Reports the dialog type, the pressed button's index and the typed text.
+    /// </summary>
+    public delegate void DialogCallBack(int type, int buttonIndex, string text);
+
+    /// <summary>
+    /// The dialog types, by the values of DialogArgs' types.
+    /// </summary>
+    public static class DialogType
+    {
+        public const int AlertDialog = DialogArgs.DialogType_Alert;
+        public const int ConfirmDialog = DialogArgs.DialogType_Confirm;
+        public const int PromptDialog = DialogArgs.DialogType_Prompt;
+        public const int Sheet = DialogArgs.DialogType_ActionSheet;
+
+        public const int DIALOG_TYPE_ALERT = AlertDialog;
+        public const int DIALOG_TYPE_CONFIRM = ConfirmDialog;
+        public const int DIALOG_TYPE_PROMPT = PromptDialog;
+        public const int DIALOG_TYPE_ACTION = Sheet;
+    }
+
+    /// <summary>
     /// Settings for one alert, confirm, prompt, action-sheet or toast dialog.
     /// </summary>
     public class DialogArgs
