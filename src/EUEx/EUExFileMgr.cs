@@ -572,7 +572,7 @@ namespace TelmeTia.EUEx
                     }
                     else
                     {
-                        string actualPath = this.FileInfoDic[id].FilePath;
+                        string actualPath = this.FileInfoDic[id].FilePath ?? this.FileInfoDic[id].FolderPath;
                         bool isFile = await FileSystem.isFileExitByPath(actualPath);
                         bool isfolder = await FileSystem.isFolderExitByPath(actualPath);
 
@@ -594,7 +594,7 @@ namespace TelmeTia.EUEx
 
                         if (!isFile && !isfolder)
                         {
-                            string[] cbArray = { id, EUExErrCode.ERRCODE_1090701,EUExErrCode.ERRCODE_DESCRIPT_1090701 };    
+                            string[] cbArray = { id, EUExErrCode.ERRCODE_1090702,EUExErrCode.ERRCODE_DESCRIPT_1090702 };    
                             ScriptCallback callback = new ScriptCallback(ErrorCB, cbArray);
                             this.DispatchEUExCallback(callback);
                         }
@@ -857,7 +857,7 @@ namespace TelmeTia.EUEx
                         sb.Append("}");
 
                         object[] cbArray = { "", EUExConstants.Constant_CallbackDataType_Json, sb.ToString() };
-                        ScriptCallback callback = new ScriptCallback(ExplorerCB, cbArray);
+                        ScriptCallback callback = new ScriptCallback(MultiExplorerCB, cbArray);
                         this.DispatchEUExCallback(callback);
                     }
                 }
@@ -1004,7 +1004,7 @@ namespace TelmeTia.EUEx
                         ulong position = 0;
                         if (type == 0) //数据是字符
                         {
-                            stream.Size = 1;//清空
+                            stream.Size = 0;//清空
                             position = 0;
                         }
                         else

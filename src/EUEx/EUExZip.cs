@@ -1,7 +1,6 @@
 namespace TelmeTia.EUEx
 {
     #region using
-    using TelmeTia.Data;
     using TelmeTia.Platform;
     using System;
     using System.Collections.Generic;

@@ -131,12 +131,12 @@ namespace TelmeTia.Platform
                 //应用的private目录，实际路径：独立存储文档目录/box/
                 else if (path.StartsWith(FileSystem.PATH_APP_BOX_SCHEME))
                 {
-                    resultPath = GetActualPath("box/");
+                    resultPath = Path.Combine(GetActualPath("box/"), path.Substring(PATH_APP_BOX_SCHEME.Length));
                 }
                 //应用的实例widgets目录，实际路径：独立存储文档目录/widgets/
                 else if (path.StartsWith(FileSystem.PATH_APP_WIDGETS_SCHEME))
                 {
-                    resultPath = GetActualPath("widgets/");
+                    resultPath = Path.Combine(GetActualPath("widgets/"), path.Substring(PATH_APP_WIDGETS_SCHEME.Length));
                 }
 
                 //转换scheme格式的程序包内的文件协议，实际路径为安装目录
