@@ -1,0 +1,132 @@
+using System.IO.Compression;
+using Windows.Storage.Pickers;
+using Windows.UI.Xaml.Controls;
+
+namespace TelmeTia.Tests;
+
+public class FileTests
+{
+    static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
+    static string Err(string id, string code, string text) => Cb("uexWidgetOne.cbError", "\"" + id + "\",\"" + code + "\",\"uexFileMgr." + text + "\"");
+    static string Js(string path) => path.Replace("/", "\\/");
+
+    /// <summary>Sends the commands in order and returns the scripts they made.</summary>
+    static List<string> Run(Engine engine, params string[] commands)
+    {
+        var root = engine.Root;
+        int before = Engine.Evals(root).Count;
+        foreach (var c in commands) engine.Send(root, "uex://" + c);
+        return Engine.Evals(root).Skip(before).ToList();
+    }
+
+    [Fact]
+    public void CreateFilesAndFoldersOnEveryScheme()
+    {
+        using var engine = new Engine();
+        Assert.Equal(new[] { Cb("uexFileMgr.cbCreateDir", "\"d1\",2,0"), Cb("uexFileMgr.cbCreateFile", "\"f1\",2,0"),
+            Cb("uexFileMgr.cbCreateFile", "\"b1\",2,0"), Cb("uexFileMgr.cbCreateFile", "\"w1\",2,0"),
+            Cb("uexFileMgr.cbCreateFile", "\"u1\",2,0"), Cb("uexFileMgr.cbCreateFile", "\"f1\",2,1") },
+            Run(engine, "uexFileMgr.createDir/?d1&&/docs/sub", "uexFileMgr.createFile/?f1&&/docs/sub/a.txt",
+                "uexFileMgr.createFile/?b1&&box://b.txt", "uexFileMgr.createFile/?w1&&wgt://data/new/w.txt",
+                "uexFileMgr.createFile/?u1&&file://u.txt", "uexFileMgr.createFile/?f1&&/docs/sub/c.txt"));
+        foreach (var f in new[] { "docs/sub/a.txt", "box/b.txt", "apps/demo01/data/new/w.txt", "u.txt" })
+            Assert.Equal(0, new FileInfo(Path.Combine(engine.Ls, f)).Length);
+        Assert.False(File.Exists(Path.Combine(engine.Ls, "docs/sub/c.txt")));
+    }
+
+    [Fact]
+    public void OpenWriteReadSeekAndClose()
+    {
+        using var engine = new Engine();
+        string F(string cb, string args) => Cb("uexFileMgr." + cb, args);
+        Assert.Equal(new[] { F("cbOpenFile", "\"1\",2,0"), F("cbReadFile", "\"1\",0,\"hello world!!\""), F("cbReadFile", "\"1\",0,\"hel\""),
+            F("cbGetFileSize", "\"1\",0,13"), F("cbReadNext", "\"1\",0,\"world\""), F("cbGetReaderOffset", "\"\",2,11"),
+            F("cbReadPre", "\"1\",0,\"lo \""), F("cbReadPercent", "\"1\",0,\"world\""),
+            F("cbGetFilePath", "\"1\",0,\"" + Js(engine.Ls + "/apps/demo01/data/memo.txt") + "\""), F("cbGetFileSize", "\"1\",0,0"),
+            Err("1", "1091801", "closeFile参数错误") },
+            Run(engine, "uexFileMgr.openFile/?1&&wgt://data/memo.txt&&6", "uexFileMgr.writeFile/?1&&0&&hello world",
+                "uexFileMgr.writeFile/?1&&1&&!!", "uexFileMgr.readFile/?1&&-1", "uexFileMgr.readFile/?1&&3", "uexFileMgr.getFileSize/?1",
+                "uexFileMgr.seekFile/?1&&6", "uexFileMgr.readNext/?1&&5", "uexFileMgr.getReaderOffset/?1", "uexFileMgr.readPre/?1&&3",
+                "uexFileMgr.readPercent/?1&&50&&5", "uexFileMgr.getFilePath/?1", "uexFileMgr.writeFile/?1&&0&&",
+                "uexFileMgr.getFileSize/?1", "uexFileMgr.closeFile/?1", "uexFileMgr.closeFile/?1"));
+    }
+
+    [Fact]
+    public void InspectAndDeleteByPathAndId()
+    {
+        using var engine = new Engine();
+        Run(engine, "uexFileMgr.createDir/?d1&&/docs/sub", "uexFileMgr.createFile/?f1&&/docs/sub/a.txt");
+        Assert.Equal(new[] { Cb("uexFileMgr.cbIsFileExistByPath", "\"q1\",2,1"), Cb("uexFileMgr.cbIsFileExistByPath", "\"\",2,0"),
+            Cb("uexFileMgr.cbIsFileExistById", "\"f1\",2,1"), Cb("uexFileMgr.cbGetFileTypeByPath", "\"\",2,1"),
+            Cb("uexFileMgr.cbGetFileTypeByPath", "\"\",2,0"), Cb("uexFileMgr.cbGetFileTypeById", "\"\",2,1"),
+            Cb("uexFileMgr.cbGetFileTypeById", "\"\",2,0"),
+            Cb("uexFileMgr.cbGetFileRealPath", "\"\",0,\"" + Js(engine.Ls + "/apps/demo01/data/x.txt") + "\""),
+            Cb("uexFileMgr.cbDeleteFileByID", "\"f1\",2,0"), Cb("uexFileMgr.cbIsFileExistById", "\"f1\",2,0"),
+            Err("f1", "1090702", "getFileTypeByID文件不存在"), Err("f1", "1090502", "deleteFileByID文件不存在"),
+            Err("", "1090402", "deleteFileByPath文件不存在"), Err("", "1090601", "getFileTypeByPath参数错误") },
+            Run(engine, "uexFileMgr.isFileExistByPath/?q1&&/docs/sub/a.txt", "uexFileMgr.isFileExistByPath/?/docs/sub",
+                "uexFileMgr.isFileExistByID/?f1", "uexFileMgr.getFileTypeByPath/?/docs/sub", "uexFileMgr.getFileTypeByPath/?file://docs/sub/a.txt",
+                "uexFileMgr.getFileTypeByID/?d1", "uexFileMgr.getFileTypeByID/?f1", "uexFileMgr.getFileRealPath/?wgt://data/x.txt",
+                "uexFileMgr.deleteFileByID/?f1", "uexFileMgr.isFileExistByID/?f1", "uexFileMgr.getFileTypeByID/?f1",
+                "uexFileMgr.deleteFileByID/?f1", "uexFileMgr.deleteFileByPath/?/docs/sub/a.txt", "uexFileMgr.getFileTypeByPath/?/docs/none"));
+        Assert.False(File.Exists(Path.Combine(engine.Ls, "docs/sub/a.txt")));
+
+        File.WriteAllText(Path.Combine(engine.Ls, "docs/z.txt"), "z");
+        Assert.Equal(new[] { Cb("uexFileMgr.cbDeleteFileByPath", "\"\",2,0") }, Run(engine, "uexFileMgr.deleteFileByPath/?/docs/z.txt"));
+        Assert.False(File.Exists(Path.Combine(engine.Ls, "docs/z.txt")));
+    }
+
+    [Fact]
+    public void PickersCopyTheFileOrAnswerThePathsAndACancelAnswersNothing()
+    {
+        using var engine = new Engine();
+        var src = Directory.CreateTempSubdirectory("telmetia-src").FullName;
+        foreach (var n in new[] { "pic.png", "a.txt", "b.txt" }) File.WriteAllText(Path.Combine(src, n), "data of " + n);
+        var copy = Path.Combine(engine.Ls, "Tmp", "pic.png");
+        var explorer = Cb("uexFileMgr.cbExplorer", "\"\",0,\"" + Js(copy) + "\"");
+        FileOpenPicker.Queue.Enqueue(Path.Combine(src, "pic.png"));
+        Assert.Equal(new[] { explorer }, Run(engine, "uexFileMgr.explorer/"));
+        Assert.Equal("data of pic.png", File.ReadAllText(copy));
+
+        File.WriteAllText(Path.Combine(src, "pic.png"), "new");   // a second pick of the same name replaces the copy
+        FileOpenPicker.Queue.Enqueue(Path.Combine(src, "pic.png"));
+        Assert.Equal(new[] { explorer }, Run(engine, "uexFileMgr.explorer/"));
+        Assert.Equal("new", File.ReadAllText(copy));
+
+        FileOpenPicker.Queue.Enqueue(Path.Combine(src, "a.txt"));
+        FileOpenPicker.Queue.Enqueue(Path.Combine(src, "b.txt"));
+        Assert.Equal(new[] { Cb("uexFileMgr.cbMultiExplorer", "\"\",1,\"{\\\"0\\\":\\\"" + Js(src + "/a.txt") + "\\\",\\\"1\\\":\\\"" + Js(src + "/b.txt") + "\\\"}\"") },
+            Run(engine, "uexFileMgr.multiExplorer/"));
+
+        Assert.Empty(Run(engine, "uexFileMgr.explorer/", "uexFileMgr.multiExplorer/"));
+        Directory.Delete(src, true);
+    }
+
+    [Fact]
+    public void SecureMethodsDoNothing()
+    {
+        using var engine = new Engine();
+        Assert.Empty(Run(engine, "uexFileMgr.openSecure/?s1&&0&&/x&&p", "uexFileMgr.createSecure/?s2&&0&&/y", "uexFileMgr.createSecure/"));
+        Assert.False(File.Exists(Path.Combine(engine.Ls, "x")) || File.Exists(Path.Combine(engine.Ls, "y")));
+    }
+
+    [Fact]
+    public void ZipAFolderAndAFileThenUnzipThem()
+    {
+        using var engine = new Engine();
+        Directory.CreateDirectory(Path.Combine(engine.Ls, "docs/z/sub"));
+        File.WriteAllText(Path.Combine(engine.Ls, "docs/z/a.txt"), "A");
+        File.WriteAllText(Path.Combine(engine.Ls, "docs/z/sub/b.txt"), "B");
+        string Zip(int r) => Cb("uexZip.cbZip", "\"\",2," + r);
+        string UnZip(int r) => Cb("uexZip.cbUnZip", "\"\",2," + r);
+        Assert.Equal(new[] { Zip(0), UnZip(0), Zip(0), UnZip(0), Zip(1), UnZip(1) },
+            Run(engine, "uexZip.zip/?/docs/z&&/out/z.zip", "uexZip.unzip/?/out/z.zip&&/unz", "uexZip.zip/?/docs/z/sub/b.txt&&wgt://one.zip",
+                "uexZip.unzip/?wgt://one.zip&&/unz1", "uexZip.zip/?/docs/none&&/out/n.zip", "uexZip.unzip/?/out/missing.zip&&/unz2"));
+        using (var archive = ZipFile.OpenRead(Path.Combine(engine.Ls, "out/z.zip")))
+            Assert.Equal(new[] { "a.txt", "sub/b.txt" }, archive.Entries.Select(e => e.FullName));
+        Assert.Equal("A", File.ReadAllText(Path.Combine(engine.Ls, "unz/a.txt")));
+        Assert.Equal("B", File.ReadAllText(Path.Combine(engine.Ls, "unz/sub/b.txt")));
+        Assert.Equal(new[] { Path.Combine(engine.Ls, "unz1/b.txt") }, Directory.GetFiles(Path.Combine(engine.Ls, "unz1"), "*", SearchOption.AllDirectories));
+        Assert.False(File.Exists(Path.Combine(engine.Ls, "out/n.zip")) || Directory.Exists(Path.Combine(engine.Ls, "unz2")));
+    }
+}
