@@ -129,4 +129,75 @@ public class FileTests
         Assert.Equal(new[] { Path.Combine(engine.Ls, "unz1/b.txt") }, Directory.GetFiles(Path.Combine(engine.Ls, "unz1"), "*", SearchOption.AllDirectories));
         Assert.False(File.Exists(Path.Combine(engine.Ls, "out/n.zip")) || Directory.Exists(Path.Combine(engine.Ls, "unz2")));
     }
+
+    [Fact]
+    public void OpenModesDecideWhatTheFileAllows()
+    {
+        using var engine = new Engine();
+        var file = Path.Combine(engine.Ls, "m.txt");
+        File.WriteAllText(file, "abc");
+        string Open(string id, int r) => Cb("uexFileMgr.cbOpenFile", "\"" + id + "\",2," + r);
+        Assert.Equal(new[] { Open("r", 0), Open("r", 1), Open("x", 1), Open("w", 0) },
+            Run(engine, "uexFileMgr.openFile/?r&&/m.txt&&1", "uexFileMgr.writeFile/?r&&0&&zz", "uexFileMgr.openFile/?r&&/m.txt&&2",
+                "uexFileMgr.openFile/?n&&/m.txt&&4", "uexFileMgr.openFile/?x&&/none.txt&&9", "uexFileMgr.openFile/?z&&/m.txt&&0",
+                "uexFileMgr.openFile/?z&&/m.txt&&16", "uexFileMgr.openFile/?z&&/m.txt&&rw", "uexFileMgr.createFile/?c&&/c.txt",
+                "uexFileMgr.readFile/?c&&-1", "uexFileMgr.writeFile/?c&&0&&x", "uexFileMgr.openFile/?w&&/m.txt&&2",
+                "uexFileMgr.writeFile/?w&&1&&d").Where(e => !e.Contains("cbCreateFile")));
+        Assert.Equal("abcd", File.ReadAllText(file));
+        Assert.Equal(0, new FileInfo(Path.Combine(engine.Ls, "c.txt")).Length);
+    }
+
+    [Fact]
+    public void PathSchemesResolveUnderTheirFolders()
+    {
+        using var engine = new Engine();
+        string Real(string path) => Cb("uexFileMgr.cbGetFileRealPath", "\"\",0,\"" + Js(path) + "\"");
+        Assert.Equal(new[] { Real(engine.Ls + "/a/x"), Real(engine.Ls + "/a/x"), Real(engine.Ls + "/apps/demo01/a/x"),
+            Real(engine.Ls + "/box/a/x"), Real(engine.Ls + "/widgets/a/x"), Real(engine.Pkg + "/a/x"),
+            Real(engine.Pkg + "/widget/wgtRes/a/x"), Real("http://h/a/x") },
+            Run(engine, "uexFileMgr.getFileRealPath/?/a/x", "uexFileMgr.getFileRealPath/?file://a/x", "uexFileMgr.getFileRealPath/?wgt://a/x",
+                "uexFileMgr.getFileRealPath/?box://a/x", "uexFileMgr.getFileRealPath/?wgts://a/x", "uexFileMgr.getFileRealPath/?ms-appx:///a/x",
+                "uexFileMgr.getFileRealPath/?res://a/x", "uexFileMgr.getFileRealPath/?http://h/a/x"));
+    }
+
+    [Fact]
+    public void ReadsClampAtTheEndsAndNeverSplitACharacter()
+    {
+        using var engine = new Engine();
+        File.WriteAllText(Path.Combine(engine.Ls, "u.txt"), "a\u00e9b");   // bytes 61 C3 A9 62
+        string F(string cb, string text) => Cb("uexFileMgr." + cb, "\"1\",0,\"" + text + "\"");
+        Assert.Equal(new[] { Cb("uexFileMgr.cbOpenFile", "\"1\",2,0"), F("cbReadNext", "a"), F("cbReadNext", "\u00e9"), F("cbReadNext", "b"),
+            F("cbReadPre", "a\u00e9"), Cb("uexFileMgr.cbGetReaderOffset", "\"\",2,3"), F("cbReadFile", "a"), F("cbReadPercent", "b") },
+            Run(engine, "uexFileMgr.openFile/?1&&/u.txt&&1", "uexFileMgr.readNext/?1&&2", "uexFileMgr.readNext/?1&&2", "uexFileMgr.readNext/?1&&5",
+                "uexFileMgr.readNext/?1&&1", "uexFileMgr.readPre/?1&&10", "uexFileMgr.getReaderOffset/?1", "uexFileMgr.readFile/?1&&10",
+                "uexFileMgr.readFile/?1&&2", "uexFileMgr.readPercent/?1&&50&&10"));
+    }
+
+    [Fact]
+    public void UnknownIdsAnswerTheirErrors()
+    {
+        using var engine = new Engine();
+        Assert.Equal(new[] { Err("no", "1091401", "writeFile参数错误"), Err("no", "1091501", "readFile参数错误"),
+            Err("no", "1091601", "getFileSize参数错误"), Err("no", "1091701", "getFilePath参数错误"), Err("no", "1091901", "getReaderOffset参数错误"),
+            Err("no", "1090901", "isFileExistByID参数错误"), Err("no", "1090701", "getFileTypeByID参数错误"), Err("no", "1090501", "deleteFileByID参数错误") },
+            Run(engine, "uexFileMgr.writeFile/?no&&0&&x", "uexFileMgr.readFile/?no&&-1", "uexFileMgr.getFileSize/?no", "uexFileMgr.getFilePath/?no",
+                "uexFileMgr.getReaderOffset/?no", "uexFileMgr.seekFile/?no&&1", "uexFileMgr.isFileExistByID/?no", "uexFileMgr.getFileTypeByID/?no",
+                "uexFileMgr.deleteFileByID/?no"));
+    }
+
+    [Fact]
+    public void UnzipSkipsUnsafeEntriesAndIgnoresACorruptArchive()
+    {
+        using var engine = new Engine();
+        using (var archive = ZipFile.Open(Path.Combine(engine.Ls, "u.zip"), ZipArchiveMode.Create))
+            foreach (var name in new[] { "ok.txt", "../evil.txt", "c:x.txt", "dir/", "d/in.txt" })
+                if (!name.EndsWith("/")) using (var w = new StreamWriter(archive.CreateEntry(name).Open())) w.Write(name); else archive.CreateEntry(name);
+        File.WriteAllText(Path.Combine(engine.Ls, "bad.zip"), "not a zip");
+        Assert.Equal(new[] { Cb("uexZip.cbUnZip", "\"\",2,0") },
+            Run(engine, "uexZip.unzip/?/u.zip&&/x/out", "uexZip.unzip/?/bad.zip&&/y", "uexZip.zip/?/u.zip", "uexZip.unzipWithPassword/?/u.zip&&/z&&p"));
+        Assert.Equal(new[] { "d/in.txt", "ok.txt" }, Directory.GetFiles(Path.Combine(engine.Ls, "x"), "*", SearchOption.AllDirectories)
+            .Select(f => Path.GetRelativePath(Path.Combine(engine.Ls, "x/out"), f)).Order());
+        Assert.Equal("d/in.txt", File.ReadAllText(Path.Combine(engine.Ls, "x/out/d/in.txt")));
+        Assert.False(Directory.Exists(Path.Combine(engine.Ls, "z")));
+    }
 }
