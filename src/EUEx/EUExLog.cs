@@ -1,5 +1,4 @@
 using System;
-using TelmeTia.Utilities.Dialog;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using TelmeTia.Platform;

@@ -243,7 +243,7 @@ namespace TelmeTia.EUEx
 
         private void StreamSocket_MessageReceived(SocketInfo socketInfo)
         {
-            socketInfo.ThreadPoolWorkItem = ThreadPool.RunAsync((source) =>
+            socketInfo.ThreadPoolWorkItem = Windows.System.Threading.ThreadPool.RunAsync((source) =>
             {
                 try
                 {
