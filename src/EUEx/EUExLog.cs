@@ -1,4 +1,5 @@
 using System;
+using TelmeTia.Utilities.Dialog;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using TelmeTia.Platform;
