@@ -198,6 +198,39 @@ public class WindowTests
         Assert.Equal(before, Engine.Evals(r).Count);
     }
 
+    [Fact]
+    public void DialogButtonsAreIndexedByLabelCount()
+    {
+        using var e = new Engine();
+        var r = e.Root;
+        e.Send(r, "uex://uexWindow.confirm/?T&&M&&A");
+        Assert.Equal((Visibility.Collapsed, Visibility.Visible), (e.Find<Button>("button1").Visibility, e.Find<Button>("button2").Visibility));
+        Click(e, e.Find<Button>("button2"));
+        Assert.Equal(Cb("uexWindow.cbConfirm", "\"\",2,0"), Engine.Evals(r).Last());
+        e.Send(r, "uex://uexWindow.confirm/?T&&M&&A,B,C");
+        Click(e, e.Find<Button>("button2"));
+        Assert.Equal(Cb("uexWindow.cbConfirm", "\"\",2,1"), Engine.Evals(r).Last());
+        int before = Engine.Evals(r).Count;
+        e.Send(r, "uex://uexWindow.confirm/?T&&M&&");
+        e.Send(r, "uex://uexWindow.prompt/?T&&M&&def&&OK");
+        Assert.Empty(e.All<TelmeTia.Utilities.Dialog.ModelDialogControl>());
+    }
+
+    [Fact]
+    public void WindowBackAndForwardSkipHiddenWindows()
+    {
+        using var e = new Engine();
+        e.Send(e.Root, "uex://uexWindow.open/?w2&&0&&page2.html&&0&&&&&&0");
+        var w2 = Main(e, "w2");
+        e.Send(w2, "uex://uexWindow.open/?w3&&0&&login.html&&0&&&&&&32");
+        Assert.Equal(new[] { "root", "w2", "w3" }, History());
+        Assert.Equal((Visibility.Visible, Visibility.Collapsed), (e.Find<WinControl>("w2").Visibility, e.Find<WinControl>("w3").Visibility));
+        e.Send(w2, "uex://uexWindow.windowForward/?0");
+        Assert.Equal(Visibility.Visible, e.Find<WinControl>("w2").Visibility);
+        e.Send(w2, "uex://uexWindow.windowBack/?0");
+        Assert.Equal((Visibility.Visible, Visibility.Collapsed), (e.Find<WinControl>("root").Visibility, e.Find<WinControl>("w2").Visibility));
+    }
+
     static void Click(Engine e, Button b)
     {
         e.OnUI(() => { b.RaiseClick(); return 0; });
