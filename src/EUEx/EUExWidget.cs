@@ -206,13 +206,13 @@ namespace TelmeTia.EUEx
                     map += "\",\"name\":\"";
                     // The element values are concatenated without JSON escaping. A quote in any
                     // value breaks the JSON.
-                    map += e.result.Element("updateFileName");
+                    map += (string)e.result.Element("updateFileName");
                     map += "\",\"size\":\"";
-                    map += e.result.Element("fileSize");
+                    map += (string)e.result.Element("fileSize");
                     map += "\",\"url\":\"";
-                    map += e.result.Element("updateFileUrl");
+                    map += (string)e.result.Element("updateFileUrl");
                     map += "\",\"version\":\"";
-                    map += e.result.Element("version");
+                    map += (string)e.result.Element("version");
                     map += "\"" + "}";
 
                     r = new object[] { string.Empty, EUExConstants.Constant_CallbackDataType_Json, map };

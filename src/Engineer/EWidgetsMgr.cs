@@ -181,8 +181,8 @@ namespace TelmeTia.Engineer
         }
 
         /// <summary>
-        /// Each subfolder is passed as-is to CreateWidget, which checks that path as a file; any
-        /// exception stops the scan and keeps the widgets added so far.
+        /// Each subfolder's config.xml is passed to CreateWidget and the folder becomes its
+        /// widgetPath; any exception stops the scan and keeps the widgets added so far.
         /// </summary>
         async private void InitNormalWidgets(String path)
         { 
@@ -194,9 +194,10 @@ namespace TelmeTia.Engineer
                 var dirs = await dirInfo.GetFoldersAsync();
                 foreach (var dir in dirs)
                 {
-                    EWidget w = await CreateWidget(dir.Path);
+                    EWidget w = await CreateWidget(dir.Path + "/" + CONFIG_FILE_NAME);
                     if (w != null)
                     {
+                        w.widgetPath = dir.Path + "/";
                         if (!widgets.Contains(w))
                         {
                             widgets.Add(w);

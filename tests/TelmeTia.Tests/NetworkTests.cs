@@ -8,9 +8,9 @@ namespace TelmeTia.Tests;
 
 public class NetworkTests
 {
-    static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
+    internal static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
 
-    static bool Answered(Engine engine, WebView frame, string script, int ms = 5000) => engine.WaitFor(() => Engine.Evals(frame).Contains(script), ms);
+    internal static bool Answered(Engine engine, WebView frame, string script, int ms = 5000) => engine.WaitFor(() => Engine.Evals(frame).Contains(script), ms);
 
     static int FreePort(SocketType type)
     {
@@ -20,12 +20,14 @@ public class NetworkTests
     }
 
     /// <summary>An HTTP server on 127.0.0.1 (jobs 0.10) recording each request; it stops after 20 s at the latest.</summary>
-    sealed class Server : IDisposable
+    internal sealed class Server : IDisposable
     {
         readonly HttpListener listener = new();
         readonly Timer stop;
         public readonly string Url;
-        public readonly ConcurrentQueue<(string Method, string Path, string Type, string Cookie, string UserAgent, WebHeaderCollection Headers, byte[] Body)> Seen = new();
+        public readonly ConcurrentQueue<(string Method, string Path, string Type, string Cookie, string UserAgent, WebHeaderCollection Headers, byte[] Body, string Query)> Seen = new();
+        /// <summary>What /update answers (switchable); null answers 404.</summary>
+        public volatile string Update;
         public readonly byte[] File = Enumerable.Range(0, 1 << 20).Select(i => (byte)(i * 7)).ToArray();
 
         public Server()
@@ -45,13 +47,14 @@ public class NetworkTests
                     q.InputStream.CopyTo(body);
                     var headers = new WebHeaderCollection();
                     foreach (string key in q.Headers) headers[key] = q.Headers[key];
-                    Seen.Enqueue((q.HttpMethod, q.Url.AbsolutePath, q.ContentType, q.Headers["Cookie"], q.UserAgent, headers, body.ToArray()));
+                    Seen.Enqueue((q.HttpMethod, q.Url.AbsolutePath, q.ContentType, q.Headers["Cookie"], q.UserAgent, headers, body.ToArray(), q.Url.Query));
                     var answer = q.Url.AbsolutePath switch
                     {
                         "/hello" => Encoding.UTF8.GetBytes("hello world"),
                         "/echo" => body.ToArray(),
                         "/file.bin" => File,
                         "/up" => Encoding.UTF8.GetBytes("OK"),
+                        "/update" => Update == null ? null : Encoding.UTF8.GetBytes(Update),
                         _ => null,
                     };
                     if (q.Url.AbsolutePath == "/hello") c.Response.AppendHeader("Set-Cookie", "sid=abc; Path=/");
