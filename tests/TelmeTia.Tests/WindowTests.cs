@@ -17,7 +17,7 @@ public class WindowTests
     static List<string> History() => EUExBase.WidgetOne.widgetsMgr.currentWidget.windowsHistory.winHistory.Select(w => w.openParams.wndName).ToList();
     static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
     static WebView Frame(Engine e, string name) => e.Find<FrameControl>(name).Browser;
-    static WebView Main(Engine e, string window) => Engine.Tree(e.Find<WinControl>(window)).OfType<WebView>().First();
+    static WebView MainView(Engine e, string window) => Engine.Tree(e.Find<WinControl>(window)).OfType<WebView>().First();
 
     [Fact]
     public void WindowsOpenAnswerNavigateAndClose()
@@ -25,7 +25,7 @@ public class WindowTests
         using var e = new Engine();
         var r = e.Root;
         e.Send(r, "uex://uexWindow.open/?w2&&0&&page2.html?x=1&&2&&&&&&0");
-        var w2 = Main(e, "w2");
+        var w2 = MainView(e, "w2");
         Assert.Equal("ms-appx-web:///widget/page2.html", w2.Source.ToString());
         Assert.Equal((Visibility.Visible, Visibility.Collapsed), (e.Find<WinControl>("w2").Visibility, e.Find<WinControl>("root").Visibility));
         Assert.Equal(new[] { "root", "w2" }, History());
@@ -47,7 +47,7 @@ public class WindowTests
 
         // Reload on an existing name rebuilds the window with a new WebView.
         e.Send(r, "uex://uexWindow.open/?w2&&0&&page2.html&&0&&&&&&4");
-        var w2b = Main(e, "w2");
+        var w2b = MainView(e, "w2");
         Assert.NotSame(w2, w2b);
         Assert.Single(e.All<WinControl>(), w => w.Name == "w2");
         Assert.Equal(Visibility.Visible, e.Find<WinControl>("w2").Visibility);
@@ -133,7 +133,7 @@ public class WindowTests
         using var e = new Engine();
         var r = e.Root;
         e.Send(r, "uex://uexWindow.open/?pre&&0&&pre.html&&0&&&&&&64");
-        var pre = Main(e, "pre");
+        var pre = MainView(e, "pre");
         Assert.Equal(Visibility.Collapsed, e.Find<WinControl>("pre").Visibility);
         e.OnUI(() =>
         {
@@ -221,7 +221,7 @@ public class WindowTests
     {
         using var e = new Engine();
         e.Send(e.Root, "uex://uexWindow.open/?w2&&0&&page2.html&&0&&&&&&0");
-        var w2 = Main(e, "w2");
+        var w2 = MainView(e, "w2");
         e.Send(w2, "uex://uexWindow.open/?w3&&0&&login.html&&0&&&&&&32");
         Assert.Equal(new[] { "root", "w2", "w3" }, History());
         Assert.Equal((Visibility.Visible, Visibility.Collapsed), (e.Find<WinControl>("w2").Visibility, e.Find<WinControl>("w3").Visibility));
@@ -280,7 +280,7 @@ public class WindowTests
         string Report(string name, string url) => "if(typeof(eval(uexWindow.onOAuthInfo))=='function') uexWindow.onOAuthInfo('" + name + "','" + url + "');";
         e.Send(r, "uex://uexWindow.open/?auth&&0&&login.html&&0&&&&&&1");
         Assert.Contains(Report("auth", "ms-appx-web:///widget/login.html"), Engine.Evals(r));
-        var auth = Main(e, "auth");
+        var auth = MainView(e, "auth");
         e.OnUI(() => { auth.SimulateNavigation(new Uri("ms-appx-web:///widget/page2.html")); return 0; });
         e.Pump();
         Assert.Contains(Report("auth", "ms-appx-web:///widget/page2.html"), Engine.Evals(r));
