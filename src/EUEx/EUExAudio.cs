@@ -336,6 +336,7 @@ namespace TelmeTia.EUEx
             }
             catch (Exception e)
             {
+                capture = null;
             }
         }
         
@@ -349,6 +350,7 @@ namespace TelmeTia.EUEx
                 if (capture != null)
                 {
                     await capture.StopRecordAsync();
+                    capture = null;
                     // The recorded file path is sent as text data to the page callback.
                     object[] objs = { "",  EUExConstants.Constant_CallbackDataType_Text , file.Path};
                     ScriptCallback call = new ScriptCallback(BackgroundRecordCB, objs, false);

@@ -29,7 +29,7 @@ namespace TelmeTia.EUEx
             catch
             {
                 // The first slot is an empty string here, not 0 as in the other error callbacks.
-                object[] bo = new object[] { "", EUExErrCode.ERRCODE_DESCRIPT_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
+                object[] bo = new object[] { "", EUExErrCode.ERRCODE_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
                 ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
                 DispatchEUExCallback(sc);
                 return;
@@ -55,7 +55,7 @@ namespace TelmeTia.EUEx
             }
             catch
             {
-                object[] bo = new object[] { "", EUExErrCode.ERRCODE_DESCRIPT_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
+                object[] bo = new object[] { "", EUExErrCode.ERRCODE_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
                 ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
                 DispatchEUExCallback(sc);
                 return;

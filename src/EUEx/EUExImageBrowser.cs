@@ -71,8 +71,8 @@ namespace TelmeTia.EUEx {
                 return;
             }
 
-            // A path that resolves to an existing local file is copied; only if that lookup yields
-            // null does the method fall through to treating the input as a download address.
+            // A path that resolves to an existing local file is copied; only an http(s) address that
+            // is no local file falls through to treating the input as a download address.
             String uriLocalPath = FileSystem.GetActualPath(control, inParameters);
 
             try {
@@ -87,10 +87,12 @@ namespace TelmeTia.EUEx {
                     return;
                 }
             } catch {
-                Object[] param = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
-                ScriptCallback callback = new ScriptCallback(SaveCB, param, false);
-                DispatchEUExCallback(callback);
-                return;
+                if (!(inputUri.IsAbsoluteUri && inputUri.Scheme.StartsWith("http"))) {
+                    Object[] param = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                    ScriptCallback callback = new ScriptCallback(SaveCB, param, false);
+                    DispatchEUExCallback(callback);
+                    return;
+                }
             }
 
             StorageFile fileTmp = null;

@@ -21,6 +21,9 @@ using Windows.UI;
 
 namespace TelmeTia.Utilities.Dialog
 {
+    public enum ControlTypes { Date, Time, DateTime }
+    public delegate void ConfirmCallBack(DateTime value);
+
     public sealed partial class DateTimePicker : UserControl
     {
         /// <summary>

@@ -35,6 +35,19 @@ namespace TelmeTia.Utilities.Dialog
         private Grid gridContainer;
         #endregion
         #region Constructor
+        public ImageBrowser(FrameControl control, string[] imageUrls, int index, string showFlag)
+        {
+            this.InitializeComponent();
+            frameControl = control;
+            window = control.window;
+            gridContainer = control.window.windowRootControl.FindName(window.openParams.wndName) as Grid;
+            imageUrlSet = imageUrls;
+            this.index = index;
+            this.showFlag = showFlag;
+            ImageList = new ObservableCollection<Image>();
+            gridview.ItemsSource = ImageList;
+            Loaded += ImageBrowser_Loaded;
+        }
         #endregion
 
         #region Method
@@ -68,7 +81,7 @@ namespace TelmeTia.Utilities.Dialog
                 // An index past the end falls back to the first image.
                 if (index >= this.imageUrlSet.Count())
                     index = 0;
-                var image = await GetImage(this.imageUrlSet.ElementAt(index), height-20, width-20);
+                var image = await GetImage(this.imageUrlSet.ElementAt(index), width-20, height-20);
                 this.image.Source = image.Source;
             }
         }
