@@ -31,6 +31,7 @@ public class DeviceTests : IDisposable
         Clipboard.Text = null;
         EasClientDeviceInformation.HostOperatingSystem = "WINDOWS"; EasClientDeviceInformation.HostSystemManufacturer = "Stand-in";
         KeyboardCapabilities.HostKeyboardPresent = 1; TouchCapabilities.HostTouchPresent = 0;
+        Windows.Devices.Geolocation.Geolocator.HostDenied = false;
     }
 
     static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
@@ -371,5 +372,25 @@ public class DeviceTests : IDisposable
         var bad = Cb("uexWidgetOne.cbError", "\"\",\"1030201\",\"uexControl.openDatePicker参数错误\"");
         Assert.Equal(new[] { Cb("uexControl.cbOpenTimePicker", "\"\",1,\"{ 'hour':'9', 'minute':'5' }\""), bad, bad }, Since(root, before));
         Assert.Empty(engine.All<DateTimePicker>());
+    }
+
+    [Fact]
+    public void LocationAnswersThePositionOnceAndCloseDropsTheLocator()
+    {
+        using var engine = new Engine();
+        var root = engine.Root;
+        Windows.Devices.Geolocation.Geolocator.HostLatitude = 39.9042;
+        Windows.Devices.Geolocation.Geolocator.HostLongitude = 116.4074;
+        int made = Windows.Devices.Geolocation.Geolocator.Constructed;
+        engine.Send(root, "uex://uexLocation.openLocation/");
+        engine.Send(root, "uex://uexLocation.openLocation/");
+        Assert.Equal(Cb("uexLocation.onChange", "39.9042,116.4074"), Engine.Evals(root).Last());
+        Assert.Equal(made + 1, Windows.Devices.Geolocation.Geolocator.Constructed);
+        int before = Engine.Evals(root).Count;
+        engine.Send(root, "uex://uexLocation.closeLocation/");
+        Windows.Devices.Geolocation.Geolocator.HostDenied = true;
+        engine.Send(root, "uex://uexLocation.openLocation/");
+        Assert.Equal(made + 2, Windows.Devices.Geolocation.Geolocator.Constructed);
+        Assert.Equal(before, Engine.Evals(root).Count);
     }
 }
