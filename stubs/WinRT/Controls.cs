@@ -67,7 +67,6 @@ namespace Windows.UI.Xaml.Controls
     {
         public RowDefinitionCollection RowDefinitions { get; } = new RowDefinitionCollection();
         public static void SetRow(FrameworkElement element, int value) => element.Attached["Grid.Row"] = value;
-        public static int GetRow(FrameworkElement element) => element.GetAttached<int>("Grid.Row");
     }
 
     public class Canvas : Panel
@@ -257,7 +256,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
         public event RoutedEventHandler Click;
 
         /// <summary>Host hook: the user clicks the button.</summary>
-        public void RaiseClick() => Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+        public void RaiseClick() => Click?.Invoke(this, new RoutedEventArgs());
     }
 }
 

@@ -116,10 +116,7 @@ namespace Windows.UI.Xaml
     public delegate void ApplicationInitializationCallback(ApplicationInitializationCallbackParams p);
     public sealed class ApplicationInitializationCallbackParams { }
 
-    public class RoutedEventArgs : EventArgs
-    {
-        public object OriginalSource { get; internal set; }
-    }
+    public class RoutedEventArgs : EventArgs { }
 
     public struct Thickness
     {
@@ -205,8 +202,8 @@ namespace Windows.UI.Xaml
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
 
-        internal void RaiseLoaded() { if (IsLive) Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseUnloaded() => Unloaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+        internal void RaiseLoaded() { if (IsLive) Loaded?.Invoke(this, new RoutedEventArgs()); }
+        internal void RaiseUnloaded() => Unloaded?.Invoke(this, new RoutedEventArgs());
 
         /// <summary>Pre-order search of the descendants (never the element itself); first match.</summary>
         public object FindName(string name)
@@ -227,7 +224,6 @@ namespace Windows.UI.Xaml
         Timer timer;
         public event EventHandler<object> Tick;
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled => timer != null;
         public void Start()
         {
             Stop();
@@ -255,8 +251,7 @@ namespace Windows.UI.Xaml
             }
         }
 
-        public bool Activated { get; private set; }
-        public void Activate() => Activated = true;
+        public void Activate() { }
     }
 
     public class Application
