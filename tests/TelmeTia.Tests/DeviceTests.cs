@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using TelmeTia.Utilities.Dialog;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Devices.Input;
@@ -14,6 +12,8 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Shapes;
+
+using static TelmeTia.Tests.Engine;
 
 namespace TelmeTia.Tests;
 
@@ -34,7 +34,6 @@ public class DeviceTests : IDisposable
         Windows.Devices.Geolocation.Geolocator.HostDenied = false;
     }
 
-    static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
     static string Q(string path) => "\"" + path.Replace("/", "\\/") + "\"";
 
     /// <summary>Puts a file into the local folder before the start.</summary>
@@ -48,7 +47,6 @@ public class DeviceTests : IDisposable
     };
 
     static List<string> Since(WebView view, int count) => Engine.Evals(view).Skip(count).ToList();
-    static void Click(Engine engine, Button button) => engine.OnUI(() => { button.RaiseClick(); return 0; });
     static string[] Launched() { lock (Launcher.Launched) return Launcher.Launched.ToArray(); }
 
     [Fact]
@@ -188,7 +186,7 @@ public class DeviceTests : IDisposable
         Assert.StartsWith("rect_", rect.Name);
         Assert.Equal((root, Visibility.Collapsed), (((WebViewBrush)rect.Fill).SourceView, root.Visibility));
 
-        Click(engine, engine.Find<Button>("backButton"));
+        engine.Click(engine.Find<Button>("backButton"));
         Assert.Empty(engine.All<ImageBrowser>());
         Assert.Empty(engine.All<Rectangle>());
         Assert.Equal(Visibility.Visible, root.Visibility);
@@ -216,35 +214,20 @@ public class DeviceTests : IDisposable
     [Fact]
     public void SaveCopiesALocalImageAndDownloadsAnHttpOne()
     {
-        var served = new byte[] { 0xFF, 0xD8, 1, 2, 3, 0xFF, 0xD9 };
-        int port;
-        using (var probe = new TcpListener(IPAddress.Loopback, 0)) { probe.Start(); port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop(); }
-        var listener = new HttpListener();
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        listener.Start();
-        var server = Task.Run(async () =>
-        {
-            var context = await listener.GetContextAsync();
-            context.Response.OutputStream.Write(served);
-            context.Response.Close();
-        });
-        try
-        {
-            using var engine = new Engine(Files("img/1.jpg"));
-            var root = engine.Root;
-            int before = Engine.Evals(root).Count;
-            engine.Send(root, "uex://uexImageBrowser.save/?file://img/1.jpg");
-            engine.Send(root, "uex://uexImageBrowser.save/?file://img/none.jpg");
-            var ok = Cb("uexImageBrowser.cbSave", "\"\",2,0");
-            Assert.Equal(new[] { ok, Cb("uexImageBrowser.cbSave", "\"\",2,1") }, Since(root, before));
-            Assert.Equal("img/1.jpg", File.ReadAllText(Path.Combine(engine.Ls, "Libraries/Documents/1.jpg")));
+        using var server = new NetworkTests.Server();
+        using var engine = new Engine(Files("img/1.jpg"));
+        var root = engine.Root;
+        int before = Engine.Evals(root).Count;
+        engine.Send(root, "uex://uexImageBrowser.save/?file://img/1.jpg");
+        engine.Send(root, "uex://uexImageBrowser.save/?file://img/none.jpg");
+        var ok = Cb("uexImageBrowser.cbSave", "\"\",2,0");
+        Assert.Equal(new[] { ok, Cb("uexImageBrowser.cbSave", "\"\",2,1") }, Since(root, before));
+        Assert.Equal("img/1.jpg", File.ReadAllText(Path.Combine(engine.Ls, "Libraries/Documents/1.jpg")));
 
-            engine.Send(root, "uex://uexImageBrowser.save/?http://127.0.0.1:" + port + "/a.jpg");
-            Assert.True(engine.WaitFor(() => Engine.Evals(root).Count == before + 3));
-            Assert.Equal(ok, Engine.Evals(root).Last());
-            Assert.Equal(served, File.ReadAllBytes(Path.Combine(engine.Ls, "Libraries/Pictures/a.jpg")));
-        }
-        finally { listener.Close(); }
+        engine.Send(root, "uex://uexImageBrowser.save/?" + server.Url + "a.jpg");
+        Assert.True(engine.WaitFor(() => Engine.Evals(root).Count == before + 3));
+        Assert.Equal(ok, Engine.Evals(root).Last());
+        Assert.Equal(server.Jpeg, File.ReadAllBytes(Path.Combine(engine.Ls, "Libraries/Pictures/a.jpg")));
     }
 
     [Fact]
@@ -344,10 +327,10 @@ public class DeviceTests : IDisposable
         Assert.Equal(("root", "设置日期", "2013", Visibility.Collapsed, Visibility.Collapsed),
             (((FrameworkElement)picker.Parent).Name, engine.Find<TextBlock>("txtTitle").Text, Text(engine, "gridYear"),
              engine.Find<Grid>("gridHour").Visibility, root.Visibility));
-        Click(engine, (Button)engine.Find<Grid>("gridYear").Children[0]);
-        Click(engine, (Button)engine.Find<Grid>("gridMonth").Children[2]);
+        engine.Click((Button)engine.Find<Grid>("gridYear").Children[0]);
+        engine.Click((Button)engine.Find<Grid>("gridMonth").Children[2]);
         Assert.Equal(("2014", "04"), (Text(engine, "gridYear"), Text(engine, "gridMonth")));
-        Click(engine, engine.Find<Button>("btnSetup"));
+        engine.Click(engine.Find<Button>("btnSetup"));
         engine.Pump();
         Assert.Empty(engine.All<DateTimePicker>());
         Assert.Equal(Visibility.Visible, root.Visibility);
@@ -362,10 +345,10 @@ public class DeviceTests : IDisposable
         int before = Engine.Evals(root).Count;
         engine.Send(root, "uex://uexControl.openTimePicker/?9&&5");
         Assert.Equal("设置时间", engine.Find<TextBlock>("txtTitle").Text);
-        Click(engine, engine.Find<Button>("btnCancel"));
+        engine.Click(engine.Find<Button>("btnCancel"));
         Assert.Empty(engine.All<DateTimePicker>());
         engine.Send(root, "uex://uexControl.openTimePicker/?9&&5");
-        Click(engine, engine.Find<Button>("btnSetup"));
+        engine.Click(engine.Find<Button>("btnSetup"));
         engine.Pump();
         engine.Send(root, "uex://uexControl.openDatePicker/?2013&&13&&7");
         engine.Send(root, "uex://uexControl.openTimePicker/?24&&0");

@@ -86,6 +86,16 @@ public sealed class Engine : IDisposable
         return true;
     }
 
+    /// <summary>The script a callback answer evaluates: NAME(args) if the page defines NAME.</summary>
+    public static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
+
+    /// <summary>The user clicks the button; the queue runs until idle.</summary>
+    public void Click(Button button)
+    {
+        OnUI(() => { button.RaiseClick(); return 0; });
+        Pump();
+    }
+
     public static List<string> Evals(WebView frame)
     {
         lock (frame.Log) return frame.Log.Where(c => c.Key == "eval").Select(c => c.Value[0]).ToList();

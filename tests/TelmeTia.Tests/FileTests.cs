@@ -2,11 +2,12 @@ using System.IO.Compression;
 using Windows.Storage.Pickers;
 using Windows.UI.Xaml.Controls;
 
+using static TelmeTia.Tests.Engine;
+
 namespace TelmeTia.Tests;
 
 public class FileTests
 {
-    static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
     static string Err(string id, string code, string text) => Cb("uexWidgetOne.cbError", "\"" + id + "\",\"" + code + "\",\"uexFileMgr." + text + "\"");
     static string Js(string path) => path.Replace("/", "\\/");
 

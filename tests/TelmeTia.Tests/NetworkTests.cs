@@ -4,11 +4,12 @@ using System.Net.Sockets;
 using System.Text;
 using Windows.UI.Xaml.Controls;
 
+using static TelmeTia.Tests.Engine;
+
 namespace TelmeTia.Tests;
 
 public class NetworkTests
 {
-    internal static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
 
     internal static bool Answered(Engine engine, WebView frame, string script, int ms = 5000) => engine.WaitFor(() => Engine.Evals(frame).Contains(script), ms);
 
@@ -29,6 +30,7 @@ public class NetworkTests
         /// <summary>What /update answers (switchable); null answers 404.</summary>
         public volatile string Update;
         public readonly byte[] File = Enumerable.Range(0, 1 << 20).Select(i => (byte)(i * 7)).ToArray();
+        public readonly byte[] Jpeg = { 0xFF, 0xD8, 1, 2, 3, 0xFF, 0xD9 };
 
         public Server()
         {
@@ -53,6 +55,7 @@ public class NetworkTests
                         "/hello" => Encoding.UTF8.GetBytes("hello world"),
                         "/echo" => body.ToArray(),
                         "/file.bin" => File,
+                        "/a.jpg" => Jpeg,
                         "/up" => Encoding.UTF8.GetBytes("OK"),
                         "/update" => Update == null ? null : Encoding.UTF8.GetBytes(Update),
                         _ => null,

@@ -1,6 +1,7 @@
 using TelmeTia.Engineer.WindowControl;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using static TelmeTia.Tests.Engine;
 using static TelmeTia.Tests.NetworkTests;
 
 namespace TelmeTia.Tests;

@@ -7,6 +7,8 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Shapes;
 
+using static TelmeTia.Tests.Engine;
+
 namespace TelmeTia.Tests;
 
 public class WindowTests
@@ -15,7 +17,6 @@ public class WindowTests
     const string Hidden = "if((typeof(uexWindow.onStateChange)!='undefined')&&(uexWindow.onStateChange!=null)){uexWindow.onStateChange(1);}";
 
     static List<string> History() => EUExBase.WidgetOne.widgetsMgr.currentWidget.windowsHistory.winHistory.Select(w => w.openParams.wndName).ToList();
-    static string Cb(string name, string args) => "if(typeof(eval(" + name + "))==\"function\") " + name + "(" + args + ");";
     static WebView Frame(Engine e, string name) => e.Find<FrameControl>(name).Browser;
     static WebView MainView(Engine e, string window) => Engine.Tree(e.Find<WinControl>(window)).OfType<WebView>().First();
 
@@ -169,7 +170,7 @@ public class WindowTests
         Assert.Single(e.All<TelmeTia.Utilities.Dialog.ModelDialogControl>());
         Assert.Equal(Visibility.Collapsed, r.Visibility);
         Assert.NotNull(e.Find<Rectangle>("rect_"));
-        Click(e, e.Find<Button>("button3"));
+        e.Click(e.Find<Button>("button3"));
         Assert.Empty(e.All<TelmeTia.Utilities.Dialog.ModelDialogControl>());
         Assert.Null(e.Find<Rectangle>("rect_"));
         Assert.Equal(Visibility.Visible, r.Visibility);
@@ -179,13 +180,13 @@ public class WindowTests
         var text = e.Find<TextBox>("text");
         Assert.Equal("def", text.Text);
         text.Text = "he said \"hi\"";
-        Click(e, e.Find<Button>("button1"));
+        e.Click(e.Find<Button>("button1"));
         Assert.Equal(Cb("uexWindow.cbPrompt", "\"\",1,\"{\\\"num\\\":0,\\\"value\\\":\\\"he said \\\\\\\"hi\\\\\\\"\\\"}\""), Engine.Evals(r).Last());
 
         e.Send(r, "uex://uexWindow.actionSheet/?Pick&&Cancel&&A,B,C");
         var sheet = e.Find<Grid>("buttonArray").Children.Cast<Button>().ToList();
         Assert.Equal(new object[] { "A", "B", "C", "Cancel" }, sheet.Select(b => b.Content));
-        Click(e, sheet[1]);
+        e.Click(sheet[1]);
         Assert.Equal(Cb("uexWindow.cbActionSheet", "\"\",2,1"), Engine.Evals(r).Last());
         Assert.Null(e.Find<Canvas>("canvas"));
 
@@ -205,10 +206,10 @@ public class WindowTests
         var r = e.Root;
         e.Send(r, "uex://uexWindow.confirm/?T&&M&&A");
         Assert.Equal((Visibility.Collapsed, Visibility.Visible), (e.Find<Button>("button1").Visibility, e.Find<Button>("button2").Visibility));
-        Click(e, e.Find<Button>("button2"));
+        e.Click(e.Find<Button>("button2"));
         Assert.Equal(Cb("uexWindow.cbConfirm", "\"\",2,0"), Engine.Evals(r).Last());
         e.Send(r, "uex://uexWindow.confirm/?T&&M&&A,B,C");
-        Click(e, e.Find<Button>("button2"));
+        e.Click(e.Find<Button>("button2"));
         Assert.Equal(Cb("uexWindow.cbConfirm", "\"\",2,1"), Engine.Evals(r).Last());
         int before = Engine.Evals(r).Count;
         e.Send(r, "uex://uexWindow.confirm/?T&&M&&");
@@ -229,12 +230,6 @@ public class WindowTests
         Assert.Equal(Visibility.Visible, e.Find<WinControl>("w2").Visibility);
         e.Send(w2, "uex://uexWindow.windowBack/?0");
         Assert.Equal((Visibility.Visible, Visibility.Collapsed), (e.Find<WinControl>("root").Visibility, e.Find<WinControl>("w2").Visibility));
-    }
-
-    static void Click(Engine e, Button b)
-    {
-        e.OnUI(() => { b.RaiseClick(); return 0; });
-        e.Pump();
     }
 
     [Fact]
