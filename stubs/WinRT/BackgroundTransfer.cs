@@ -19,13 +19,6 @@ namespace Windows.Networking.BackgroundTransfer
         public static readonly HttpClient Http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         public const int Chunk = 64 * 1024;
 
-        /// <summary>Runs a transfer so that cancellation ends it with a TaskCanceledException, as awaiting it shows.</summary>
-        public static async Task<T> Cancelable<T>(Func<Task<T>> work)
-        {
-            try { return await work(); }
-            catch (OperationCanceledException e) when (!(e is TaskCanceledException))
-            { throw new TaskCanceledException("The transfer was canceled.", e); }
-        }
     }
 
     public struct BackgroundDownloadProgress
@@ -71,7 +64,7 @@ namespace Windows.Networking.BackgroundTransfer
 
         /// <summary>GETs the address into the file (replacing its content); starts when awaited or turned into a task.</summary>
         public IAsyncOperationWithProgress<DownloadOperation, DownloadOperation> StartAsync()
-            => new AsyncOperation<DownloadOperation, DownloadOperation>((cancel, report) => Transfer.Cancelable(async () =>
+            => new AsyncOperation<DownloadOperation, DownloadOperation>(async (cancel, report) =>
             {
                 using (var message = await Transfer.Http.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cancel))
                 {
@@ -95,7 +88,7 @@ namespace Windows.Networking.BackgroundTransfer
                 }
                 report.Report(this);
                 return this;
-            }), startNow: false);
+            }, startNow: false);
     }
 
     public sealed class BackgroundUploader
@@ -126,7 +119,7 @@ namespace Windows.Networking.BackgroundTransfer
 
         /// <summary>POSTs the file's bytes with the uploader's headers; starts when awaited or turned into a task.</summary>
         public IAsyncOperationWithProgress<UploadOperation, UploadOperation> StartAsync()
-            => new AsyncOperation<UploadOperation, UploadOperation>((cancel, report) => Transfer.Cancelable(async () =>
+            => new AsyncOperation<UploadOperation, UploadOperation>(async (cancel, report) =>
             {
                 using (var file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
                 using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
@@ -152,7 +145,7 @@ namespace Windows.Networking.BackgroundTransfer
                 }
                 report.Report(this);
                 return this;
-            }), startNow: false);
+            }, startNow: false);
 
         /// <summary>A file's bytes as a request body, telling the count sent after each chunk.</summary>
         sealed class FileContent : HttpContent

@@ -44,11 +44,19 @@ namespace Windows.Foundation
 
         public AsyncOperation(Func<CancellationToken, IProgress<TProgress>, Task<TResult>> work, bool startNow = true)
         {
-            task = new Lazy<Task<TResult>>(() => work(cts.Token, new Progress<TProgress>(p => progress?.Report(p))));
+            task = new Lazy<Task<TResult>>(() => Canceled(work(cts.Token, new Progress<TProgress>(p => progress?.Report(p)))));
             if (startNow) { var t = task.Value; }
         }
 
         public Task<TResult> Task => task.Value;
+
+        /// <summary>A canceled operation ends with a TaskCanceledException, as awaiting a Windows operation shows.</summary>
+        static async Task<TResult> Canceled(Task<TResult> work)
+        {
+            try { return await work.ConfigureAwait(false); }
+            catch (OperationCanceledException e) when (!(e is TaskCanceledException))
+            { throw new TaskCanceledException("The operation was canceled.", e); }
+        }
 
         /// <summary>Awaiting the concrete operation (e.g. DataWriter.StoreAsync()) awaits its result.</summary>
         public TaskAwaiter<TResult> GetAwaiter() => Task.GetAwaiter();

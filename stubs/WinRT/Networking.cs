@@ -77,14 +77,6 @@ namespace Windows.Networking.Sockets
             return addresses;
         }
 
-        /// <summary>Runs a connect so that cancellation ends it with a TaskCanceledException, as awaiting it shows.</summary>
-        public static async Task Cancelable(Func<Task> work)
-        {
-            try { await work(); }
-            catch (OperationCanceledException e) when (!(e is TaskCanceledException))
-            { throw new TaskCanceledException("The operation was canceled.", e); }
-        }
-
         public static HostName Address(EndPoint endPoint)
         {
             var address = ((IPEndPoint)endPoint).Address;
@@ -113,7 +105,7 @@ namespace Windows.Networking.Sockets
         public IOutputStream OutputStream => output ?? throw new InvalidOperationException("The socket is not connected.");
 
         /// <summary>Resolves the host and connects to the first of its addresses that accepts.</summary>
-        public IAsyncAction ConnectAsync(HostName remoteHostName, string remoteServiceName) => AsyncInfo.FromTask(cancel => SocketSupport.Cancelable(async () =>
+        public IAsyncAction ConnectAsync(HostName remoteHostName, string remoteServiceName) => AsyncInfo.FromTask(async cancel =>
         {
             int port = SocketSupport.Port(remoteServiceName, false);
             using var both = CancellationTokenSource.CreateLinkedTokenSource(cancel, closing.Token);
@@ -136,7 +128,7 @@ namespace Windows.Networking.Sockets
                 return;
             }
             throw SocketSupport.Failure(last);
-        }));
+        });
 
         public void Dispose()
         {
@@ -195,7 +187,7 @@ namespace Windows.Networking.Sockets
         });
 
         /// <summary>Sets the peer of a bound socket (keeping its port), or of a new one on a free port.</summary>
-        public IAsyncAction ConnectAsync(HostName remoteHostName, string remoteServiceName) => AsyncInfo.FromTask(cancel => SocketSupport.Cancelable(async () =>
+        public IAsyncAction ConnectAsync(HostName remoteHostName, string remoteServiceName) => AsyncInfo.FromTask(async cancel =>
         {
             int port = SocketSupport.Port(remoteServiceName, false);
             var addresses = await SocketSupport.Resolve(remoteHostName, cancel);
@@ -213,7 +205,7 @@ namespace Windows.Networking.Sockets
                 Information.RemotePort = SocketSupport.PortOf(s.RemoteEndPoint);
                 StartReceiving();
             }
-        }));
+        });
 
         void StartReceiving()
         {
