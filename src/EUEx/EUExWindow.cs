@@ -807,8 +807,8 @@ namespace TelmeTia.EUEx
                 return;
             }
 
-            // The duration, text and icon parameters are read, but the toast XML below uses fixed
-            // content.
+            // The toast shows textString, XML-escaped; the duration and icon parameters are read
+            // but not mapped.
             int iDurationTime = 0;
             if (!int.TryParse(durationTime, out iDurationTime))
             {
@@ -819,7 +819,7 @@ namespace TelmeTia.EUEx
             toastXmlString = "<toast>" +
                              "<visual version='1'>" +
                              "<binding template='ToastText01'>" +
-                             "<text id='1'>Body text that wraps over three lines</text>" +
+                             "<text id='1'>" + System.Security.SecurityElement.Escape(textString) + "</text>" +
                              "</binding>" +
                              "</visual>" +
                              "</toast>";

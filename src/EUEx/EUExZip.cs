@@ -307,7 +307,7 @@ namespace TelmeTia.EUEx
 
         private static bool IsRelativeEntryPath(string name)
         {
-            if (Path.IsPathRooted(name) || name.IndexOf(':') >= 0) return false;
+            if (Path.IsPathRooted(name.Replace('\\', Path.DirectorySeparatorChar)) || name.IndexOf(':') >= 0) return false;
             // Only whole segments equal to ".." are rejected, after trimming. For example,
             // "a\..\b" and "a\ ..\b" are refused, while "a\b..c" is accepted.
             return !name.Split('\\').Any(part => part.Trim() == "..");

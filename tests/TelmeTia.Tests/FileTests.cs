@@ -191,7 +191,7 @@ public class FileTests
     {
         using var engine = new Engine();
         using (var archive = ZipFile.Open(Path.Combine(engine.Ls, "u.zip"), ZipArchiveMode.Create))
-            foreach (var name in new[] { "ok.txt", "../evil.txt", "c:x.txt", "dir/", "d/in.txt" })
+            foreach (var name in new[] { "ok.txt", "../evil.txt", "/abs.txt", "c:x.txt", "dir/", "d/in.txt" })
                 if (!name.EndsWith("/")) using (var w = new StreamWriter(archive.CreateEntry(name).Open())) w.Write(name); else archive.CreateEntry(name);
         File.WriteAllText(Path.Combine(engine.Ls, "bad.zip"), "not a zip");
         Assert.Equal(new[] { Cb("uexZip.cbUnZip", "\"\",2,0") },

@@ -194,8 +194,8 @@ public class WindowTests
         e.Send(r, "uex://uexWindow.jsalert/?T&&M&&OK");
         var dialog = MessageDialog.Shown.Last();
         Assert.Equal(("M", "T", "OK"), (dialog.Content, dialog.Title, dialog.Commands[0].Label));
-        e.Send(r, "uex://uexWindow.toast/?2000&&hello&&&&0");
-        Assert.Contains("Body text that wraps over three lines", ToastNotifier.Shown.Last());
+        e.Send(r, "uex://uexWindow.toast/?2000&&a < b & \"c\"&&&&0");
+        Assert.Equal("a < b & \"c\"", System.Xml.Linq.XDocument.Parse(ToastNotifier.Shown.Last()).Descendants("text").Single().Value);
         Assert.Equal(before, Engine.Evals(r).Count);
     }
 
@@ -250,6 +250,11 @@ public class WindowTests
         foreach (var c in new[] { "beginAnimition/", "makeAlpha/?2", "makeTranslation/?5&&0&&0", "commitAnimition/" })
             e.Send(r, "uex://uexWindow." + c);
         Assert.Single(Storyboard.Begun.Last().Children);
+
+        foreach (var c in new[] { "beginAnimition/", "makeRotate/?45&&0&&0&&1", "commitAnimition/" })
+            e.Send(r, "uex://uexWindow." + c);
+        Assert.Equal(("(UIElement.Projection).(PlaneProjection.RotationZ)", 45d),
+            Storyboard.Begun.Last().Children.Cast<DoubleAnimation>().Select(t => (Storyboard.GetTargetProperty(t), t.To.Value)).Single());
     }
 
     [Fact]

@@ -893,8 +893,7 @@ namespace TelmeTia.Engineer.WindowControl
                     {
                         _storyBoard.BeginTime = TimeSpan.FromMilliseconds(_delay);
                     }
-                    // _degrees only switches rotation on. Each enabled axis always turns to 360,
-                    // whatever the value of _degrees.
+                    // _degrees switches rotation on; each enabled axis turns to _degrees.
                     if (_degrees != 0)
                     {
                         if (_rotateX)
@@ -902,7 +901,7 @@ namespace TelmeTia.Engineer.WindowControl
                             var rotationAnimation1 = new DoubleAnimation();
                             rotationAnimation1.Duration = duration;
                             rotationAnimation1.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation1.To = 360;
+                            rotationAnimation1.To = _degrees;
                             rotationAnimation1.EasingFunction = easeMode;
                             Storyboard.SetTarget(rotationAnimation1, Browser);
                             Storyboard.SetTargetProperty(rotationAnimation1, "(UIElement.Projection).(PlaneProjection.RotationX)");
@@ -914,7 +913,7 @@ namespace TelmeTia.Engineer.WindowControl
                             var rotationAnimation2 = new DoubleAnimation();
                             rotationAnimation2.Duration = duration;
                             rotationAnimation2.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation2.To = 360;
+                            rotationAnimation2.To = _degrees;
                             rotationAnimation2.EasingFunction = easeMode;
                             Storyboard.SetTarget(rotationAnimation2, Browser);
                             Storyboard.SetTargetProperty(rotationAnimation2, "(UIElement.Projection).(PlaneProjection.RotationY)");
@@ -926,7 +925,7 @@ namespace TelmeTia.Engineer.WindowControl
                             var rotationAnimation3 = new DoubleAnimation();
                             rotationAnimation3.Duration = duration;
                             rotationAnimation3.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation3.To = 360;
+                            rotationAnimation3.To = _degrees;
                             rotationAnimation3.EasingFunction = easeMode;
                             Storyboard.SetTarget(rotationAnimation3, Browser);
                             Storyboard.SetTargetProperty(rotationAnimation3, "(UIElement.Projection).(PlaneProjection.RotationZ)");
