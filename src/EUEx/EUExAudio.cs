@@ -20,6 +20,7 @@ namespace TelmeTia.EUEx
         private const string PlayFinishedCB = "uexAudio.onPlayFinished";
         private const string RecordCB = "uexAudio.cbRecord";
         private const string BackgroundRecordCB = "uexAudio.cbBackgroundRecord";
+        private const string ErrorCB = "uexWidgetOne.cbError";
 
 		/// <summary>
 		/// 播放音频文件
@@ -336,7 +337,13 @@ namespace TelmeTia.EUEx
             }
             catch (Exception e)
             {
+                // The file made for this recording is empty; it is removed and the page is told.
+                if (capture != null)
+                {
+                    await this.file.DeleteAsync();
+                }
                 capture = null;
+                DispatchEUExCallback(new ScriptCallback(ErrorCB, new object[] { 0, EUExErrCode.ERRCODE_1010808, EUExErrCode.ERRCODE_DESCRIPT_1010808 }, false));
             }
         }
         
@@ -359,6 +366,8 @@ namespace TelmeTia.EUEx
             }
             catch (Exception e)
             {
+                capture = null;
+                DispatchEUExCallback(new ScriptCallback(ErrorCB, new object[] { 0, EUExErrCode.ERRCODE_1010808, EUExErrCode.ERRCODE_DESCRIPT_1010808 }, false));
             }
         }
 

@@ -39,9 +39,7 @@ namespace TelmeTia.EUEx
             }
             else
             {
-                // The payload here leads with the Int data type where the other callbacks lead
-                // with 0; page scripts read the Text type and then the file path.
-                object[] bo = new object[] { EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackDataType_Text,
+                object[] bo = new object[] { 0, EUExConstants.Constant_CallbackDataType_Text,
                 photoFile.Path };
                 ScriptCallback sc = new ScriptCallback(OpenCB, bo, false);
                 DispatchEUExCallback(sc);

@@ -22,8 +22,8 @@ namespace TelmeTia.EUEx
         public async void getContent(string inParameters)
         {
             DataPackageView view = Clipboard.GetContent();
-            // Sends the clipboard text with the Text data type.
-            string content = await view.GetTextAsync();
+            // Sends the clipboard text with the Text data type; an empty or non-text clipboard gives "".
+            string content = view.Contains(StandardDataFormats.Text) ? await view.GetTextAsync() : string.Empty;
             object[] bo = new object[] { 0, EUExConstants.Constant_CallbackDataType_Text, content };
             ScriptCallback sc = new ScriptCallback(GetContentCB, bo, false);
             DispatchEUExCallback(sc);

@@ -61,8 +61,8 @@ namespace TelmeTia.EUEx
             }
 
             // Recipients are comma-separated; empty entries from ",," or a trailing comma are
-            // still sent as messages.
-            string[] recipients = parameters[0].Split(new char[] { ',' });
+            // skipped.
+            string[] recipients = parameters[0].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             string messageText = parameters[1];
 
             SmsDevice smsDevice;
@@ -84,8 +84,7 @@ namespace TelmeTia.EUEx
             String failedRecipter = String.Empty;
             try
             {
-                // If the device is not Ready, the loop is skipped and the success callback still
-                // fires with nothing sent.
+                // If the device is not Ready, nothing is sent and error 1180108 is reported.
                 if (smsDevice.DeviceStatus == SmsDeviceStatus.Ready)
                 {
                     string tmpFailedRecipter;
@@ -101,6 +100,12 @@ namespace TelmeTia.EUEx
                         // loop, so later recipients are not attempted.
                         await smsDevice.SendMessageAsync(smsMessage);
                     }
+                }
+                else
+                {
+                    Object[] notReadyArgs = { "SMS", EUExErrCode.ERRCODE_1180108, EUExErrCode.ERRCODE_DESCRIPT_1180108 };
+                    DispatchEUExCallback(new ScriptCallback(EUExSMS.ErrorCB, notReadyArgs, false));
+                    return;
                 }
 
                 // Success is reported once for the whole batch, as int 1 with an empty first

@@ -81,6 +81,14 @@ namespace TelmeTia.EUEx
         LightSensor lightSensor;
 
         /// <summary>
+        /// 各传感器的读数处理，关闭或再次开启时摘除
+        /// </summary>
+        TypedEventHandler<Accelerometer, AccelerometerReadingChangedEventArgs> accelerometerChanged;
+        TypedEventHandler<OrientationSensor, OrientationSensorReadingChangedEventArgs> orientationChanged;
+        TypedEventHandler<Inclinometer, InclinometerReadingChangedEventArgs> inclinometerChanged;
+        TypedEventHandler<LightSensor, LightSensorReadingChangedEventArgs> lightChanged;
+
+        /// <summary>
         /// 开启传感器
         /// </summary>
         /// <param name="inParameters">参数(JSON格式)[传感器类型，读取频率]</param>
@@ -151,9 +159,9 @@ namespace TelmeTia.EUEx
                 }
 
                 accelerometer.ReportInterval = tmpReport;
-                // Opening the same type twice replaces the field with the object GetDefault
-                // returns and attaches another handler; nothing here removes the earlier handler.
-                accelerometer.ReadingChanged += (sender, args) =>
+                // Opening the same type twice replaces the earlier handler, so each reading is sent once.
+                accelerometer.ReadingChanged -= accelerometerChanged;
+                accelerometer.ReadingChanged += accelerometerChanged = (sender, args) =>
                 {
                     AccelerometerReading tmpReading = args.Reading;
                     Object[] args2 = new Object[] { tmpReading.AccelerationX, tmpReading.AccelerationY, tmpReading.AccelerationZ };
@@ -172,7 +180,8 @@ namespace TelmeTia.EUEx
                 }
 
                 orientationSensor.ReportInterval = tmpReport;
-                orientationSensor.ReadingChanged += (sender, args) =>
+                orientationSensor.ReadingChanged -= orientationChanged;
+                orientationSensor.ReadingChanged += orientationChanged = (sender, args) =>
                 {
                     // Only X, Y and Z of the quaternion are sent; the W component is dropped, so
                     // the page receives three values, not a full rotation.
@@ -195,7 +204,8 @@ namespace TelmeTia.EUEx
                 }
 
                 inclinometer.ReportInterval = tmpReport;
-                inclinometer.ReadingChanged += (sender, args) =>
+                inclinometer.ReadingChanged -= inclinometerChanged;
+                inclinometer.ReadingChanged += inclinometerChanged = (sender, args) =>
                 {
                     InclinometerReading tmpReading = args.Reading;
                     Object[] args2 = new Object[] { tmpReading.PitchDegrees, tmpReading.RollDegrees, tmpReading.YawDegrees };
@@ -226,7 +236,8 @@ namespace TelmeTia.EUEx
                 }
 
                 lightSensor.ReportInterval = tmpReport;
-                lightSensor.ReadingChanged += (sender, args) =>
+                lightSensor.ReadingChanged -= lightChanged;
+                lightSensor.ReadingChanged += lightChanged = (sender, args) =>
                 {
                     LightSensorReading tmpReading = args.Reading;
                     // Illuminance is rounded to a whole number of lux before it is sent, e.g.
@@ -268,17 +279,18 @@ namespace TelmeTia.EUEx
 
             if (tmpType == EUExConstants.Constant_SensorTypeAcclerometer)
             {
-                // Only the field reference is cleared. The ReadingChanged handler and
-                // ReportInterval are left as set, so readings can still arrive if the runtime
-                // keeps the sensor alive.
+                // The ReadingChanged handler is removed, which stops the readings.
+                if (accelerometer != null) accelerometer.ReadingChanged -= accelerometerChanged;
                 accelerometer = null;
             }
             else if (tmpType == EUExConstants.Constant_SensorTypeOrientation)
             {
+                if (orientationSensor != null) orientationSensor.ReadingChanged -= orientationChanged;
                 orientationSensor = null;
             }
             else if (tmpType == EUExConstants.Constant_SensorTypeMagnetic)
             {
+                if (inclinometer != null) inclinometer.ReadingChanged -= inclinometerChanged;
                 inclinometer = null;
             }
             else if (tmpType == EUExConstants.Constant_SensorTypeTemperature)
@@ -289,6 +301,7 @@ namespace TelmeTia.EUEx
             }
             else if (tmpType == EUExConstants.Constant_SensorTypeLight)
             {//光线传感器
+                if (lightSensor != null) lightSensor.ReadingChanged -= lightChanged;
                 lightSensor = null;
             }
         }

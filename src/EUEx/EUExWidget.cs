@@ -67,8 +67,10 @@ namespace TelmeTia.EUEx
             }
             widget.SetWidgetStartInfo(data, opener, animDuration, pageName);
 
-            // Handlers are added on every start and never removed. Starting the same widget
-            // repeatedly stacks duplicate callbacks.
+            // This page's handlers are removed before they are added, so a repeated start (one that
+            // the stack refuses, too) does not stack duplicate callbacks.
+            widget.OnStartedCallback -= new EventHandler<EventWidgetStarted>(widget_OnStartedCallback);
+            widget.OnFinishCallback -= new EventHandler<EventWidgetResult>(widget_OnFinishCallback);
             widget.OnStartedCallback += new EventHandler<EventWidgetStarted>(widget_OnStartedCallback);
             widget.OnFinishCallback += new EventHandler<EventWidgetResult>(widget_OnFinishCallback);
             bool r = widgetMgr.StartWidget(widget);
@@ -186,8 +188,8 @@ namespace TelmeTia.EUEx
 
         public void checkUpdate(string inParameters)
         {
-            // A handler is added on each call and never removed, so repeated checks deliver
-            // repeated callbacks.
+            // The handler is removed before it is added, so each check answers once.
+            widgetMgr.OnCheckUpdateCallback -= new EventHandler<EventCheckUpdateArgs>(cbCheckUpdate);
             widgetMgr.OnCheckUpdateCallback += new EventHandler<EventCheckUpdateArgs>(cbCheckUpdate);
             widgetMgr.CheckUpdate(control.window.widget);
         }

@@ -1504,9 +1504,8 @@ namespace TelmeTia.EUEx
             String url = adUrl(type);
             EAdOpenParams openParam = new EAdOpenParams();
             openParam.url = url;
-            // Convert.ToInt32 throws on a flag that is not numeric, unlike the TryParse used
-            // everywhere else in this class.
-            openParam.flag = Convert.ToInt32(flag);
+            // An empty or non-numeric flag gives 0.
+            int.TryParse(flag, out openParam.flag);
             EAdWindow.Instance.setVisible(x, y, type, openParam);
         }
 

@@ -1,5 +1,6 @@
 using Windows.UI.Xaml;using TelmeTia.Utilities;
 using System;
+using System.Globalization;
 
 namespace TelmeTia.EUEx
 {
@@ -35,7 +36,8 @@ namespace TelmeTia.EUEx
                 }
                 else
                 {
-                    strArgs += args[0].ToString();
+                    // Numbers and booleans are written as JavaScript reads them: 1.5, true.
+                    strArgs += args[0] is bool ? args[0].ToString().ToLowerInvariant() : Convert.ToString(args[0], CultureInfo.InvariantCulture);
                 }
                 for (int i = 1; i < l; i++)
                 {
@@ -52,7 +54,7 @@ namespace TelmeTia.EUEx
                     }
                     else
                     {
-                        strArgs += args[i].ToString();
+                        strArgs += args[i] is bool ? args[i].ToString().ToLowerInvariant() : Convert.ToString(args[i], CultureInfo.InvariantCulture);
                     }
 
                 }

@@ -56,8 +56,14 @@ namespace Windows.ApplicationModel.DataTransfer
     {
         readonly string text;
         internal DataPackageView(string text) { this.text = text; }
-        /// <summary>The text ("" when there is none); never throws.</summary>
-        public IAsyncOperation<string> GetTextAsync() => AsyncInfo.Run(() => text ?? "");
+        public bool Contains(string formatId) => formatId == StandardDataFormats.Text && text != null;
+        /// <summary>The text; throws when the clipboard holds none, as Windows does.</summary>
+        public IAsyncOperation<string> GetTextAsync() => AsyncInfo.Run(() => text ?? throw new InvalidOperationException("The clipboard holds no text."));
+    }
+
+    public static class StandardDataFormats
+    {
+        public static string Text => "Text";
     }
 
     /// <summary>An in-memory clipboard.</summary>

@@ -1,3 +1,4 @@
+using System.Globalization;
 using TelmeTia.Utilities.Dialog;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Devices.Input;
@@ -109,14 +110,15 @@ public class DeviceTests : IDisposable
     {
         using var engine = new Engine();
         var root = engine.Root;
+        int before = Engine.Evals(root).Count;
         MediaCapture.HostFailInitialize = true;
         engine.Send(root, "uex://uexAudio.startBackgroundRecord/?x");
         MediaCapture.HostFailInitialize = false;
-        int before = Engine.Evals(root).Count;
         engine.Send(root, "uex://uexAudio.startBackgroundRecord/?x");
         engine.Send(root, "uex://uexAudio.stopBackgroundRecord/");
-        var recorded = Directory.GetFiles(Path.Combine(engine.Ls, "Libraries/Videos")).Where(f => new FileInfo(f).Length > 0).Single();
-        Assert.Equal(new[] { Cb("uexAudio.cbBackgroundRecord", "\"\",0," + Q(recorded)) }, Since(root, before));
+        var recorded = Directory.GetFiles(Path.Combine(engine.Ls, "Libraries/Videos")).Single();
+        Assert.Equal(new[] { Cb("uexWidgetOne.cbError", "0,\"1010808\",\"uexAudio.record设备不支持错误\""),
+            Cb("uexAudio.cbBackgroundRecord", "\"\",0," + Q(recorded)) }, Since(root, before));
     }
 
     [Fact]
@@ -149,7 +151,7 @@ public class DeviceTests : IDisposable
         engine.Send(root, "uex://uexCamera.open/");
         CameraCaptureUI.HostPhotoPath = null;
         engine.Send(root, "uex://uexCamera.open/");
-        Assert.Equal(new[] { Cb("uexCamera.cbOpen", "2,0," + Q(Path.Combine(engine.Ls, "tmp/CCapture.jpg"))),
+        Assert.Equal(new[] { Cb("uexCamera.cbOpen", "0,0," + Q(Path.Combine(engine.Ls, "tmp/CCapture.jpg"))),
             Cb("uexWidgetOne.cbError", "0,\"1030108\",\"uexCamera.open设备不支持\"") }, Since(root, before));
         Assert.Equal(CameraCaptureUIPhotoFormat.Jpeg, CameraCaptureUI.Last.PhotoSettings.Format);
     }
@@ -243,10 +245,12 @@ public class DeviceTests : IDisposable
         device.FailingRecipients.Add("10010");
         engine.Send(root, "uex://uexSMS.send/?10010,10000&&again");
         engine.Send(root, "uex://uexSMS.open/");
+        device.DeviceStatus = SmsDeviceStatus.Off;
+        engine.Send(root, "uex://uexSMS.send/?10086&&off");
         Assert.Equal(new[] { ("10086", "hello"), ("10010", "hello") }, device.Outbox);
         var unsupported = Cb("uexWidgetOne.onError", "\"SMS\",\"1180108\",\"uexSMS.open设备不支持\"");
         Assert.Equal(new[] { unsupported, Cb("uexSMS.cbSend", "\"\",2,1"),
-            Cb("uexWidgetOne.onError", "\"10010\",\"1180201\",\"uexSMS.send参数错误\""), unsupported }, Since(root, before));
+            Cb("uexWidgetOne.onError", "\"10010\",\"1180201\",\"uexSMS.send参数错误\""), unsupported, unsupported }, Since(root, before));
     }
 
     [Fact]
@@ -258,17 +262,33 @@ public class DeviceTests : IDisposable
             Inclinometer.Host = new Inclinometer(), LightSensor.Host = new LightSensor());
         int before = Engine.Evals(root).Count;
         engine.Send(root, "uex://uexSensor.open/?1&&3");
+        engine.Send(root, "uex://uexSensor.open/?1&&3");
         engine.Send(root, "uex://uexSensor.open/?2&&0");
         engine.Send(root, "uex://uexSensor.open/?3&&1");
         engine.Send(root, "uex://uexSensor.open/?6&&2");
         Assert.Equal(new uint[] { 100, 1, 17, 33 }, new[] { acc.ReportInterval, ori.ReportInterval, inc.ReportInterval, light.ReportInterval });
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
         acc.RaiseReadingChanged(0.1, -0.2, 9.8);
         ori.RaiseReadingChanged(0.5f, 0.25f, -0.125f, 1);
         inc.RaiseReadingChanged(10, -20.5f, 30);
         light.RaiseReadingChanged(312.6f);
-        Assert.True(engine.WaitFor(() => Engine.Evals(root).Count == before + 4));
+        CultureInfo.CurrentCulture = culture;
+        Assert.True(engine.WaitFor(() => Engine.Evals(root).Count >= before + 4));
+        Thread.Sleep(100);
+        engine.Pump();
         Assert.Equal(new[] { Cb("uexSensor.onAccelerometerChange", "0.1,-0.2,9.8"), Cb("uexSensor.onOrientationChange", "0.5,0.25,-0.125"),
             Cb("uexSensor.onMagneticChange", "10,-20.5,30"), Cb("uexSensor.onLightChange", "313") }, Since(root, before));
+        foreach (var type in new[] { "1", "2", "3", "6" })
+            engine.Send(root, "uex://uexSensor.close/?" + type);
+        acc.RaiseReadingChanged(0.1, -0.2, 9.8);
+        ori.RaiseReadingChanged(0.5f, 0.25f, -0.125f, 1);
+        inc.RaiseReadingChanged(10, -20.5f, 30);
+        light.RaiseReadingChanged(312.6f);
+        Thread.Sleep(100);
+        engine.Pump();
+        Assert.Equal(before + 4, Engine.Evals(root).Count);
     }
 
     [Fact]
@@ -308,10 +328,11 @@ public class DeviceTests : IDisposable
         using var engine = new Engine();
         var root = engine.Root;
         int before = Engine.Evals(root).Count;
+        engine.Send(root, "uex://uexClipboard.getContent/");
         engine.Send(root, "uex://uexClipboard.copy/?hello&&world");
         engine.Send(root, "uex://uexClipboard.copy/");
         engine.Send(root, "uex://uexClipboard.getContent/");
-        Assert.Equal(new[] { Cb("uexClipboard.cbGetContent", "0,0,\"hello&&world\"") }, Since(root, before));
+        Assert.Equal(new[] { Cb("uexClipboard.cbGetContent", "0,0,\"\""), Cb("uexClipboard.cbGetContent", "0,0,\"hello&&world\"") }, Since(root, before));
     }
 
     static string Text(Engine engine, string grid) { var g = engine.Find<Grid>(grid); return engine.OnUI(() => ((TextBlock)g.Children[1]).Inlines[0].Text); }

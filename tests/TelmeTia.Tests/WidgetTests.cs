@@ -72,6 +72,12 @@ public class WidgetTests
         engine.Send(engine.All<WebView>().Last(), "uex://uexWidget.finishWidget/?bye");
         Assert.Null(engine.Find<Grid>("Wgt_subapp"));
         Assert.Equal(before, Engine.Evals(root).Count);
+
+        engine.Send(root, "uex://uexWidget.startWidget/?subapp&&0&&a.b_c&&x");
+        engine.Send(root, "uex://uexWidget.startWidget/?subapp&&0&&a.b_c&&x");
+        before = Engine.Evals(root).Count;
+        engine.Send(engine.All<WebView>().Last(), "uex://uexWidget.finishWidget/?bye");
+        Assert.Equal(new[] { "if(typeof(eval('a.b_c'))=='function') a.b_c('bye');" }, Engine.Evals(root).Skip(before));
     }
 
     [Fact]
@@ -93,7 +99,7 @@ public class WidgetTests
     }
 
     [Fact]
-    public void CheckUpdateAnswersTheUpdateValuesOrNoUpdateToEveryHandlerAndNothingOnAFailure()
+    public void CheckUpdateAnswersTheUpdateValuesOrNoUpdateOncePerCheckAndNothingOnAFailure()
     {
         using var server = new Server();
         using var engine = new Engine(null, "<updateurl>" + server.Url + "update</updateurl>");
@@ -110,7 +116,8 @@ public class WidgetTests
         server.Update = "<results/>";
         var noUpdate = Cb("uexWidget.cbCheckUpdate", "\"\",1,\"{\\\"result\\\":1}\"");
         engine.Send(root, "uex://uexWidget.checkUpdate/");
-        Assert.True(engine.WaitFor(() => Engine.Evals(root).Count(s => s == noUpdate) == 2));
+        Assert.True(engine.WaitFor(() => Engine.Evals(root).Contains(noUpdate)));
+        Assert.Single(Engine.Evals(root), noUpdate);
 
         server.Update = null;
         int before = Engine.Evals(root).Count;

@@ -263,8 +263,6 @@ public class WindowTests
         using var e = new Engine();
         e.Send(e.Root, "uex://uexWindow.openAd/?0&&0&&1&&x");
         var band = e.Find<Grid>("Advertise");
-        Assert.Equal(Visibility.Collapsed, band.Visibility);
-        e.Send(e.Root, "uex://uexWindow.openAd/?0&&0&&1&&0");
         Assert.Equal((Visibility.Visible, "0,0,0,740"), (band.Visibility, band.Margin.ToString()));
         var ad = Engine.Tree(band).OfType<WebView>().Single();
         Assert.Equal("http://ads.example/mobile/adver.wg", ad.Source.ToString());
