@@ -178,13 +178,19 @@ namespace TelmeTia.EUEx
 
                     //在UWP文件夹中创建文件
                     StorageFolder refFolder = await StorageFolder.GetFolderFromPathAsync(refFolderPath);
-                    await refFolder.CreateFileAsync(System.IO.Path.GetFileName(actualPath), CreationCollisionOption.ReplaceExisting);//有则替换，无则创建
+                    StorageFile newFile = await refFolder.CreateFileAsync(System.IO.Path.GetFileName(actualPath), CreationCollisionOption.ReplaceExisting);//有则替换，无则创建
+                    model.FileStream = await newFile.OpenAsync(Windows.Storage.FileAccessMode.ReadWrite);//供writeFile/readFile使用的文件流
 
                     object[] cbArray2 = { id, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
                     ScriptCallback callback2 = new ScriptCallback(CreateFileCB, cbArray2);
                     this.DispatchEUExCallback(callback2);
                 }
-                catch (Exception e) { }
+                catch (Exception e)
+                {
+                    this.FileInfoDic.Remove(id);
+                    object[] cbArray3 = { id, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                    this.DispatchEUExCallback(new ScriptCallback(CreateFileCB, cbArray3));
+                }
             }
             catch (Exception e) { }
         }
@@ -310,7 +316,7 @@ namespace TelmeTia.EUEx
 
                                 //在UWP文件夹中创建文件
                                 StorageFolder refFolder = await StorageFolder.GetFolderFromPathAsync(refFolderPath);
-                                StorageFile existingFile = await refFolder.CreateFileAsync(System.IO.Path.GetFileName(actualPath));//创建新文件
+                                StorageFile existingFile = await refFolder.CreateFileAsync(System.IO.Path.GetFileName(actualPath), CreationCollisionOption.OpenIfExists);//创建新文件，已有则打开
                                 winMode = Windows.Storage.FileAccessMode.ReadWrite;//写模式的==创建并写                                
                             }
                             if ((iMode & EUExConstants.Constant_FileOpenMode_Write) == EUExConstants.Constant_FileOpenMode_Write)
@@ -442,6 +448,9 @@ namespace TelmeTia.EUEx
                         if (await FileSystem.isFileExitByPath(actualPath))
                         {
 
+                            if (this.FileInfoDic[id].FileStream != null)
+                                this.FileInfoDic[id].FileStream.Dispose();//先关闭打开的流，文件才能删除
+                            this.FileInfoDic[id].FileStream = null;
                             StorageFile existingFile = await StorageFile.GetFileFromPathAsync(actualPath);
                             await existingFile.DeleteAsync();//delete存储的访问权限
 
@@ -1072,6 +1081,8 @@ namespace TelmeTia.EUEx
                         {
                             ulength = (uint)Convert.ToInt32(Length);
                         }
+                        if (ulength > stream.Size)
+                            ulength = (uint)stream.Size;
 
 
                         using (IInputStream inputStream = stream.GetInputStreamAt(0))
@@ -1140,6 +1151,7 @@ namespace TelmeTia.EUEx
                         if (fileStream != null)
                         {
                             ulong size = fileStream.Size;
+                            fileStream.Dispose();
                             object[] cbArray = { id, EUExConstants.Constant_CallbackDataType_Text, size };
                             ScriptCallback callback = new ScriptCallback(GetFileSizeCB, cbArray);
                             this.DispatchEUExCallback(callback);

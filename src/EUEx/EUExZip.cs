@@ -91,6 +91,8 @@ namespace TelmeTia.EUEx
             }
             catch (Exception)
             {
+                object[] args = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                DispatchEUExCallback(new ScriptCallback(ZipCB, args, false));
             }
         }
 
@@ -139,6 +141,9 @@ namespace TelmeTia.EUEx
             }
             catch (Exception)
             {
+                // Entries written before the failure stay in the destination.
+                object[] args = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                DispatchEUExCallback(new ScriptCallback(UnZipCB, args, false));
             }
         }
 
@@ -287,9 +292,12 @@ namespace TelmeTia.EUEx
                         if (!IsRelativeEntryPath(name)) continue;
                         using (var ss = entry.Open())
                         {
-                            // ReplaceExisting lets an archive entry overwrite a file of the same
-                            // name already in the destination.
-                            StorageFile sFile = await folder.CreateFileAsync(name, CreationCollisionOption.ReplaceExisting);
+                            // CreateFileAsync takes a plain file name, so an entry's folders are
+                            // made (or opened) first. ReplaceExisting lets an archive entry
+                            // overwrite a file of the same name already in the destination.
+                            int cut = name.LastIndexOf('\\');
+                            StorageFolder entryFolder = cut < 0 ? folder : await folder.CreateFolderAsync(name.Substring(0, cut), CreationCollisionOption.OpenIfExists);
+                            StorageFile sFile = await entryFolder.CreateFileAsync(name.Substring(cut + 1), CreationCollisionOption.ReplaceExisting);
                             using (var sEstream = await sFile.OpenAsync(FileAccessMode.ReadWrite))
                             {
                                 Stream sstream = sEstream.AsStreamForWrite();

@@ -120,9 +120,10 @@ public class FileTests
         File.WriteAllText(Path.Combine(engine.Ls, "docs/z/sub/b.txt"), "B");
         string Zip(int r) => Cb("uexZip.cbZip", "\"\",2," + r);
         string UnZip(int r) => Cb("uexZip.cbUnZip", "\"\",2," + r);
-        Assert.Equal(new[] { Zip(0), UnZip(0), Zip(0), UnZip(0), Zip(1), UnZip(1) },
+        Assert.Equal(new[] { Zip(0), UnZip(0), Zip(0), UnZip(0), Zip(1), UnZip(1), Zip(1) },
             Run(engine, "uexZip.zip/?/docs/z&&/out/z.zip", "uexZip.unzip/?/out/z.zip&&/unz", "uexZip.zip/?/docs/z/sub/b.txt&&wgt://one.zip",
-                "uexZip.unzip/?wgt://one.zip&&/unz1", "uexZip.zip/?/docs/none&&/out/n.zip", "uexZip.unzip/?/out/missing.zip&&/unz2"));
+                "uexZip.unzip/?wgt://one.zip&&/unz1", "uexZip.zip/?/docs/none&&/out/n.zip", "uexZip.unzip/?/out/missing.zip&&/unz2",
+                "uexZip.zip/?/docs/z&&/docs/z/a.txt/z.zip"));
         using (var archive = ZipFile.OpenRead(Path.Combine(engine.Ls, "out/z.zip")))
             Assert.Equal(new[] { "a.txt", "sub/b.txt" }, archive.Entries.Select(e => e.FullName));
         Assert.Equal("A", File.ReadAllText(Path.Combine(engine.Ls, "unz/a.txt")));
@@ -138,14 +139,14 @@ public class FileTests
         var file = Path.Combine(engine.Ls, "m.txt");
         File.WriteAllText(file, "abc");
         string Open(string id, int r) => Cb("uexFileMgr.cbOpenFile", "\"" + id + "\",2," + r);
-        Assert.Equal(new[] { Open("r", 0), Open("r", 1), Open("x", 1), Open("w", 0) },
+        Assert.Equal(new[] { Open("r", 0), Open("r", 1), Open("n", 0), Open("x", 1), Cb("uexFileMgr.cbReadFile", "\"c\",0,\"\""), Open("w", 0) },
             Run(engine, "uexFileMgr.openFile/?r&&/m.txt&&1", "uexFileMgr.writeFile/?r&&0&&zz", "uexFileMgr.openFile/?r&&/m.txt&&2",
                 "uexFileMgr.openFile/?n&&/m.txt&&4", "uexFileMgr.openFile/?x&&/none.txt&&9", "uexFileMgr.openFile/?z&&/m.txt&&0",
                 "uexFileMgr.openFile/?z&&/m.txt&&16", "uexFileMgr.openFile/?z&&/m.txt&&rw", "uexFileMgr.createFile/?c&&/c.txt",
                 "uexFileMgr.readFile/?c&&-1", "uexFileMgr.writeFile/?c&&0&&x", "uexFileMgr.openFile/?w&&/m.txt&&2",
                 "uexFileMgr.writeFile/?w&&1&&d").Where(e => !e.Contains("cbCreateFile")));
         Assert.Equal("abcd", File.ReadAllText(file));
-        Assert.Equal(0, new FileInfo(Path.Combine(engine.Ls, "c.txt")).Length);
+        Assert.Equal("x", File.ReadAllText(Path.Combine(engine.Ls, "c.txt")));
     }
 
     [Fact]
@@ -168,7 +169,7 @@ public class FileTests
         File.WriteAllText(Path.Combine(engine.Ls, "u.txt"), "a\u00e9b");   // bytes 61 C3 A9 62
         string F(string cb, string text) => Cb("uexFileMgr." + cb, "\"1\",0,\"" + text + "\"");
         Assert.Equal(new[] { Cb("uexFileMgr.cbOpenFile", "\"1\",2,0"), F("cbReadNext", "a"), F("cbReadNext", "\u00e9"), F("cbReadNext", "b"),
-            F("cbReadPre", "a\u00e9"), Cb("uexFileMgr.cbGetReaderOffset", "\"\",2,3"), F("cbReadFile", "a"), F("cbReadPercent", "b") },
+            F("cbReadPre", "a\u00e9"), Cb("uexFileMgr.cbGetReaderOffset", "\"\",2,3"), F("cbReadFile", "a\u00e9b"), F("cbReadFile", "a"), F("cbReadPercent", "b") },
             Run(engine, "uexFileMgr.openFile/?1&&/u.txt&&1", "uexFileMgr.readNext/?1&&2", "uexFileMgr.readNext/?1&&2", "uexFileMgr.readNext/?1&&5",
                 "uexFileMgr.readNext/?1&&1", "uexFileMgr.readPre/?1&&10", "uexFileMgr.getReaderOffset/?1", "uexFileMgr.readFile/?1&&10",
                 "uexFileMgr.readFile/?1&&2", "uexFileMgr.readPercent/?1&&50&&10"));
@@ -187,14 +188,14 @@ public class FileTests
     }
 
     [Fact]
-    public void UnzipSkipsUnsafeEntriesAndIgnoresACorruptArchive()
+    public void UnzipSkipsUnsafeEntriesAndFailsOnACorruptArchive()
     {
         using var engine = new Engine();
         using (var archive = ZipFile.Open(Path.Combine(engine.Ls, "u.zip"), ZipArchiveMode.Create))
             foreach (var name in new[] { "ok.txt", "../evil.txt", "/abs.txt", "c:x.txt", "dir/", "d/in.txt" })
                 if (!name.EndsWith("/")) using (var w = new StreamWriter(archive.CreateEntry(name).Open())) w.Write(name); else archive.CreateEntry(name);
         File.WriteAllText(Path.Combine(engine.Ls, "bad.zip"), "not a zip");
-        Assert.Equal(new[] { Cb("uexZip.cbUnZip", "\"\",2,0") },
+        Assert.Equal(new[] { Cb("uexZip.cbUnZip", "\"\",2,0"), Cb("uexZip.cbUnZip", "\"\",2,1") },
             Run(engine, "uexZip.unzip/?/u.zip&&/x/out", "uexZip.unzip/?/bad.zip&&/y", "uexZip.zip/?/u.zip", "uexZip.unzipWithPassword/?/u.zip&&/z&&p"));
         Assert.Equal(new[] { "d/in.txt", "ok.txt" }, Directory.GetFiles(Path.Combine(engine.Ls, "x"), "*", SearchOption.AllDirectories)
             .Select(f => Path.GetRelativePath(Path.Combine(engine.Ls, "x/out"), f)).Order());
