@@ -32,27 +32,28 @@ namespace TelmeTia.EUEx
                 return null;
             }
 
-            using (_stream)
-            {
-                long length = _stream.Length;
-                int _length = Convert.ToInt32(length);
-                int _fileLength = _length - OS_MD5_STR.Length - 256;
+            // Disposed on every way out, a failed read or decode too.
+            using Stream openStream = _stream;
+            long length = _stream.Length;
+            int _length = Convert.ToInt32(length);
+            int _fileLength = _length - OS_MD5_STR.Length - 256;
 
-                string llenstr = Convert.ToString(_fileLength);
+            string llenstr = Convert.ToString(_fileLength);
 
-                byte[] byteLlenstr = System.Text.Encoding.UTF8.GetBytes(llenstr);
+            byte[] byteLlenstr = System.Text.Encoding.UTF8.GetBytes(llenstr);
 
-                string fileName = System.IO.Path.GetFileNameWithoutExtension(actualPath);
+            string fileName = System.IO.Path.GetFileNameWithoutExtension(actualPath);
 
-                byte[] byteFileName = System.Text.Encoding.UTF8.GetBytes(fileName);
+            byte[] byteFileName = System.Text.Encoding.UTF8.GetBytes(fileName);
 
-                byte[] _byte = new byte[_length];
-                _stream.ReadExactly(_byte, 0, _length);
+            byte[] _byte = new byte[_length];
+            _stream.ReadExactly(_byte, 0, _length);
 
-                string reString = startDecode(_byte, byteLlenstr, byteFileName, _fileLength);
+            string reString = startDecode(_byte, byteLlenstr, byteFileName, _fileLength);
 
-                return reString;
-            }
+            _stream.Dispose();
+
+            return reString;
         }
 
         private static string startDecode(byte[] fileContent, byte[] byteLlenstr, byte[] byteFileName, int fileLength)
