@@ -104,6 +104,10 @@ namespace TelmeTia.Engineer
             // FormatException here.
             int dTime = Convert.ToInt32(inTime);
             int interval = Convert.ToInt32(inInterval);
+            if (timer != null)
+            {
+                timer.Stop();
+            }
             timer = new DispatcherTimer();
             timer.Tick += timer_Tick;
             // Each tick flips visibility, so an interval of 10 shows the banner for 10 seconds,

@@ -80,9 +80,9 @@ namespace TelmeTia.Engineer
         // 获取AppCan.js的初始化脚本
         internal async Task<string> GetMitaNexJs()
         {
-            var result = "";
+            var result = MitaNexJS;
             // The cached text is only read, never written here; run assigns the result to
-            // MitaNexJS, so a second call after a successful run returns an empty string.
+            // MitaNexJS, so a second call after a successful run returns that text.
             if (string.IsNullOrEmpty(MitaNexJS))
             {
                 var package = Windows.ApplicationModel.Package.Current;

@@ -155,7 +155,7 @@ namespace TelmeTia.Engineer
                 if (EWidgetOne.IsDevelopVersion)
                 {
                     //如果是调试版本解析widgetapp下面的插件
-                    InitNormalWidgets(EWidgetsMgr.ISO_WIDGETAPP_ROOT_DIR);
+                    await InitNormalWidgets(EWidgetsMgr.ISO_WIDGETAPP_ROOT_DIR);
                 }
                 else
                 {
@@ -172,9 +172,8 @@ namespace TelmeTia.Engineer
                         }
                     }
 
-                    // Not awaited: InitNormalWidgets is async void, so InitWidgets can finish
-                    // before the plugin widgets are in the list.
-                    InitNormalWidgets(EWidgetsMgr.ISO_WIDGETS_ROOT_DIR);
+                    // Awaited, so the plugin widgets are in the list when InitWidgets finishes.
+                    await InitNormalWidgets(EWidgetsMgr.ISO_WIDGETS_ROOT_DIR);
                     
                 }
             }
@@ -184,7 +183,7 @@ namespace TelmeTia.Engineer
         /// Each subfolder's config.xml is passed to CreateWidget and the folder becomes its
         /// widgetPath; any exception stops the scan and keeps the widgets added so far.
         /// </summary>
-        async private void InitNormalWidgets(String path)
+        async private Task InitNormalWidgets(String path)
         { 
             //遍历文件夹创建所有的插件
             try
@@ -444,16 +443,16 @@ namespace TelmeTia.Engineer
                 {
                     if (wgt.appId == appId && IsWidgetCanRemove(wgt))
                     {
-                        if (widgets.Contains(wgt))
-                        {
-                            // The entry leaves the list before the folder is deleted, so a failed
-                            // delete still returns false but the widget is no longer listed.
-                            widgets.Remove(wgt);
-                        }
-
                         String appPath = FileSystem.GetActualPath(wgt.widgetPath);
                         var folder = await StorageFolder.GetFolderFromPathAsync(appPath);
                         await folder.DeleteAsync();
+
+                        if (widgets.Contains(wgt))
+                        {
+                            // The entry leaves the list only after the folder is deleted, so a
+                            // failed delete returns false and the widget stays listed.
+                            widgets.Remove(wgt);
+                        }
 
                         // Only the first removable match is deleted; later widgets with the same
                         // appId stay.

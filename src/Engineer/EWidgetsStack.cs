@@ -68,10 +68,12 @@ namespace TelmeTia.Engineer
 
                 var wgt = widgetsStack.Pop();
                 wgt.widgetOne.GetRootVisual().Children.Remove(wgt.widgetRootVisual);
-                // After popping the last app, Peek throws and the method returns false even though
-                // the app was already removed from the stack and screen.
-                widgetMgr.currentWidget = widgetsStack.Peek();
-                widgetMgr.currentWidget.widgetRootVisual.Visibility = Visibility.Visible;
+                // After popping the last app no app is current.
+                widgetMgr.currentWidget = widgetsStack.Count > 0 ? widgetsStack.Peek() : null;
+                if (widgetMgr.currentWidget != null)
+                {
+                    widgetMgr.currentWidget.widgetRootVisual.Visibility = Visibility.Visible;
+                }
                 return true;
             }
             catch (Exception)

@@ -367,9 +367,10 @@ namespace TelmeTia.Engineer
         }
 
         /// <summary>
-        /// Any type other than top or bottom targets the main frame. The script runs on the
-        /// browser's dispatcher because InvokeScript has to run on the UI thread. Script errors are
-        /// swallowed, so a failing script leaves the caller unaffected.
+        /// Any type other than top or bottom targets the main frame; a top or bottom frame that is
+        /// not open takes nothing. The script runs on the browser's dispatcher because InvokeScript
+        /// has to run on the UI thread. Script errors are swallowed, so a failing script leaves the
+        /// caller unaffected.
         /// </summary>
         public async void execScript(int type, string[] scriptArray)
         {
@@ -387,6 +388,11 @@ namespace TelmeTia.Engineer
                 else
                 {
                     fc = this.mainFrame;
+                }
+
+                if (fc == null)
+                {
+                    return;
                 }
 
                 await fc.Browser.Dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Normal, () =>

@@ -18,6 +18,8 @@ public class StartTests
         Assert.Equal(new[] { bridge, "uexWidgetOne.platformName = \"Windows 8\"; uexWidgetOne.platformVersion = \"1.0.0.0\";",
             "if(typeof(window.uexOnload)=='function') window.uexOnload(0);", StateShown }, Engine.Evals(root));
         Assert.Contains("window.uexFileMgr={createFile:function()", bridge);
+        // Asked again, the bridge comes from the cache whole.
+        Assert.Equal(bridge, engine.OnUI(() => TelmeTia.EUEx.EUExBase.WidgetOne.GetMitaNexJs()).Result);
 
         var advert = engine.Find<Grid>("Advertise");
         Assert.Equal((Visibility.Collapsed, 480d, 60d, 3), (advert.Visibility, advert.Width, advert.Height, Canvas.GetZIndex(advert)));

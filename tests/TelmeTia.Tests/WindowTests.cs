@@ -1,5 +1,6 @@
 using TelmeTia.EUEx;
 using TelmeTia.Engineer.WindowControl;
+using Windows.UI.Core;
 using Windows.UI.Popups;
 using Windows.UI.Notifications;
 using Windows.UI.Xaml;
@@ -95,6 +96,20 @@ public class WindowTests
         Assert.Equal("document.title='t'", Engine.Evals(bar.Browser).Last());
         e.Send(r, "uex://uexWindow.closeSlibing/?1");
         Assert.Single(e.All<FrameControl>());
+
+        // A script for a bar that is closed or was never opened goes nowhere and faults nothing.
+        var errors = new List<Exception>();
+        var report = CoreDispatcher.ErrorReported;
+        CoreDispatcher.ErrorReported = errors.Add;
+        int before = Engine.Evals(r).Count;
+        try
+        {
+            e.Send(r, "uex://uexWindow.evaluateScript/?&&1&&var c=1");
+            e.Send(r, "uex://uexWindow.evaluateScript/?&&2&&var c=2");
+        }
+        finally { CoreDispatcher.ErrorReported = report; }
+        Assert.Empty(errors);
+        Assert.Equal(before, Engine.Evals(r).Count);
     }
 
     [Fact]
@@ -148,6 +163,22 @@ public class WindowTests
             (e.Find<FrameControl>("pp").Visibility, e.Find<WinControl>("pre").Visibility, e.Find<WinControl>("root").Visibility));
         Assert.Equal(Hidden, Engine.Evals(r).Last());
         Assert.Equal(Shown, Engine.Evals(pre).Last());
+
+        // A popover closed before it loads does not keep the others and the window hidden.
+        e.Send(r, "uex://uexWindow.open/?pre2&&0&&pre.html&&0&&&&&&64");
+        var pre2 = MainView(e, "pre2");
+        e.OnUI(() =>
+        {
+            pre2.RaiseScriptNotify("uex://uexWindow.preOpenStart/");
+            pre2.RaiseScriptNotify("uex://uexWindow.openPopover/?q1&&0&&pop1.html&&&&0&&0&&0&&0&&&&0");
+            pre2.RaiseScriptNotify("uex://uexWindow.openPopover/?q2&&0&&pop2.html&&&&0&&0&&0&&0&&&&0");
+            pre2.RaiseScriptNotify("uex://uexWindow.closePopover/?q2");
+            pre2.RaiseScriptNotify("uex://uexWindow.preOpenFinish/");
+            return 0;
+        });
+        e.Pump();
+        Assert.Null(e.Find<FrameControl>("q2"));
+        Assert.Equal((Visibility.Visible, Visibility.Visible), (e.Find<FrameControl>("q1").Visibility, e.Find<WinControl>("pre2").Visibility));
 
         // Without the pre-open flag the popover shows at once and no window changes.
         using var plain = new Engine();
@@ -255,6 +286,17 @@ public class WindowTests
             e.Send(r, "uex://uexWindow." + c);
         Assert.Equal(("(UIElement.Projection).(PlaneProjection.RotationZ)", 45d),
             Storyboard.Begun.Last().Children.Cast<DoubleAnimation>().Select(t => (Storyboard.GetTargetProperty(t), t.To.Value)).Single());
+
+        // A zero Z scales by X and Y as given; another Z multiplies them.
+        const string scaleX = "(UIElement.RenderTransform).(TransformGroup.Children)[1].(ScaleTransform.ScaleX)";
+        const string scaleY = "(UIElement.RenderTransform).(TransformGroup.Children)[1].(ScaleTransform.ScaleY)";
+        foreach (var (scale, x, y) in new[] { ("2&&0.5&&0", 2d, 0.5), ("2&&1&&0.5", 1d, 0.5) })
+        {
+            foreach (var c in new[] { "beginAnimition/", "makeScale/?" + scale, "commitAnimition/" })
+                e.Send(r, "uex://uexWindow." + c);
+            Assert.Equal(new[] { (scaleX, x), (scaleY, y) },
+                Storyboard.Begun.Last().Children.Cast<DoubleAnimation>().Select(t => (Storyboard.GetTargetProperty(t), t.To.Value)));
+        }
     }
 
     [Fact]

@@ -815,7 +815,7 @@ namespace TelmeTia.Engineer.WindowControl
         /// <param name="scaleZ">scale Z axis</param>
         internal void MakeScale(float scaleX, float scaleY, float scaleZ)
         {
-            if (scaleZ == 0.0 || scaleZ == 0.0)
+            if (scaleZ != 0.0)
             {
                 _scaleX = scaleX * scaleZ;
                 _scaleY = scaleY * scaleZ;

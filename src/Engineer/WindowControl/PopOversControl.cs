@@ -27,8 +27,8 @@ namespace TelmeTia.Engineer.WindowControl
         private Grid view;
         PreLoadFinishCallback preLoadFinishCb;
         /// <summary>
-        /// Popovers opened during pre-open, each mapped to whether its page has loaded; emptied
-        /// once all are shown.
+        /// Popovers opened during pre-open and not closed, each mapped to whether its page has
+        /// loaded; emptied once all are shown.
         /// </summary>
         Dictionary<FrameControl, bool> preOpenDict = new Dictionary<FrameControl, bool>();
 
@@ -145,6 +145,7 @@ namespace TelmeTia.Engineer.WindowControl
                     }
                     this.PopOvers.Children.Remove(popControl);
                     popOverList.Remove(popControl);
+                    preOpenDict.Remove(popControl);
                     break;
                 }
             }
