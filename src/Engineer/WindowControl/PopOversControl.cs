@@ -145,7 +145,11 @@ namespace TelmeTia.Engineer.WindowControl
                     }
                     this.PopOvers.Children.Remove(popControl);
                     popOverList.Remove(popControl);
-                    preOpenDict.Remove(popControl);
+                    // A pre-opened popover closed before it loaded no longer holds the others back.
+                    if (preOpenDict.Remove(popControl))
+                    {
+                        control_loadCompleteCB(popControl, EUExConstants.Constant_CallbackIntValue_Success);
+                    }
                     break;
                 }
             }
