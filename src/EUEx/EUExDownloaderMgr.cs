@@ -133,7 +133,11 @@ namespace TelmeTia.EUEx
             }
             catch (Exception ex)
             {
-                
+                // A bad address, an unreachable host, an error status, a file error or a cancel
+                // ends the download with the error status.
+                object[] obj = new object[] { strOpCode, 0, 0, EUExConstants.Constant_DownloadError };
+                ScriptCallback callbackDownload = new ScriptCallback(StatusON, obj, false);
+                DispatchEUExCallback(callbackDownload);
             }
         }
 

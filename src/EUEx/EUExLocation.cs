@@ -70,10 +70,10 @@ namespace TelmeTia.EUEx {
         void ResponseCallback(IAsyncResult result) {
             try {
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
-                System.Net.WebResponse response = request.EndGetResponse(result);
+                using System.Net.WebResponse response = request.EndGetResponse(result);
 
-                Stream streamResult = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamResult);
+                using Stream streamResult = response.GetResponseStream();
+                using StreamReader streamReader = new StreamReader(streamResult);
                 String jsonString = streamReader.ReadToEnd();
 
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(Location));

@@ -97,6 +97,7 @@ namespace TelmeTia.EUEx
                 return;
             }
 
+            DatagramSocket socket = null;
             try
             {
                 // Opcodes are unique across UDP and TCP sockets; reusing one reports failure and
@@ -109,11 +110,11 @@ namespace TelmeTia.EUEx
                     return;
                 }
 
-                DatagramSocket socket = new DatagramSocket();
+                socket = new DatagramSocket();
                 socket.MessageReceived += DatagramSocket_MessageReceived;
 
                 // The socket is added to dic only after binding succeeds, so a failed bind leaves
-                // no entry and sends no callback.
+                // no entry; it disposes the socket and reports failure.
                 await socket.BindServiceNameAsync(inPort);
 
                 SocketInfo socketInfo = new SocketInfo()
@@ -130,6 +131,13 @@ namespace TelmeTia.EUEx
             }
             catch (Exception e)
             {
+                if (socket != null)
+                {
+                    socket.Dispose();
+                }
+                object[] resultData3 = { inOpCode, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                ScriptCallback sc2 = new ScriptCallback(CreateUDPCB, resultData3, false);
+                DispatchEUExCallback(sc2);
             }
         }
 
@@ -165,7 +173,9 @@ namespace TelmeTia.EUEx
                             data = Encoding.UTF8.GetString(resData, 0, resData.Length);
                         }
 
-                        ScriptCallback sc1 = new ScriptCallback(DataON, new object[] { item.Value.OpCode, "{" + sender.Information.RemoteAddress.DisplayName + ":" + sender.Information.RemotePort + "}" + data }, false);
+                        // The prefix names the datagram's sender, so a socket that is only bound
+                        // (never connected) reports its data too.
+                        ScriptCallback sc1 = new ScriptCallback(DataON, new object[] { item.Value.OpCode, "{" + args.RemoteAddress.DisplayName + ":" + args.RemotePort + "}" + data }, false);
 
                         DispatchEUExCallback(sc1);
                         break;
@@ -251,6 +261,9 @@ namespace TelmeTia.EUEx
                     // which ends the loop through the empty catch.
                     Stream streamIn = socketInfo.SSocket.InputStream.AsStreamForRead(1024 * 2);
                     byte[] reciveBuffer = new byte[1024 * 2];
+                    // One decoder for the whole stream keeps a UTF-8 character split between two
+                    // reads whole.
+                    Decoder decoder = Encoding.UTF8.GetDecoder();
 
                     while (true)
                     {
@@ -279,7 +292,9 @@ namespace TelmeTia.EUEx
                         }
                         else
                         {
-                            data = Encoding.UTF8.GetString(reciveBuffer, 0, len);
+                            char[] chars = new char[decoder.GetCharCount(reciveBuffer, 0, len)];
+                            decoder.GetChars(reciveBuffer, 0, len, chars, 0);
+                            data = new string(chars);
                         }
 
                         // Every chunk is sent as its own onData callback, prefixed with
@@ -407,19 +422,19 @@ namespace TelmeTia.EUEx
                     {
                         socketInfo.SSocket.Dispose();
                     }
+                    // The disposed socket is of no further use: its opcode is freed and the outer
+                    // handler reports the failure.
+                    dic.Remove(inOpCode);
+                    throw;
                 }
             }
             catch (Exception e)
             {
-                // Only a host-not-found error reports failure to the page; other connect errors
-                // are dropped without a callback.
-                var status = SocketError.GetStatus(e.HResult);
-                if (status == SocketErrorStatus.HostNotFound)
-                {
-                    object[] resultData1 = { inOpCode, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
-                    ScriptCallback sc1 = new ScriptCallback(ConnectedCB, resultData1, false);
-                    DispatchEUExCallback(sc1);
-                }
+                // Every connect error (host not found, refused, unreachable, timed out) reports
+                // failure to the page.
+                object[] resultData1 = { inOpCode, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                ScriptCallback sc1 = new ScriptCallback(ConnectedCB, resultData1, false);
+                DispatchEUExCallback(sc1);
             }
         }
 
@@ -461,7 +476,7 @@ namespace TelmeTia.EUEx
                         // Only whole groups of eight digits are converted, so a length that is not
                         // a multiple of eight drops the trailing digits; "0000000101" sends the
                         // single byte 1. A character other than 0 or 1 throws, and the send is
-                        // silently abandoned.
+                        // abandoned with a failure callback.
                         for (int i = 0; i < inStrData.Length / 8; i++)
                         {
                             var bytes = Convert.ToByte(inStrData.Substring(i * 8, 8), 2);
@@ -501,7 +516,9 @@ namespace TelmeTia.EUEx
             }
             catch (Exception e)
             {
-
+                object[] resultData2 = { inOpCode, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                ScriptCallback sc2 = new ScriptCallback(SendDataCB, resultData2, false);
+                DispatchEUExCallback(sc2);
             }
         }
 

@@ -109,7 +109,7 @@ namespace TelmeTia.EUEx
                 }
 
                 // The target address is parsed only here, so a relative or malformed address
-                // throws and ends in the empty catch with no callback.
+                // throws and ends in the catch with the error status.
                 Uri serverUri = new Uri(dic[opCode].TargetAddress, UriKind.Absolute);
 
 
@@ -136,24 +136,35 @@ namespace TelmeTia.EUEx
 
                 Progress<UploadOperation> progressCallback = new Progress<UploadOperation>(UploadProgress);
 
-                // Cancelling CTS from closeUploader throws here, so no completion callback is sent
-                // after a close.
+                // Cancelling CTS from closeUploader throws here, so a close ends with the error
+                // status, not the completion status.
                 await dic[opCode].Upload.StartAsync().AsTask(dic[opCode].CTS.Token, progressCallback);
 
 
-                // Only status 200 sends a completion status. Any other status sends nothing.
+                // A success status (2xx) sends the completion status, any other the error status.
                 ResponseInformation response = dic[opCode].Upload.GetResponseInformation();
-                if (response.StatusCode == 200)
+                if (response.StatusCode >= 200 && response.StatusCode < 300)
                 {
-                    // The completion payload reports TotalBytesToReceive, the response size, not
-                    // the bytes sent. Percent is fixed at 100 and the final flag is 1.
-                    object[] result = { opCode, dic[opCode].Upload.Progress.TotalBytesToReceive, 100, dic[opCode].TargetAddress, 1 };
+                    // The completion payload reports TotalBytesToSend, the file size, as the
+                    // progress reports do. Percent is fixed at 100 and the final flag is 1.
+                    object[] result = { opCode, dic[opCode].Upload.Progress.TotalBytesToSend, 100, dic[opCode].TargetAddress, 1 };
                     ScriptCallback obj = new ScriptCallback(StatusON, result, false);
                     DispatchEUExCallback(obj);
-                }                
+                }
+                else
+                {
+                    object[] result = { opCode, dic[opCode].Upload.Progress.TotalBytesToSend, 0, dic[opCode].TargetAddress, EUExConstants.Constant_UploadError };
+                    ScriptCallback obj = new ScriptCallback(StatusON, result, false);
+                    DispatchEUExCallback(obj);
+                }
             }
             catch (Exception ex)
             {
+                // A bad address, a network or file error, an error status or a close ends the
+                // upload with the error status; after a close the address is no longer known.
+                object[] result = { opCode, 0, 0, dic.ContainsKey(opCode) ? dic[opCode].TargetAddress : "", EUExConstants.Constant_UploadError };
+                ScriptCallback obj = new ScriptCallback(StatusON, result, false);
+                DispatchEUExCallback(obj);
             }
         }
 

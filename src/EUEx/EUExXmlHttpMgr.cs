@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -26,6 +27,9 @@ namespace TelmeTia.EUEx
 
         //存储cookie的集合
         static CookieCollection collection = new CookieCollection();
+
+        //读取保存的cookie的任务，send发请求前等它结束
+        static Task cookiesRead = Task.CompletedTask;
 
         public void open(string inParameters)
         {
@@ -70,7 +74,7 @@ namespace TelmeTia.EUEx
                 //读取之前保存的cookie
                 if (collection.Count == 0)
                 {
-                    ReadCookiesFromFile();
+                    cookiesRead = ReadCookiesFromFile();
                 }
 
                 //将之前保存的cookie赋值给CookieContainer
@@ -265,6 +269,13 @@ namespace TelmeTia.EUEx
                     XmlHttpInfo info = dic[id];
                     HttpResponseMessage response = null;
 
+                    //open时cookie可能还没读完：等读完，再把它们交给本次请求
+                    await cookiesRead;
+                    foreach (Cookie item in collection)
+                    {
+                        info.CookieContainer.Add(GetCookieUri(item), item);
+                    }
+
                     //Get请求
                     if (info.Method.Equals("GET"))
                     {
@@ -292,19 +303,22 @@ namespace TelmeTia.EUEx
                             //Form表单提交方式，包含二进制
                             if (isFile)
                             {
-                                StringBuilder stringBuilder = new StringBuilder();
+                                MemoryStream stream = new MemoryStream();
                                 foreach (KeyValue item in info.KeyValueList)
                                 {
-                                    string str = await PackagePostData(info.Boundary, item.Type, item.Key, item.Value);
-                                    stringBuilder.Append(str);
+                                    byte[] part = await PackagePostData(info.Boundary, item.Type, item.Key, item.Value);
+                                    stream.Write(part, 0, part.Length);
                                 }
 
+                                StringBuilder stringBuilder = new StringBuilder();
                                 stringBuilder.Append("--");
                                 stringBuilder.Append(info.Boundary);
                                 stringBuilder.Append("--");
                                 stringBuilder.Append("\r\n");
+                                byte[] end = Encoding.UTF8.GetBytes(stringBuilder.ToString());
+                                stream.Write(end, 0, end.Length);
 
-                                content = new StringContent(stringBuilder.ToString());
+                                content = new ByteArrayContent(stream.ToArray());
                                 content.Headers.ContentType = MediaTypeHeaderValue.Parse("multipart/form-data; boundary=" + info.Boundary);
                             }
                             //application-www-urlencode方式，不包含二进制
@@ -314,16 +328,15 @@ namespace TelmeTia.EUEx
                                 StringBuilder stringBuilder = new StringBuilder();
                                 foreach (KeyValue item in info.KeyValueList)
                                 {
-                                    stringBuilder.Append(item.Key);
+                                    stringBuilder.Append(WebUtility.UrlEncode(item.Key));
                                     stringBuilder.Append("=");
-                                    stringBuilder.Append(item.Value);
+                                    stringBuilder.Append(WebUtility.UrlEncode(item.Value));
                                     number += 1;
                                     if (number != info.KeyValueList.Count)
                                     {
                                         stringBuilder.Append("&");
                                     }
                                 }
-                                stringBuilder.Append("\r\n");
                                 content = new StringContent(stringBuilder.ToString());
                                 content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
                             }
@@ -331,8 +344,12 @@ namespace TelmeTia.EUEx
                         //流式数据Body
                         else
                         {
-                            content = new StringContent(info.Body);
-                            content.Headers.ContentType = MediaTypeHeaderValue.Parse(info.Header);
+                            //没有setBody时正文为空，没有setHeaders时保留StringContent的默认类型
+                            content = new StringContent(info.Body ?? string.Empty);
+                            if (info.Header != null)
+                            {
+                                content.Headers.ContentType = MediaTypeHeaderValue.Parse(info.Header);
+                            }
                         }
 
                         response = await info.HttpClient.PostAsync(new Uri(info.ServerUrl,UriKind.Absolute), content);
@@ -353,8 +370,12 @@ namespace TelmeTia.EUEx
                     DispatchEUExCallback(cb);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                //超时、网络错误或非成功状态码：以错误状态回调
+                object[] callback_data = { id, EUExConstants.Constant_XmlHttpRequestStatusError, e.Message };
+                ScriptCallback cb = new ScriptCallback(DataON, callback_data, false);
+                DispatchEUExCallback(cb);
             }
            
         }
@@ -396,8 +417,8 @@ namespace TelmeTia.EUEx
         /// <param name="type">客户端携带数据类型</param>
         /// <param name="key">数据KEY</param>
         /// <param name="value">数据Value</param>
-        /// <returns>以boundary,contentdisposition,type,value构成的流式数据</returns>
-        async private Task<string> PackagePostData(string boundary, string type, string key, string value)
+        /// <returns>以boundary,contentdisposition,type,value构成的流式数据（文件内容按原字节）</returns>
+        async private Task<byte[]> PackagePostData(string boundary, string type, string key, string value)
         {
             StringBuilder stringBuilder = new StringBuilder();
             try
@@ -424,6 +445,7 @@ namespace TelmeTia.EUEx
                     StorageFile file = await StorageFile.GetFileFromPathAsync(value);
                     IRandomAccessStream accessStream = await file.OpenAsync(Windows.Storage.FileAccessMode.Read);
 
+                    using (accessStream)
                     using (IInputStream outstream = accessStream.GetInputStreamAt(0))
                     using (DataReader read = new DataReader(outstream))
                     {
@@ -433,9 +455,6 @@ namespace TelmeTia.EUEx
                         //给一个字节数组，并赋值长度
                         byte[] bytes = new byte[accessStream.Size];
                         read.ReadBytes(bytes);
-
-                        //根据字节数组得到文件流字符串，按照UTF-8格式编码
-                        string fileStream = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
                         //得到文件名
                         int start = value.LastIndexOf('/');
@@ -452,20 +471,21 @@ namespace TelmeTia.EUEx
                         stringBuilder.Append("\r\n");
                         stringBuilder.Append("Content-Type:text/plain");
                         stringBuilder.Append("\r\n\r\n");
-                        stringBuilder.Append(fileStream);
-                        stringBuilder.Append("\r\n");
+
+                        //文件内容按原字节放在头部和结尾的换行之间
+                        return Encoding.UTF8.GetBytes(stringBuilder.ToString()).Concat(bytes).Concat(Encoding.UTF8.GetBytes("\r\n")).ToArray();
                     }
                 }
 
                 str = stringBuilder.ToString();
-                return str;
+                return Encoding.UTF8.GetBytes(str);
             }
             catch (Exception)
             {
 
             }
 
-            return stringBuilder.ToString();
+            return Encoding.UTF8.GetBytes(stringBuilder.ToString());
         }
 
         /// <summary>
@@ -482,7 +502,7 @@ namespace TelmeTia.EUEx
         /// <summary>
         /// 从私有目录读取cookie
         /// </summary>
-        async private void ReadCookiesFromFile()
+        async private Task ReadCookiesFromFile()
         {
             try
             {
@@ -520,7 +540,7 @@ namespace TelmeTia.EUEx
                             cookie.Domain = strArr[0];
 
                             //Cookie过期判断
-                            if ((datetime.CompareTo(DateTime.Now)>0))
+                            if ((datetime.CompareTo(DateTime.Now)<0))
                             {
                                 cookie.Expired = true;
                             }

@@ -150,7 +150,16 @@ namespace Windows.Networking.Sockets
     public sealed class DatagramSocketMessageReceivedEventArgs
     {
         readonly byte[] data;
-        internal DatagramSocketMessageReceivedEventArgs(byte[] data) { this.data = data; }
+        internal DatagramSocketMessageReceivedEventArgs(byte[] data, EndPoint from)
+        {
+            this.data = data;
+            RemoteAddress = SocketSupport.Address(from);
+            RemotePort = SocketSupport.PortOf(from);
+        }
+
+        /// <summary>The IP address and port the datagram came from.</summary>
+        public HostName RemoteAddress { get; }
+        public string RemotePort { get; }
 
         /// <summary>A reader already holding the whole datagram.</summary>
         public DataReader GetDataReader() => new DataReader(data);
@@ -227,7 +236,7 @@ namespace Windows.Networking.Sockets
                     catch (Exception) { return; }
                     var data = new byte[received.ReceivedBytes];
                     Array.Copy(buffer, data, data.Length);
-                    try { MessageReceived?.Invoke(this, new DatagramSocketMessageReceivedEventArgs(data)); }
+                    try { MessageReceived?.Invoke(this, new DatagramSocketMessageReceivedEventArgs(data, received.RemoteEndPoint)); }
                     catch (Exception) { }
                 }
             });

@@ -56,12 +56,12 @@ public class NetworkTests
                         "/echo" => body.ToArray(),
                         "/file.bin" => File,
                         "/a.jpg" => Jpeg,
-                        "/up" => Encoding.UTF8.GetBytes("OK"),
+                        "/up" or "/created" => Encoding.UTF8.GetBytes("OK"),
                         "/update" => Update == null ? null : Encoding.UTF8.GetBytes(Update),
                         _ => null,
                     };
                     if (q.Url.AbsolutePath == "/hello") c.Response.AppendHeader("Set-Cookie", "sid=abc; Path=/");
-                    c.Response.StatusCode = answer == null ? 404 : 200;
+                    c.Response.StatusCode = answer == null ? 404 : q.Url.AbsolutePath == "/created" ? 201 : 200;
                     answer ??= Array.Empty<byte>();
                     c.Response.ContentLength64 = answer.Length;
                     try { c.Response.OutputStream.Write(answer); c.Response.Close(); } catch { }
@@ -91,8 +91,9 @@ public class NetworkTests
         engine.Send(root, "uex://uexXmlHttpMgr.open/?x2&&post&&" + server.Url + "echo&&3000");
         engine.Send(root, "uex://uexXmlHttpMgr.setPostData/?x2&&0&&name&&bob");
         engine.Send(root, "uex://uexXmlHttpMgr.setPostData/?x2&&0&&age&&7");
+        engine.Send(root, "uex://uexXmlHttpMgr.setPostData/?x2&&0&&city&&北京 a=b&c");
         engine.Send(root, "uex://uexXmlHttpMgr.send/?x2");
-        Assert.True(Answered(engine, root, Cb("uexXmlHttpMgr.onData", "\"x2\",1,\"name=bob&age=7\\r\\n\"")));
+        Assert.True(Answered(engine, root, Cb("uexXmlHttpMgr.onData", "\"x2\",1,\"name=bob&age=7&city=%E5%8C%97%E4%BA%AC+a%3Db%26c\"")));
         Assert.True(server.Seen.TryDequeue(out var form));
         Assert.Equal(("POST", "application/x-www-form-urlencoded", "sid=abc"), (form.Method, form.Type, form.Cookie));
 
@@ -107,6 +108,12 @@ public class NetworkTests
         Assert.True(server.Seen.TryDequeue(out var json));
         Assert.Equal(("application/json", "{\"a\":1}"), (json.Type, Encoding.UTF8.GetString(json.Body)));
 
+        engine.Send(root, "uex://uexXmlHttpMgr.open/?x5&&POST&&" + server.Url + "echo&&0");
+        engine.Send(root, "uex://uexXmlHttpMgr.send/?x5");
+        Assert.True(Answered(engine, root, Cb("uexXmlHttpMgr.onData", "\"x5\",1,\"\"")));
+        Assert.True(server.Seen.TryDequeue(out var empty));
+        Assert.Equal(("POST", 0), (empty.Method, empty.Body.Length));
+
         engine.Send(root, "uex://uexXmlHttpMgr.open/?x4&&POST&&" + server.Url + "echo&&0");
         engine.Send(root, "uex://uexXmlHttpMgr.setPostData/?x4&&0&&k&&v");
         engine.Send(root, "uex://uexXmlHttpMgr.setPostData/?x4&&1&&doc&&" + file);
@@ -119,21 +126,28 @@ public class NetworkTests
             "\r\nContent-Disposition:form-data;name=\"doc\";filename=\"f.txt\"\r\nContent-Type:text/plain\r\n\r\nfile text\r\n--" + boundary + "--\r\n",
             Encoding.UTF8.GetString(multi.Body));
         Assert.True(engine.WaitFor(() => Engine.Evals(root).Any(e => e.Contains("uexXmlHttpMgr.onData(\"x4\",1,"))));
+
+        File.WriteAllBytes(Path.Combine(engine.Ls, "b.jpg"), server.Jpeg);
+        engine.Send(root, "uex://uexXmlHttpMgr.open/?x6&&POST&&" + server.Url + "up&&0");
+        engine.Send(root, "uex://uexXmlHttpMgr.setPostData/?x6&&1&&img&&" + Path.Combine(engine.Ls, "b.jpg"));
+        engine.Send(root, "uex://uexXmlHttpMgr.send/?x6");
+        Assert.True(engine.WaitFor(() => server.Seen.Count > 0));
+        Assert.True(server.Seen.TryDequeue(out var image));
+        boundary = image.Type.Substring(image.Type.IndexOf("boundary=") + 9);
+        Assert.Equal(Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition:form-data;name=\"img\";filename=\"b.jpg\"\r\nContent-Type:text/plain\r\n\r\n")
+            .Concat(server.Jpeg).Concat(Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n")), image.Body);
     }
 
     [Fact]
-    public void XmlHttpAnswersNothingForAFailedStatus()
+    public void XmlHttpAnswersTheErrorStatusForAFailedStatus()
     {
         using var server = new Server();
         using var engine = new Engine();
         var root = engine.Root;
-        int before = Engine.Evals(root).Count;
         engine.Send(root, "uex://uexXmlHttpMgr.open/?x1&&GET&&" + server.Url + "404&&0");
         engine.Send(root, "uex://uexXmlHttpMgr.send/?x1");
-        Assert.True(engine.WaitFor(() => server.Seen.Count == 1));
-        Thread.Sleep(300);
-        engine.Pump();
-        Assert.Equal(before, Engine.Evals(root).Count);
+        Assert.True(Answered(engine, root, Cb("uexXmlHttpMgr.onData", "\"x1\",-1,\"Response status code does not indicate success: 404 (Not Found).\"")));
+        Assert.Single(server.Seen);
     }
 
     [Theory]
@@ -186,13 +200,31 @@ public class NetworkTests
     }
 
     [Fact]
-    public void TcpConnectToAnUnknownHostAnswersFailure()
+    public void TcpConnectToAnUnknownHostARefusedPortOrTimingOutAnswersFailure()
     {
         using var engine = new Engine();
         var root = engine.Root;
         engine.Send(root, "uex://uexSocketMgr.createTCPSocket/?t1");
         engine.Send(root, "uex://uexSocketMgr.setInetAddressAndPort/?t1&&no-such-host.invalid&&80");
         Assert.True(Answered(engine, root, Cb("uexSocketMgr.cbConnected", "\"t1\",2,1"), 10000));
+
+        engine.Send(root, "uex://uexSocketMgr.createTCPSocket/?t2");
+        engine.Send(root, "uex://uexSocketMgr.setInetAddressAndPort/?t2&&127.0.0.1&&" + FreePort(SocketType.Stream));
+        Assert.True(Answered(engine, root, Cb("uexSocketMgr.cbConnected", "\"t2\",2,1")));
+
+        // A listener with a full queue that never accepts: the next connect waits until the timeout.
+        using var full = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        full.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        full.Listen(0);
+        var queued = Enumerable.Range(0, 3).Select(_ => new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp)).ToList();
+        foreach (var q in queued) _ = q.ConnectAsync(full.LocalEndPoint);
+        engine.Send(root, "uex://uexSocketMgr.createTCPSocket/?t3");
+        engine.Send(root, "uex://uexSocketMgr.setTimeOut/?t3&&300");
+        engine.Send(root, "uex://uexSocketMgr.setInetAddressAndPort/?t3&&127.0.0.1&&" + ((IPEndPoint)full.LocalEndPoint).Port);
+        Assert.True(Answered(engine, root, Cb("uexSocketMgr.cbConnected", "\"t3\",2,1")));
+        engine.Send(root, "uex://uexSocketMgr.createTCPSocket/?t3");
+        Assert.Equal(Cb("uexSocketMgr.cbCreateTCPSocket", "\"t3\",2,0"), Engine.Evals(root).Last());
+        queued.ForEach(q => q.Dispose());
     }
 
     [Fact]
@@ -217,6 +249,11 @@ public class NetworkTests
         Assert.True(Answered(engine, root, Cb("uexSocketMgr.cbCreateUDPSocket", "\"u1\",2,0")));
         engine.Send(root, "uex://uexSocketMgr.createUDPSocket/?u1&&" + FreePort(SocketType.Dgram));
         Assert.True(Answered(engine, root, Cb("uexSocketMgr.cbCreateUDPSocket", "\"u1\",2,1")));
+        using (var early = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+        {
+            early.Send(Encoding.UTF8.GetBytes("early"), new IPEndPoint(IPAddress.Loopback, local));
+            Assert.True(Answered(engine, root, Cb("uexSocketMgr.onData", "\"u1\",\"{127.0.0.1:" + ((IPEndPoint)early.Client.LocalEndPoint).Port + "}early\"")));
+        }
 
         engine.Send(root, "uex://uexSocketMgr.setInetAddressAndPort/?u1&&127.0.0.1&&" + q);
         Assert.True(Answered(engine, root, Cb("uexSocketMgr.cbConnected", "\"u1\",2,0")));
@@ -250,17 +287,15 @@ public class NetworkTests
     }
 
     [Fact]
-    public void DownloadOfAMissingFileAnswersNoEnd()
+    public void DownloadOfAMissingFileAnswersTheErrorStatus()
     {
         using var server = new Server();
         using var engine = new Engine();
         var root = engine.Root;
         engine.Send(root, "uex://uexDownloaderMgr.createDownloader/?d1");
         engine.Send(root, "uex://uexDownloaderMgr.download/?d1&&" + server.Url + "404&&/dl/x.bin&&0");
-        Assert.True(engine.WaitFor(() => server.Seen.Count == 1));
-        Thread.Sleep(300);
-        engine.Pump();
-        Assert.DoesNotContain(Engine.Evals(root), e => e.Contains("onStatus"));
+        Assert.True(Answered(engine, root, Cb("uexDownloaderMgr.onStatus", "\"d1\",0,0,2")));
+        Assert.Single(Engine.Evals(root), e => e.Contains("onStatus"));
         Assert.Equal(0, new FileInfo(Path.Combine(engine.Ls, "dl/x.bin")).Length);
     }
 
@@ -280,10 +315,18 @@ public class NetworkTests
         Assert.Contains(Cb("uexWidgetOne.cbError", "\"u1\",\"1200202\",\"uexUploaderMgr.uploadFile文件不存在\""), Engine.Evals(root));
 
         engine.Send(root, "uex://uexUploaderMgr.uploadFile/?u1&&/up/a.txt&&file&&utf-8");
-        Assert.True(Answered(engine, root, Cb("uexUploaderMgr.onStatus", "\"u1\",2,100,\"" + url + "\",1")));
+        Assert.True(Answered(engine, root, Cb("uexUploaderMgr.onStatus", "\"u1\",12,100,\"" + url + "\",1")));
         Assert.True(Answered(engine, root, Cb("uexUploaderMgr.onStatus", "\"u1\",12,100,\"" + url + "\",0")));
         Assert.True(server.Seen.TryDequeue(out var up));
         Assert.Equal(("POST", "a.txt", "hello upload"), (up.Method, up.Headers["file"], Encoding.UTF8.GetString(up.Body)));
+
+        foreach (var (op, path, end) in new[] { ("u2", "created", 1), ("u3", "404", 2) })
+        {
+            engine.Send(root, "uex://uexUploaderMgr.createUploader/?" + op + "&&" + server.Url + path);
+            engine.Send(root, "uex://uexUploaderMgr.uploadFile/?" + op + "&&/up/a.txt&&file&&utf-8");
+            var size = end == 1 ? "12,100" : "0,0";
+            Assert.True(Answered(engine, root, Cb("uexUploaderMgr.onStatus", "\"" + op + "\"," + size + ",\"" + server.Url.Replace("/", "\\/") + path + "\"," + end)));
+        }
     }
 
     [Fact]
