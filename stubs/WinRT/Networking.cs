@@ -34,15 +34,6 @@ namespace Windows.Networking
 
 namespace Windows.Networking.Sockets
 {
-    public enum SocketErrorStatus { Unknown, HostNotFound }
-
-    public static class SocketError
-    {
-        /// <summary>The status of a socket failure's HResult; Unknown for any other value (never throws).</summary>
-        public static SocketErrorStatus GetStatus(int hresult)
-            => hresult == SocketSupport.HostNotFound ? SocketErrorStatus.HostNotFound : SocketErrorStatus.Unknown;
-    }
-
     /// <summary>A socket failure with the HResult Windows gives it (0x8007xxxx for Winsock error xxxx).</summary>
     sealed class SocketFailureException : Exception
     {
