@@ -105,7 +105,7 @@ namespace TelmeTia.EUEx
                     bool isDirExit = await FileSystem.isFolderExitByPath(dir);
                     if (!isDirExit)
                     {
-                        FileSystem.CreateDir(dir);
+                        await FileSystem.CreateDir(dir);
                     }
 
                     StorageFolder folder = await StorageFolder.GetFolderFromPathAsync(dir);

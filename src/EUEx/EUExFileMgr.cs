@@ -169,7 +169,7 @@ namespace TelmeTia.EUEx
                     {//如果参考的UWP文件夹不存在，则先创建文件夹
                         bool hasFolder = (await FileSystem.isFolderExitByPath(refFolderPath));//因为uex.filemgr.createFile只想创建文件,不想创建文件夹
                         if (!hasFolder)
-                            FileSystem.CreateDir(refFolderPath);
+                            await FileSystem.CreateDir(refFolderPath);
                     }
 
                     FileInfo model = new FileInfo();
@@ -227,7 +227,12 @@ namespace TelmeTia.EUEx
                         string folderPath = FileSystem.GetActualPath(control, path);
                         if (!await FileSystem.isFolderExitByPath(folderPath))
                         {//如果参考的UWP文件夹不存在，则先创建文件夹
-                            FileSystem.CreateDir(folderPath);
+                            if (!await FileSystem.CreateDir(folderPath))
+                            {
+                                object[] cbArray2 = { id, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
+                                this.DispatchEUExCallback(new ScriptCallback(CreateDirCB, cbArray2));
+                                return;
+                            }
                         }
 
                         FileInfo model = new FileInfo();
@@ -305,7 +310,7 @@ namespace TelmeTia.EUEx
                                 {//如果参考的UWP文件夹不存在，则先创建文件夹    
                                     bool hasFolder = await FileSystem.isFolderExitByPath(refFolderPath);
                                     if (!hasFolder)
-                                        FileSystem.CreateDir(refFolderPath);
+                                        await FileSystem.CreateDir(refFolderPath);
                                 }
 
                                 //在UWP文件夹中创建文件
@@ -754,7 +759,7 @@ namespace TelmeTia.EUEx
                     bool isFileTmpPath = await FileSystem.isFolderExitByPath(tmpPath);
                     if (!isFileTmpPath)
                     {//如果临时文件夹没有创建则创建
-                        FileSystem.CreateDir(tmpPath);
+                        await FileSystem.CreateDir(tmpPath);
                     }
                     // Create and initialize the file open picker.
                     StorageFolder tmpFolder = await StorageFolder.GetFolderFromPathAsync(tmpPath);

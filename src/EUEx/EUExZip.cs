@@ -78,7 +78,7 @@ namespace TelmeTia.EUEx
                 bool ex = await FileSystem.isFolderExitByPath(directoryname);
                 if (!ex)
                 {
-                    FileSystem.CreateDir(directoryname);
+                    await FileSystem.CreateDir(directoryname);
                 }
                 StorageFolder folder1 = await StorageFolder.GetFolderFromPathAsync(directoryname);
                 // An existing archive at dest is overwritten.
@@ -122,7 +122,7 @@ namespace TelmeTia.EUEx
                     bool ex = await FileSystem.isFolderExitByPath(dest);
                     if (!ex)
                     {
-                        FileSystem.CreateDir(dest);
+                        await FileSystem.CreateDir(dest);
                     }
                     StorageFolder folder1 = await StorageFolder.GetFolderFromPathAsync(dest);
                     await UnZipFile(file, folder1);

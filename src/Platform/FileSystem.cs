@@ -224,13 +224,13 @@ namespace TelmeTia.Platform
         {
             StringBuilder builder = new StringBuilder();
 
-            foreach (char c in HTML)
+            foreach (Rune c in HTML.EnumerateRunes())
             {
-                if (Convert.ToInt32(c) > 127)
-                    builder.Append("&#" + Convert.ToInt32(c) + ";");
+                if (c.Value > 127)
+                    builder.Append("&#" + c.Value + ";");
 
                 else
-                    builder.Append(c);
+                    builder.Append((char)c.Value);
             }
 
             return builder.ToString();
@@ -249,7 +249,7 @@ namespace TelmeTia.Platform
             return content;
         }
 
-        public static async void CreateDir(string path)
+        public static async Task<bool> CreateDir(string path)
         {
             try
             {
@@ -260,8 +260,9 @@ namespace TelmeTia.Platform
                     realPath = realPath.Substring(folder.Path.Length + 1);
 
                 await folder.CreateFolderAsync(realPath, CreationCollisionOption.OpenIfExists);
+                return true;
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
         }
 
         public static async Task<bool> isFileExitByPath(string path)
