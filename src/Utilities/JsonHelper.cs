@@ -34,9 +34,10 @@ namespace TelmeTia.Utilities
                 json = sr.ReadToEnd();
             }
             ms.Dispose();
-            // The first and last characters of the output are removed. A string "abc" serialized
-            // as "\"abc\"" comes back as abc, and an object comes back without its outer braces.
-            json = json.Substring(1, json.Length - 2);
+            // A string loses its enclosing quotes: "abc" serialized as "\"abc\"" comes back as abc.
+            // Numbers, booleans and objects come back as whole JSON.
+            if (obj is string)
+                json = json.Substring(1, json.Length - 2);
             return json;
         }
 

@@ -59,6 +59,13 @@ public class StartTests
     }
 
     [Fact]
+    public void JsonHelperUnquotesOnlyStringsAndOtherValuesReadBack()
+    {
+        Assert.Equal(new[] { "a\\\"b", "5", "true", "[1,2]" }, new object[] { "a\"b", 5, true, new[] { 1, 2 } }.Select(TelmeTia.Utilities.JsonHelper.Serialize));
+        Assert.Equal(new[] { 1, 2 }, TelmeTia.Utilities.JsonHelper.Deserialize<int[]>(TelmeTia.Utilities.JsonHelper.Serialize(new[] { 1, 2 })));
+    }
+
+    [Fact]
     public void MalformedOrUnknownCommandsChangeNothing()
     {
         using var engine = new Engine();

@@ -51,7 +51,7 @@ namespace TelmeTia.Utilities.Dialog
 
         public event ConfirmCallBack Confirm
         {
-            add { confirm = value; }
+            add { confirm += value; }
 
             remove { confirm -= value; }
         }
