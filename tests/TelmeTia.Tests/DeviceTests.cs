@@ -179,10 +179,11 @@ public class DeviceTests : IDisposable
         using var engine = new Engine(Files("img/1.jpg", "img/2.jpg"));
         var root = engine.Root;
         int before = Engine.Evals(root).Count;
-        engine.Send(root, "uex://uexImageBrowser.open/?file://img/1.jpg,,file://img/2.jpg&&0&&0");
+        engine.Send(root, "uex://uexImageBrowser.open/?file://img/1.jpg,,file://img/none.jpg,file://img/2.jpg&&0&&0");
         var viewer = engine.All<ImageBrowser>().Single();
         Assert.Equal("root", ((FrameworkElement)viewer.Parent).Name);
-        Assert.Equal(new[] { "img/1.jpg", "img/2.jpg" }.Select(f => Path.Combine(engine.Ls, f)), viewer.ImageList.Select(i => FileOf(i.Source)));
+        Assert.Equal(new[] { Path.Combine(engine.Ls, "img/1.jpg"), null, Path.Combine(engine.Ls, "img/2.jpg") },
+            viewer.ImageList.Select(i => i.Source == null ? null : FileOf(i.Source)));
         Assert.Same(viewer.ImageList, engine.Find<GridView>("gridview").ItemsSource);
         var rect = engine.All<Rectangle>().Single();
         Assert.StartsWith("rect_", rect.Name);

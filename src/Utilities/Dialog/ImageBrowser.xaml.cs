@@ -101,12 +101,18 @@ namespace TelmeTia.Utilities.Dialog
             {
                 // Any other string is taken as a local path and resolved against the frame before
                 // it is opened.
+                // A missing or unreadable file leaves the image blank, as a web image that fails
+                // to load does.
                 var path = FileSystem.GetActualPath(this.frameControl, imageUrl);
-                var file = await StorageFile.GetFileFromPathAsync(path);
-                var stream = await file.OpenReadAsync();
-                var bitImage = new BitmapImage();
-                bitImage.SetSource(stream);
-                image.Source = bitImage;
+                try
+                {
+                    var file = await StorageFile.GetFileFromPathAsync(path);
+                    var stream = await file.OpenReadAsync();
+                    var bitImage = new BitmapImage();
+                    bitImage.SetSource(stream);
+                    image.Source = bitImage;
+                }
+                catch (Exception) { }
             }
             return image;
         }
