@@ -375,13 +375,13 @@ namespace TelmeTia.Engineer
 
         public bool StartWidget(EWidget widget)
         {
-            widget.SetDisplayComponents();
-            widget.CreateSandboxPath();
-            // If the stack refuses the widget, it is not started and currentWidget stays as it
-            // was, though display and sandbox were already set up.
+            // If the stack refuses the widget (it is already running), it is not started, its
+            // display is left as it is and currentWidget stays as it was.
             bool result = widgetsStack.AddWidget(widget);
             if (result)
             {
+                widget.SetDisplayComponents();
+                widget.CreateSandboxPath();
                 widget.start();
                 currentWidget = widget;
                 return true;

@@ -78,6 +78,7 @@ public class WidgetTests
         before = Engine.Evals(root).Count;
         engine.Send(engine.All<WebView>().Last(), "uex://uexWidget.finishWidget/?bye");
         Assert.Equal(new[] { "if(typeof(eval('a.b_c'))=='function') a.b_c('bye');" }, Engine.Evals(root).Skip(before));
+        Assert.Null(engine.Find<Grid>("Wgt_subapp"));
     }
 
     [Fact]
