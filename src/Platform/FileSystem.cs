@@ -273,7 +273,7 @@ namespace TelmeTia.Platform
                 //转换Windows body 文件路径，路径无scheme：绝对路径，实际路径：独立存储文档目录+相对路径
                 path = GetActualPath(path);
                 path = path.Replace('/', '\\');
-                StorageFile f = await StorageFile.GetFileFromPathAsync(path);
+                await StorageFile.GetFileFromPathAsync(path);
                 result = true;
             }
             catch (Exception)
@@ -292,7 +292,7 @@ namespace TelmeTia.Platform
                 //转换Windows body 文件路径，路径无scheme：绝对路径，实际路径：独立存储文档目录+相对路径
                 path = GetActualPath(path);
                 path = path.Replace('/', '\\');
-                StorageFolder f = await StorageFolder.GetFolderFromPathAsync(path);
+                await StorageFolder.GetFolderFromPathAsync(path);
                 result = true;
             }
             catch

@@ -32,14 +32,12 @@ namespace TelmeTia.Platform
 
         public static double GetWidthScaleForWebBrowser()
         {
-            double widthScale = GetPhoneScreenWidth() / 320.0;
-            return widthScale;
+            return GetPhoneScreenWidth() / 320.0;
         }
 
         public static double GetHeightScaleForWebBrowser()
         {
-            double heightScale = GetPhoneScreenHeight() / 480.0;
-            return heightScale;
+            return GetPhoneScreenHeight() / 480.0;
         }
 
         public static double GetScaleForWebBrowser()
