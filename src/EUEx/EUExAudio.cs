@@ -222,18 +222,18 @@ namespace TelmeTia.EUEx
             try
             {
                 string path;
-                string isPlayInPlayer;
+                string indexText;
                 string[] array = GetParameters(inParameters);
                 if (array.Length >= 1)
                 {
                     path = array[0];
                     if (array.Length >= 2)
                     {
-                        isPlayInPlayer = array[1];
+                        indexText = array[1];
                     }
                     else
                     {
-                        isPlayInPlayer = "0";
+                        indexText = "0";
                     }
                 }
                 else
@@ -246,7 +246,7 @@ namespace TelmeTia.EUEx
                     // The second argument selects which comma-separated path to launch; a
                     // non-numeric value throws and is swallowed below. An index past the end falls
                     // back to 0, e.g. "a,b" with index 5 launches "a".
-                    int pathIndex = System.Convert.ToInt32(isPlayInPlayer);
+                    int pathIndex = System.Convert.ToInt32(indexText);
                     if (pathIndex >= splits.Length)
                     {
                         pathIndex = 0;
