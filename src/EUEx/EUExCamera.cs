@@ -25,23 +25,23 @@ namespace TelmeTia.EUEx
             // error instead of a path.
             if (photoFile == null)
             {
-                object[] bo = new object[] { 0, EUExErrCode.ERRCODE_1030108, EUExErrCode.ERRCODE_DESCRIPT_1030108 };
-                ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
+                object[] args = new object[] { 0, EUExErrCode.ERRCODE_1030108, EUExErrCode.ERRCODE_DESCRIPT_1030108 };
+                ScriptCallback sc = new ScriptCallback(ErrorCB, args, false);
                 DispatchEUExCallback(sc);
                 return;
             }
 
             if (string.IsNullOrEmpty(photoFile.Path))
             {
-                object[] bo = new object[] { 0, EUExErrCode.ERRCODE_1030105, EUExErrCode.ERRCODE_DESCRIPT_1030105 };
-                ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
+                object[] args = new object[] { 0, EUExErrCode.ERRCODE_1030105, EUExErrCode.ERRCODE_DESCRIPT_1030105 };
+                ScriptCallback sc = new ScriptCallback(ErrorCB, args, false);
                 DispatchEUExCallback(sc);
             }
             else
             {
-                object[] bo = new object[] { 0, EUExConstants.Constant_CallbackDataType_Text,
+                object[] args = new object[] { 0, EUExConstants.Constant_CallbackDataType_Text,
                 photoFile.Path };
-                ScriptCallback sc = new ScriptCallback(OpenCB, bo, false);
+                ScriptCallback sc = new ScriptCallback(OpenCB, args, false);
                 DispatchEUExCallback(sc);
             }
         }
