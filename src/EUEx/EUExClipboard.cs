@@ -24,8 +24,8 @@ namespace TelmeTia.EUEx
             DataPackageView view = Clipboard.GetContent();
             // Sends the clipboard text with the Text data type; an empty or non-text clipboard gives "".
             string content = view.Contains(StandardDataFormats.Text) ? await view.GetTextAsync() : string.Empty;
-            object[] bo = new object[] { 0, EUExConstants.Constant_CallbackDataType_Text, content };
-            ScriptCallback sc = new ScriptCallback(GetContentCB, bo, false);
+            object[] args = new object[] { 0, EUExConstants.Constant_CallbackDataType_Text, content };
+            ScriptCallback sc = new ScriptCallback(GetContentCB, args, false);
             DispatchEUExCallback(sc);
         }
     }
