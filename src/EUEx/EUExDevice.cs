@@ -37,49 +37,49 @@ namespace TelmeTia.EUEx
             {
                 // The default holds only the data type; selectors "0", "10" to "16" and unknown
                 // values send it as it stands.
-                Object[] func = new Object[]{
+                Object[] args = new Object[]{
                     EUExConstants.Constant_CallbackDataType_Json
                 };
-                EasClientDeviceInformation ed = new EasClientDeviceInformation();
+                EasClientDeviceInformation deviceInfo = new EasClientDeviceInformation();
                 switch (paramType)
                 {
                     case "0":
                         break;
                     case "1":
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json,
-                    "{\"os\":\""+ed.OperatingSystem+"\"}"
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json,
+                    "{\"os\":\""+deviceInfo.OperatingSystem+"\"}"
                 };
                         break;
                     case "2":
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json,
-                        "{\"manufacturer\":\""+ed.SystemManufacturer+"\"}"
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json,
+                        "{\"manufacturer\":\""+deviceInfo.SystemManufacturer+"\"}"
                 };
                         break;
                     case "3":
                         KeyboardCapabilities keyboardCapabilities = new KeyboardCapabilities();
                         // KeyboardPresent is 0 when no keyboard is attached, which is reported as
                         // "0".
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, keyboardCapabilities.KeyboardPresent == 0 ?
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, keyboardCapabilities.KeyboardPresent == 0 ?
                         "{\"keyboard\":\"0\"}":"{\"keyboard\":\"1\"}"};
                         break;
                     case "4":
                     case "5":
                     case "6":
                         // Selectors 4 to 6 always report a camera, without querying the device.
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, "{\"camera\":\"1\"}" };
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, "{\"camera\":\"1\"}" };
                         break;
                     case "7":
                         // GPS and GPRS are always reported as absent.
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, "{\"gps\":\"0\"}" };
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, "{\"gps\":\"0\"}" };
                         break;
                     case "8":
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, "{\"gprs\":\"0\"}" };
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, "{\"gprs\":\"0\"}" };
                         break;
                     case "9":
                         TouchCapabilities touchCapabilities = new TouchCapabilities();
                         // TouchPresent is 0 when there is no touch input, which is reported as
                         // "0".
-                        func = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, touchCapabilities.TouchPresent == 0 ?
+                        args = new Object[] { "",EUExConstants.Constant_CallbackDataType_Json, touchCapabilities.TouchPresent == 0 ?
                         "{\"touch\":\"0\"}":"{\"touch\":\"1\"}" };
                         break;
                     case "10":
@@ -93,7 +93,7 @@ namespace TelmeTia.EUEx
                 }
                 // Any exception raised above skips this dispatch, so the page then gets no
                 // callback at all.
-                ScriptCallback sc = new ScriptCallback(GetInfoCB, func, false);
+                ScriptCallback sc = new ScriptCallback(GetInfoCB, args, false);
                 DispatchEUExCallback(sc);
             }
             catch (Exception)
