@@ -23,8 +23,8 @@ namespace TelmeTia.EUEx {
                 if (geolocator == null) {
                     geolocator = new Geolocator();
                 }
-                Geoposition posiztion = await geolocator.GetGeopositionAsync();
-                Geocoordinate coordinate = posiztion.Coordinate;
+                Geoposition position = await geolocator.GetGeopositionAsync();
+                Geocoordinate coordinate = position.Coordinate;
                 // Latitude is sent before longitude, the reverse of the order getAddress takes.
                 Object[] param = { coordinate.Latitude, coordinate.Longitude };
                 ScriptCallback callback = new ScriptCallback(OnChangeCB, param, false);
