@@ -25,20 +25,20 @@ namespace TelmeTia.EUEx {
                 return;
             }
             String[] inputImgList = parameters[0].Split(',');
-            String inputInitImgIdFlag = parameters[1];
+            String inputStartIndex = parameters[1];
             String inputShowFlag = parameters[2];
 
-            int initImgIdFlag = 0;
+            int startIndex = 0;
             // The start index is parsed only when the show flag is "1"; with any other flag a
             // non-numeric index is accepted and 0 is passed on.
-            if (inputShowFlag == "1" && !Int32.TryParse(inputInitImgIdFlag, out initImgIdFlag)) {
+            if (inputShowFlag == "1" && !Int32.TryParse(inputStartIndex, out startIndex)) {
                 Object[] paramErrorOfFlag = { "", EUExErrCode.ERRCODE_1100201, EUExErrCode.ERRCODE_DESCRIPT_1100201 };
                 ScriptCallback callback = new ScriptCallback(ErrorCB, paramErrorOfFlag, false);
                 DispatchEUExCallback(callback);
                 return;
             }
 
-            ImageBrowser imageBrowser = new ImageBrowser(control, inputImgList, initImgIdFlag, inputShowFlag);
+            ImageBrowser imageBrowser = new ImageBrowser(control, inputImgList, startIndex, inputShowFlag);
             imageBrowser.Show();
         }
 
