@@ -102,8 +102,8 @@ namespace TelmeTia.EUEx
                 {
                     string localPath = FileSystem.GetActualPath(control, strLocalPath);
                     string dir = System.IO.Path.GetDirectoryName(localPath);
-                    bool isDirExit = await FileSystem.isFolderExitByPath(dir);
-                    if (!isDirExit)
+                    bool dirExists = await FileSystem.isFolderExitByPath(dir);
+                    if (!dirExists)
                     {
                         await FileSystem.CreateDir(dir);
                     }
