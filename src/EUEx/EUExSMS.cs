@@ -81,7 +81,7 @@ namespace TelmeTia.EUEx
             }
             // Set before each send, so that on failure the error callback names the recipient
             // whose send threw.
-            String failedRecipter = String.Empty;
+            String failedRecipient = String.Empty;
             try
             {
                 // If the device is not Ready, nothing is sent and error 1180108 is reported.
@@ -91,7 +91,7 @@ namespace TelmeTia.EUEx
                     foreach (string recipient in recipients)
                     {
                         tmpFailedRecipter = recipient;
-                        failedRecipter = tmpFailedRecipter;
+                        failedRecipient = tmpFailedRecipter;
                         SmsTextMessage smsMessage = new SmsTextMessage();
                         smsMessage.To = recipient;
                         smsMessage.Body = messageText;
@@ -116,7 +116,7 @@ namespace TelmeTia.EUEx
             }
             catch
             {
-                Object[] tmpArgs = { failedRecipter, EUExErrCode.ERRCODE_1180201, EUExErrCode.ERRCODE_DESCRIPT_1180201 };
+                Object[] tmpArgs = { failedRecipient, EUExErrCode.ERRCODE_1180201, EUExErrCode.ERRCODE_DESCRIPT_1180201 };
                 ScriptCallback tmpCb = new ScriptCallback(EUExSMS.ErrorCB, tmpArgs, false);
                 DispatchEUExCallback(tmpCb);
                 smsDevice = null;
