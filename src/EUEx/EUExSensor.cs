@@ -104,23 +104,23 @@ namespace TelmeTia.EUEx
 
             // Convert.ToInt32 throws on non-numeric text here; unlike close, open does not catch
             // it, so a bad value surfaces as an exception instead of an error callback.
-            int tmpType = Convert.ToInt32(parameters[0]);
-            int tmpInterval = Convert.ToInt32(parameters[1]);
+            int sensorType = Convert.ToInt32(parameters[0]);
+            int rate = Convert.ToInt32(parameters[1]);
 
             // Unknown sensor types report error 1170101 with the offending type as the first
             // callback argument.
-            if ((tmpType != EUExConstants.Constant_SensorTypeAcclerometer) && (tmpType != EUExConstants.Constant_SensorTypeLight) && (tmpType != EUExConstants.Constant_SensorTypeMagnetic) && (tmpType != EUExConstants.Constant_SensorTypeOrientation) && (tmpType != EUExConstants.Constant_SensorTypePressure) && (tmpType != EUExConstants.Constant_SensorTypeTemperature))
+            if ((sensorType != EUExConstants.Constant_SensorTypeAcclerometer) && (sensorType != EUExConstants.Constant_SensorTypeLight) && (sensorType != EUExConstants.Constant_SensorTypeMagnetic) && (sensorType != EUExConstants.Constant_SensorTypeOrientation) && (sensorType != EUExConstants.Constant_SensorTypePressure) && (sensorType != EUExConstants.Constant_SensorTypeTemperature))
             {
-                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
                 DispatchEUExCallback(cb);
                 return;
             }
 
             // Only the four named rate codes are accepted; the rejected value itself is passed
             // back in the error callback.
-            if ((tmpInterval != EUExConstants.Constant_SensorRateFastest) && (tmpInterval != EUExConstants.Constant_SensorRateGame) && (tmpInterval != EUExConstants.Constant_SensorRateUI) && (tmpInterval != EUExConstants.Constant_SensorRateNormal))
+            if ((rate != EUExConstants.Constant_SensorRateFastest) && (rate != EUExConstants.Constant_SensorRateGame) && (rate != EUExConstants.Constant_SensorRateUI) && (rate != EUExConstants.Constant_SensorRateNormal))
             {
-                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpInterval, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { rate, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
                 DispatchEUExCallback(cb);
                 return;
             }
@@ -128,37 +128,37 @@ namespace TelmeTia.EUEx
             // Maps the rate code to a ReportInterval in milliseconds: fastest 1, game 17 (about 60
             // per second), UI 33 (about 30 per second), normal 100 (10 per second). The initial 1
             // is never kept, because validation above guarantees one branch matches.
-            uint tmpReport = 1;
-            if (tmpInterval == EUExConstants.Constant_SensorRateFastest)
+            uint reportInterval = 1;
+            if (rate == EUExConstants.Constant_SensorRateFastest)
             {
-                tmpReport = 1;
+                reportInterval = 1;
             }
-            else if (tmpInterval == EUExConstants.Constant_SensorRateGame)
+            else if (rate == EUExConstants.Constant_SensorRateGame)
             {
-                tmpReport = 17;
+                reportInterval = 17;
             }
-            else if (tmpInterval == EUExConstants.Constant_SensorRateUI)
+            else if (rate == EUExConstants.Constant_SensorRateUI)
             {
-                tmpReport = 33;
+                reportInterval = 33;
             }
-            else if (tmpInterval == EUExConstants.Constant_SensorRateNormal)
+            else if (rate == EUExConstants.Constant_SensorRateNormal)
             {
-                tmpReport = 100;
+                reportInterval = 100;
             }
 
-            if (tmpType == EUExConstants.Constant_SensorTypeAcclerometer)
+            if (sensorType == EUExConstants.Constant_SensorTypeAcclerometer)
             {
                 // GetDefault returns null when the device has no such sensor; that case reports
                 // error 1170108 rather than 1170101.
                 accelerometer = Accelerometer.GetDefault();
                 if (accelerometer == null)
                 {
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
                     DispatchEUExCallback(cb);
                     return;
                 }
 
-                accelerometer.ReportInterval = tmpReport;
+                accelerometer.ReportInterval = reportInterval;
                 // Opening the same type twice replaces the earlier handler, so each reading is sent once.
                 accelerometer.ReadingChanged -= accelerometerChanged;
                 accelerometer.ReadingChanged += accelerometerChanged = (sender, args) =>
@@ -169,17 +169,17 @@ namespace TelmeTia.EUEx
                     DispatchEUExCallback(cb);
                 };
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeOrientation)
+            else if (sensorType == EUExConstants.Constant_SensorTypeOrientation)
             {
                 orientationSensor = OrientationSensor.GetDefault();
                 if (orientationSensor == null)
                 {
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
                     DispatchEUExCallback(cb);
                     return;
                 }
 
-                orientationSensor.ReportInterval = tmpReport;
+                orientationSensor.ReportInterval = reportInterval;
                 orientationSensor.ReadingChanged -= orientationChanged;
                 orientationSensor.ReadingChanged += orientationChanged = (sender, args) =>
                 {
@@ -191,19 +191,19 @@ namespace TelmeTia.EUEx
                     DispatchEUExCallback(cb);
                 };
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeMagnetic)
+            else if (sensorType == EUExConstants.Constant_SensorTypeMagnetic)
             {
                 // The magnetic type is served by the inclinometer, so the magnetic callback
                 // carries pitch, roll and yaw in degrees, not field strength.
                 inclinometer = Inclinometer.GetDefault();
                 if (inclinometer == null)
                 {
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
                     DispatchEUExCallback(cb);
                     return;
                 }
 
-                inclinometer.ReportInterval = tmpReport;
+                inclinometer.ReportInterval = reportInterval;
                 inclinometer.ReadingChanged -= inclinometerChanged;
                 inclinometer.ReadingChanged += inclinometerChanged = (sender, args) =>
                 {
@@ -213,29 +213,29 @@ namespace TelmeTia.EUEx
                     DispatchEUExCallback(cb);
                 };
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeTemperature)
+            else if (sensorType == EUExConstants.Constant_SensorTypeTemperature)
             {//温度传感器
                 // Temperature and pressure always report "not supported" (1170108); no device is
                 // queried.
-                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
                 DispatchEUExCallback(cb);
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypePressure)
+            else if (sensorType == EUExConstants.Constant_SensorTypePressure)
             {//气压传感器
-                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
                 DispatchEUExCallback(cb);
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeLight)
+            else if (sensorType == EUExConstants.Constant_SensorTypeLight)
             {//光线传感器
                 lightSensor = LightSensor.GetDefault();
                 if (lightSensor == null)
                 {
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170108, EUExErrCode.ERRCODE_DESCRIPT_1170108 }, false);
                     DispatchEUExCallback(cb);
                     return;
                 }
 
-                lightSensor.ReportInterval = tmpReport;
+                lightSensor.ReportInterval = reportInterval;
                 lightSensor.ReadingChanged -= lightChanged;
                 lightSensor.ReadingChanged += lightChanged = (sender, args) =>
                 {
@@ -256,50 +256,50 @@ namespace TelmeTia.EUEx
         {
             // Stays -1 if parsing fails, so the error callback for bad input always carries -1 as
             // the type.
-            int tmpType = -1;
+            int sensorType = -1;
 
             try
             {
                 // close takes a bare number, not the JSON list used by open.
-                tmpType = Convert.ToInt32(inParameters);
+                sensorType = Convert.ToInt32(inParameters);
             }
             catch (Exception)
             {
-                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
                 DispatchEUExCallback(cb);
                 return;
             }
 
-            if ((tmpType != EUExConstants.Constant_SensorTypeAcclerometer) && (tmpType != EUExConstants.Constant_SensorTypeLight) && (tmpType != EUExConstants.Constant_SensorTypeMagnetic) && (tmpType != EUExConstants.Constant_SensorTypeOrientation) && (tmpType != EUExConstants.Constant_SensorTypePressure) && (tmpType != EUExConstants.Constant_SensorTypeTemperature))
+            if ((sensorType != EUExConstants.Constant_SensorTypeAcclerometer) && (sensorType != EUExConstants.Constant_SensorTypeLight) && (sensorType != EUExConstants.Constant_SensorTypeMagnetic) && (sensorType != EUExConstants.Constant_SensorTypeOrientation) && (sensorType != EUExConstants.Constant_SensorTypePressure) && (sensorType != EUExConstants.Constant_SensorTypeTemperature))
             {
-                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { tmpType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
+                ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
                 DispatchEUExCallback(cb);
                 return;
             }
 
-            if (tmpType == EUExConstants.Constant_SensorTypeAcclerometer)
+            if (sensorType == EUExConstants.Constant_SensorTypeAcclerometer)
             {
                 // The ReadingChanged handler is removed, which stops the readings.
                 if (accelerometer != null) accelerometer.ReadingChanged -= accelerometerChanged;
                 accelerometer = null;
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeOrientation)
+            else if (sensorType == EUExConstants.Constant_SensorTypeOrientation)
             {
                 if (orientationSensor != null) orientationSensor.ReadingChanged -= orientationChanged;
                 orientationSensor = null;
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeMagnetic)
+            else if (sensorType == EUExConstants.Constant_SensorTypeMagnetic)
             {
                 if (inclinometer != null) inclinometer.ReadingChanged -= inclinometerChanged;
                 inclinometer = null;
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeTemperature)
+            else if (sensorType == EUExConstants.Constant_SensorTypeTemperature)
             {//温度传感器
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypePressure)
+            else if (sensorType == EUExConstants.Constant_SensorTypePressure)
             {//气压传感器
             }
-            else if (tmpType == EUExConstants.Constant_SensorTypeLight)
+            else if (sensorType == EUExConstants.Constant_SensorTypeLight)
             {//光线传感器
                 if (lightSensor != null) lightSensor.ReadingChanged -= lightChanged;
                 lightSensor = null;
