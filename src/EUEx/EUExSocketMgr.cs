@@ -260,7 +260,7 @@ namespace TelmeTia.EUEx
                     // Disposing the StreamSocket in closeSocket makes this blocking read throw,
                     // which ends the loop through the empty catch.
                     Stream streamIn = socketInfo.SSocket.InputStream.AsStreamForRead(1024 * 2);
-                    byte[] reciveBuffer = new byte[1024 * 2];
+                    byte[] receiveBuffer = new byte[1024 * 2];
                     // One decoder for the whole stream keeps a UTF-8 character split between two
                     // reads whole.
                     Decoder decoder = Encoding.UTF8.GetDecoder();
@@ -269,7 +269,7 @@ namespace TelmeTia.EUEx
                     {
                         // A zero-length read means the remote side closed the stream, so the loop
                         // ends and the work item completes.
-                        int len = streamIn.Read(reciveBuffer, 0, reciveBuffer.Length);
+                        int len = streamIn.Read(receiveBuffer, 0, receiveBuffer.Length);
                         if (len == 0)
                         {
                             return;
@@ -284,7 +284,7 @@ namespace TelmeTia.EUEx
                             StringBuilder sb = new StringBuilder();
                             for (int i = 0; i < len; i++)
                             {
-                                var str = Convert.ToString(reciveBuffer[i], 2);
+                                var str = Convert.ToString(receiveBuffer[i], 2);
                                 sb.Append(str.PadLeft(8, '0'));
 
                             }
@@ -292,8 +292,8 @@ namespace TelmeTia.EUEx
                         }
                         else
                         {
-                            char[] chars = new char[decoder.GetCharCount(reciveBuffer, 0, len)];
-                            decoder.GetChars(reciveBuffer, 0, len, chars, 0);
+                            char[] chars = new char[decoder.GetCharCount(receiveBuffer, 0, len)];
+                            decoder.GetChars(receiveBuffer, 0, len, chars, 0);
                             data = new string(chars);
                         }
 
