@@ -26,14 +26,14 @@ namespace TelmeTia.EUEx
         public void createUploader(string inParameters)
         {
             string opCode;
-            string targetAdd;
+            string targetAddress;
             string[] paras = base.GetParameters(inParameters);
             // Fewer than two parameters returns with no callback, so the page gets no reply at
             // all.
             if (paras.Length >= 2)
             {
                 opCode = paras[0];
-                targetAdd = paras[1];
+                targetAddress = paras[1];
             }
             else
                 return;
@@ -51,7 +51,7 @@ namespace TelmeTia.EUEx
                     BackgroundUploader uploader = new BackgroundUploader();
                     UploadInfo up = new UploadInfo();
                     up.OpCode = opCode;
-                    up.TargetAddress = targetAdd;
+                    up.TargetAddress = targetAddress;
                     up.Uploader = uploader;
                     dic.Add(opCode, up);
                     object[] result = { opCode, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
@@ -99,8 +99,8 @@ namespace TelmeTia.EUEx
                     return;
 
                 string filePath = Platform.FileSystem.GetActualPath(control, srcPath);
-                bool isExit = await Platform.FileSystem.isFileExitByPath(filePath);
-                if (!isExit)
+                bool fileExists = await Platform.FileSystem.isFileExitByPath(filePath);
+                if (!fileExists)
                 {
                     object[] error = { opCode, EUExErrCode.ERRCODE_1200202, EUExErrCode.ERRCODE_DESCRIPT_1200202 };
                     ScriptCallback errorCb = new ScriptCallback(ErrorCB, error, false);
@@ -184,14 +184,14 @@ namespace TelmeTia.EUEx
                 // 15000/400 = 37, not 37.5.
                 percentToComplete = (progress.BytesSent * 100 / progress.TotalBytesToSend);
             }
-            ScriptCallback sbj;
+            ScriptCallback callback;
             foreach (KeyValuePair<string, UploadInfo> kv in dic)
             {
                 if (kv.Value.Upload != null && kv.Value.Upload.Equals(upload))
                 {
                     // The last value 0 marks an in-progress report, as opposed to 1 on completion.
-                    sbj = new ScriptCallback(StatusON, new object[]{kv.Value.OpCode, progress.TotalBytesToSend, percentToComplete, kv.Value.TargetAddress, 0}, false);
-                    DispatchEUExCallback(sbj);
+                    callback = new ScriptCallback(StatusON, new object[]{kv.Value.OpCode, progress.TotalBytesToSend, percentToComplete, kv.Value.TargetAddress, 0}, false);
+                    DispatchEUExCallback(callback);
                 }
             }
         }
