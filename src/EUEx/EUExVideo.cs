@@ -26,9 +26,9 @@ namespace TelmeTia.EUEx
                 if (!srcPath.StartsWith("http://"))
                 {
                     var path = Platform.FileSystem.GetActualPath(control, srcPath);
-                    var isExit = await Platform.FileSystem.isFileExitByPath(path);
+                    var fileExists = await Platform.FileSystem.isFileExitByPath(path);
                     // A missing file does nothing and sends no error to the page.
-                    if (isExit)
+                    if (fileExists)
                     {
                         StorageFile storageFile = await StorageFile.GetFileFromPathAsync(path);
                         await Windows.System.Launcher.LaunchFileAsync(storageFile);
