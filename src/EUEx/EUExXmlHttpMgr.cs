@@ -116,9 +116,9 @@ namespace TelmeTia.EUEx
 
         }
 
-        public void setHeaders(string inParaeters)
+        public void setHeaders(string inParameters)
         {
-            string[] data = GetParameters(inParaeters);
+            string[] data = GetParameters(inParameters);
             //请求的ID
             string id;
             //json字符串
@@ -446,8 +446,8 @@ namespace TelmeTia.EUEx
                     IRandomAccessStream accessStream = await file.OpenAsync(Windows.Storage.FileAccessMode.Read);
 
                     using (accessStream)
-                    using (IInputStream outstream = accessStream.GetInputStreamAt(0))
-                    using (DataReader read = new DataReader(outstream))
+                    using (IInputStream inputStream = accessStream.GetInputStreamAt(0))
+                    using (DataReader read = new DataReader(inputStream))
                     {
                         read.UnicodeEncoding = Windows.Storage.Streams.UnicodeEncoding.Utf8;
                         await read.LoadAsync((uint)accessStream.Size);
