@@ -32,13 +32,13 @@ namespace TelmeTia.EUEx
             string inSource = null;
             string inDest = null;
 
-            string[] parames = GetParameters(inParameters);
+            string[] parameters = GetParameters(inParameters);
             // With fewer than two parameters the call returns without any callback, so the script
             // gets no result.
-            if (parames.Length >= 2)
+            if (parameters.Length >= 2)
             {
-                inSource = parames[0];
-                inDest = parames[1];
+                inSource = parameters[0];
+                inDest = parameters[1];
             }
             else
             {
@@ -75,19 +75,19 @@ namespace TelmeTia.EUEx
                 // CreateFileAsync needs an existing parent folder, so the destination's directory
                 // is created first.
                 string directoryname = Path.GetDirectoryName(dest);
-                bool ex = await FileSystem.isFolderExitByPath(directoryname);
-                if (!ex)
+                bool dirExists = await FileSystem.isFolderExitByPath(directoryname);
+                if (!dirExists)
                 {
                     await FileSystem.CreateDir(directoryname);
                 }
-                StorageFolder folder1 = await StorageFolder.GetFolderFromPathAsync(directoryname);
+                StorageFolder destFolder = await StorageFolder.GetFolderFromPathAsync(directoryname);
                 // An existing archive at dest is overwritten.
-                StorageFile file1 = await folder1.CreateFileAsync(Path.GetFileName(dest), CreationCollisionOption.ReplaceExisting);
-                await FileIO.WriteBytesAsync(file1, bytes);
+                StorageFile destFile = await destFolder.CreateFileAsync(Path.GetFileName(dest), CreationCollisionOption.ReplaceExisting);
+                await FileIO.WriteBytesAsync(destFile, bytes);
                 // Same shape as the failure callback, with the success status.
-                object[] argss = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
-                ScriptCallback cbb = new ScriptCallback(ZipCB, argss, false);
-                DispatchEUExCallback(cbb);
+                object[] successArgs = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
+                ScriptCallback successCb = new ScriptCallback(ZipCB, successArgs, false);
+                DispatchEUExCallback(successCb);
             }
             catch (Exception)
             {
@@ -101,11 +101,11 @@ namespace TelmeTia.EUEx
             string inSource = null;
             string inDest = null;
             // Same rule as zip: fewer than two parameters means no callback.
-            string[] parames = GetParameters(inParameters);
-            if (parames.Length >= 2)
+            string[] parameters = GetParameters(inParameters);
+            if (parameters.Length >= 2)
             {
-                inSource = parames[0];
-                inDest = parames[1];
+                inSource = parameters[0];
+                inDest = parameters[1];
             }
             else
             {
@@ -121,16 +121,16 @@ namespace TelmeTia.EUEx
                     StorageFile file = await StorageFile.GetFileFromPathAsync(source);
                     // The destination folder is created if needed, so extraction can target a new
                     // path.
-                    bool ex = await FileSystem.isFolderExitByPath(dest);
-                    if (!ex)
+                    bool dirExists = await FileSystem.isFolderExitByPath(dest);
+                    if (!dirExists)
                     {
                         await FileSystem.CreateDir(dest);
                     }
-                    StorageFolder folder1 = await StorageFolder.GetFolderFromPathAsync(dest);
-                    await UnZipFile(file, folder1);
-                    object[] argss = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
-                    ScriptCallback cbb = new ScriptCallback(UnZipCB, argss, false);
-                    DispatchEUExCallback(cbb);
+                    StorageFolder destFolder = await StorageFolder.GetFolderFromPathAsync(dest);
+                    await UnZipFile(file, destFolder);
+                    object[] successArgs = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Success };
+                    ScriptCallback successCb = new ScriptCallback(UnZipCB, successArgs, false);
+                    DispatchEUExCallback(successCb);
                 }
                 else
                 {
@@ -149,15 +149,15 @@ namespace TelmeTia.EUEx
 
         public void zipWithPassword(string inParameters)
         {
-            string Source = null, Dest, Pwd;
-            string[] parames = GetParameters(inParameters);
+            string inSource = null, inDest, inPassword;
+            string[] parameters = GetParameters(inParameters);
             // The password is read but only the paths are resolved; nothing is written and no
             // callback is sent.
-            if (parames.Length >= 3)
+            if (parameters.Length >= 3)
             {
-                Source = parames[0];
-                Dest = parames[1];
-                Pwd = parames[2];
+                inSource = parameters[0];
+                inDest = parameters[1];
+                inPassword = parameters[2];
             }
             else
             {
@@ -165,8 +165,8 @@ namespace TelmeTia.EUEx
             }
             try
             {
-                string source = FileSystem.GetActualPath(control, Source);
-                string dest = FileSystem.GetActualPath(control, Dest);
+                string source = FileSystem.GetActualPath(control, inSource);
+                string dest = FileSystem.GetActualPath(control, inDest);
             }
             catch (Exception)
             {
@@ -175,13 +175,13 @@ namespace TelmeTia.EUEx
 
         public void unzipWithPassword(string inParameters)
         {
-            string Source = null, Dest, Pwd;
-            string[] parames = GetParameters(inParameters);
-            if (parames.Length >= 3)
+            string inSource = null, inDest, inPassword;
+            string[] parameters = GetParameters(inParameters);
+            if (parameters.Length >= 3)
             {
-                Source = parames[0];
-                Dest = parames[1];
-                Pwd = parames[2];
+                inSource = parameters[0];
+                inDest = parameters[1];
+                inPassword = parameters[2];
             }
             else
             {
@@ -189,8 +189,8 @@ namespace TelmeTia.EUEx
             }
             try
             {
-                string source = FileSystem.GetActualPath(control, Source);
-                string dest = FileSystem.GetActualPath(control, Dest);
+                string source = FileSystem.GetActualPath(control, inSource);
+                string dest = FileSystem.GetActualPath(control, inDest);
             }
             catch (Exception)
             {
@@ -212,10 +212,10 @@ namespace TelmeTia.EUEx
                     byte[] buffer = stream.ToArray();
                     // The entry has only the file name, so extracting it gives one file at the
                     // destination root.
-                    ZipArchiveEntry entry1 = archive.CreateEntry(file.Name);
-                    using (Stream sEstream = entry1.Open())
+                    ZipArchiveEntry entry = archive.CreateEntry(file.Name);
+                    using (Stream entryStream = entry.Open())
                     {
-                        await sEstream.WriteAsync(buffer, 0, buffer.Length);
+                        await entryStream.WriteAsync(buffer, 0, buffer.Length);
                     }
                 }
                 byte[] buff = m.ToArray();
@@ -241,8 +241,8 @@ namespace TelmeTia.EUEx
         /// <summary>
         /// 压缩根目录里的文件
         /// </summary>
-        /// <param name="entryFirst">里层文件与根目录的相对路径</param>
-        private async Task<bool> AddZipFolderToEntry(ZipArchive zipArchive, StorageFolder folder, string entryFirst)
+        /// <param name="entryPrefix">里层文件与根目录的相对路径</param>
+        private async Task<bool> AddZipFolderToEntry(ZipArchive zipArchive, StorageFolder folder, string entryPrefix)
         {
             // Files are added before subfolders, so each folder's files precede its nested entries
             // in the archive.
@@ -253,8 +253,8 @@ namespace TelmeTia.EUEx
                 // until ZipFolder returns.
                 IBuffer sFileStream = await FileIO.ReadBufferAsync(fileinfo);
                 byte[] bytesin = sFileStream.ToArray();
-                ZipArchiveEntry entry1 = zipArchive.CreateEntry(entryFirst + fileinfo.Name);
-                using (Stream entryStream = entry1.Open())
+                ZipArchiveEntry entry = zipArchive.CreateEntry(entryPrefix + fileinfo.Name);
+                using (Stream entryStream = entry.Open())
                 {
                     await entryStream.WriteAsync(bytesin, 0, bytesin.Length);
                 }
@@ -265,7 +265,7 @@ namespace TelmeTia.EUEx
                 // The prefix grows one folder per level. A file "a.png" in "docs\img" becomes
                 // "docs/img/a.png". Files directly in the root get no prefix, and the root
                 // folder's own name never appears in entry names.
-                await AddZipFolderToEntry(zipArchive, folderinfo, entryFirst + folderinfo.Name + "/");
+                await AddZipFolderToEntry(zipArchive, folderinfo, entryPrefix + folderinfo.Name + "/");
             }
             return true;
         }
@@ -290,22 +290,22 @@ namespace TelmeTia.EUEx
                         // entries with a root, a drive colon or a ".." segment are skipped
                         // silently and the callback still reports success.
                         if (!IsRelativeEntryPath(name)) continue;
-                        using (var ss = entry.Open())
+                        using (var entryStream = entry.Open())
                         {
                             // CreateFileAsync takes a plain file name, so an entry's folders are
                             // made (or opened) first. ReplaceExisting lets an archive entry
                             // overwrite a file of the same name already in the destination.
                             int cut = name.LastIndexOf('\\');
                             StorageFolder entryFolder = cut < 0 ? folder : await folder.CreateFolderAsync(name.Substring(0, cut), CreationCollisionOption.OpenIfExists);
-                            StorageFile sFile = await entryFolder.CreateFileAsync(name.Substring(cut + 1), CreationCollisionOption.ReplaceExisting);
-                            using (var sEstream = await sFile.OpenAsync(FileAccessMode.ReadWrite))
+                            StorageFile entryFile = await entryFolder.CreateFileAsync(name.Substring(cut + 1), CreationCollisionOption.ReplaceExisting);
+                            using (var fileStream = await entryFile.OpenAsync(FileAccessMode.ReadWrite))
                             {
-                                Stream sstream = sEstream.AsStreamForWrite();
-                                await ss.CopyToAsync(sstream);
+                                Stream writeStream = fileStream.AsStreamForWrite();
+                                await entryStream.CopyToAsync(writeStream);
                                 // Flushing before dispose makes sure buffered bytes reach the file
                                 // before the underlying random-access stream closes.
-                                await sstream.FlushAsync();
-                                sstream.Dispose();
+                                await writeStream.FlushAsync();
+                                writeStream.Dispose();
                             }
                         }
                     }
