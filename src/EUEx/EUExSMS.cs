@@ -87,11 +87,9 @@ namespace TelmeTia.EUEx
                 // If the device is not Ready, nothing is sent and error 1180108 is reported.
                 if (smsDevice.DeviceStatus == SmsDeviceStatus.Ready)
                 {
-                    string tmpFailedRecipter;
                     foreach (string recipient in recipients)
                     {
-                        tmpFailedRecipter = recipient;
-                        failedRecipient = tmpFailedRecipter;
+                        failedRecipient = recipient;
                         SmsTextMessage smsMessage = new SmsTextMessage();
                         smsMessage.To = recipient;
                         smsMessage.Body = messageText;
