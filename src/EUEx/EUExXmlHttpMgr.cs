@@ -423,8 +423,6 @@ namespace TelmeTia.EUEx
             StringBuilder stringBuilder = new StringBuilder();
             try
             {
-                string str;
-
                 //客户端携带数据类型为CONSTANT_TYPE_TEXT
                 if (Convert.ToInt32(type) == EUExConstants.Constant_CallbackDataType_Text)
                 {
@@ -477,8 +475,7 @@ namespace TelmeTia.EUEx
                     }
                 }
 
-                str = stringBuilder.ToString();
-                return Encoding.UTF8.GetBytes(str);
+                return Encoding.UTF8.GetBytes(stringBuilder.ToString());
             }
             catch (Exception)
             {
