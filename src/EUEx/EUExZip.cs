@@ -218,8 +218,7 @@ namespace TelmeTia.EUEx
                         await entryStream.WriteAsync(buffer, 0, buffer.Length);
                     }
                 }
-                byte[] buff = m.ToArray();
-                return buff;
+                return m.ToArray();
             }
         }
 
@@ -233,8 +232,7 @@ namespace TelmeTia.EUEx
                 {
                     await AddZipFolderToEntry(zipArchive, folder, "");
                 }
-                byte[] buff = m.ToArray();
-                return buff;
+                return m.ToArray();
             }
         }
 
