@@ -125,7 +125,7 @@ namespace TelmeTia.EUEx
                     if (response.StatusCode == 200)
                     {
                         //callbackDownload
-                        object[] obj = new object[] { strOpCode, dic[strOpCode].Download.Progress.TotalBytesToReceive, 100, 1 };
+                        object[] obj = new object[] { strOpCode, dic[strOpCode].Download.Progress.TotalBytesToReceive, 100, EUExConstants.Constant_FinishDownload };
                         ScriptCallback callbackDownload = new ScriptCallback(StatusON, obj, false);
                         DispatchEUExCallback(callbackDownload);
                     }
@@ -155,7 +155,7 @@ namespace TelmeTia.EUEx
                 if (kvp.Value.Download != null && kvp.Value.Download.Equals(download))
                 {
                     //callbackDownload
-                    object[] obj = new object[] { kvp.Value.OpCode, download.Progress.TotalBytesToReceive, percent, 0 };
+                    object[] obj = new object[] { kvp.Value.OpCode, download.Progress.TotalBytesToReceive, percent, EUExConstants.Constant_Downloading };
                     ScriptCallback callbackDownload = new ScriptCallback(StatusON, obj, false);
                     DispatchEUExCallback(callbackDownload);
                 }
