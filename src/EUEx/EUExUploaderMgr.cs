@@ -146,8 +146,9 @@ namespace TelmeTia.EUEx
                 if (response.StatusCode >= 200 && response.StatusCode < 300)
                 {
                     // The completion payload reports TotalBytesToSend, the file size, as the
-                    // progress reports do. Percent is fixed at 100 and the final flag is 1.
-                    object[] result = { opCode, dic[opCode].Upload.Progress.TotalBytesToSend, 100, dic[opCode].TargetAddress, 1 };
+                    // progress reports do. Percent is fixed at 100 and the final flag is the
+                    // finish status.
+                    object[] result = { opCode, dic[opCode].Upload.Progress.TotalBytesToSend, 100, dic[opCode].TargetAddress, EUExConstants.Constant_FinishUpload };
                     ScriptCallback obj = new ScriptCallback(StatusON, result, false);
                     DispatchEUExCallback(obj);
                 }
@@ -189,8 +190,9 @@ namespace TelmeTia.EUEx
             {
                 if (kv.Value.Upload != null && kv.Value.Upload.Equals(upload))
                 {
-                    // The last value 0 marks an in-progress report, as opposed to 1 on completion.
-                    callback = new ScriptCallback(StatusON, new object[]{kv.Value.OpCode, progress.TotalBytesToSend, percentToComplete, kv.Value.TargetAddress, 0}, false);
+                    // The last value marks an in-progress report, as opposed to the finish status
+                    // on completion.
+                    callback = new ScriptCallback(StatusON, new object[]{kv.Value.OpCode, progress.TotalBytesToSend, percentToComplete, kv.Value.TargetAddress, EUExConstants.Constant_Uploading}, false);
                     DispatchEUExCallback(callback);
                 }
             }
