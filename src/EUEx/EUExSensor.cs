@@ -163,9 +163,9 @@ namespace TelmeTia.EUEx
                 accelerometer.ReadingChanged -= accelerometerChanged;
                 accelerometer.ReadingChanged += accelerometerChanged = (sender, args) =>
                 {
-                    AccelerometerReading tmpReading = args.Reading;
-                    Object[] args2 = new Object[] { tmpReading.AccelerationX, tmpReading.AccelerationY, tmpReading.AccelerationZ };
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.AccelerometerCB, args2, false);
+                    AccelerometerReading reading = args.Reading;
+                    Object[] values = new Object[] { reading.AccelerationX, reading.AccelerationY, reading.AccelerationZ };
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.AccelerometerCB, values, false);
                     DispatchEUExCallback(cb);
                 };
             }
@@ -185,9 +185,9 @@ namespace TelmeTia.EUEx
                 {
                     // Only X, Y and Z of the quaternion are sent; the W component is dropped, so
                     // the page receives three values, not a full rotation.
-                    SensorQuaternion tmpReading = args.Reading.Quaternion;
-                    Object[] args2 = new Object[] { tmpReading.X, tmpReading.Y, tmpReading.Z };
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.OrientationCB, args2, false);
+                    SensorQuaternion reading = args.Reading.Quaternion;
+                    Object[] values = new Object[] { reading.X, reading.Y, reading.Z };
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.OrientationCB, values, false);
                     DispatchEUExCallback(cb);
                 };
             }
@@ -207,9 +207,9 @@ namespace TelmeTia.EUEx
                 inclinometer.ReadingChanged -= inclinometerChanged;
                 inclinometer.ReadingChanged += inclinometerChanged = (sender, args) =>
                 {
-                    InclinometerReading tmpReading = args.Reading;
-                    Object[] args2 = new Object[] { tmpReading.PitchDegrees, tmpReading.RollDegrees, tmpReading.YawDegrees };
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.MagneticCB, args2, false);
+                    InclinometerReading reading = args.Reading;
+                    Object[] values = new Object[] { reading.PitchDegrees, reading.RollDegrees, reading.YawDegrees };
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.MagneticCB, values, false);
                     DispatchEUExCallback(cb);
                 };
             }
@@ -239,10 +239,10 @@ namespace TelmeTia.EUEx
                 lightSensor.ReadingChanged -= lightChanged;
                 lightSensor.ReadingChanged += lightChanged = (sender, args) =>
                 {
-                    LightSensorReading tmpReading = args.Reading;
+                    LightSensorReading reading = args.Reading;
                     // Illuminance is rounded to a whole number of lux before it is sent, e.g.
                     // 312.6 becomes 313.
-                    ScriptCallback cb = new ScriptCallback(EUExSensor.LightCB, new Object[] { Convert.ToInt32(tmpReading.IlluminanceInLux) }, false);
+                    ScriptCallback cb = new ScriptCallback(EUExSensor.LightCB, new Object[] { Convert.ToInt32(reading.IlluminanceInLux) }, false);
                     DispatchEUExCallback(cb);
                 };
             }
