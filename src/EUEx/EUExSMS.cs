@@ -74,9 +74,9 @@ namespace TelmeTia.EUEx
             }
             catch
             {
-                Object[] tmpArgs = { "SMS", EUExErrCode.ERRCODE_1180108, EUExErrCode.ERRCODE_DESCRIPT_1180108 };
-                ScriptCallback tmpCb = new ScriptCallback(EUExSMS.ErrorCB, tmpArgs, false);
-                DispatchEUExCallback(tmpCb);
+                Object[] args = { "SMS", EUExErrCode.ERRCODE_1180108, EUExErrCode.ERRCODE_DESCRIPT_1180108 };
+                ScriptCallback cb = new ScriptCallback(EUExSMS.ErrorCB, args, false);
+                DispatchEUExCallback(cb);
                 return;
             }
             // Set before each send, so that on failure the error callback names the recipient
@@ -108,15 +108,15 @@ namespace TelmeTia.EUEx
 
                 // Success is reported once for the whole batch, as int 1 with an empty first
                 // argument.
-                Object[] tmpArgs = { "", EUExConstants.Constant_CallbackDataType_Int, 1 };
-                ScriptCallback tmpCb = new ScriptCallback(EUExSMS.SendCB, tmpArgs, false);
-                DispatchEUExCallback(tmpCb);
+                Object[] args = { "", EUExConstants.Constant_CallbackDataType_Int, 1 };
+                ScriptCallback cb = new ScriptCallback(EUExSMS.SendCB, args, false);
+                DispatchEUExCallback(cb);
             }
             catch
             {
-                Object[] tmpArgs = { failedRecipient, EUExErrCode.ERRCODE_1180201, EUExErrCode.ERRCODE_DESCRIPT_1180201 };
-                ScriptCallback tmpCb = new ScriptCallback(EUExSMS.ErrorCB, tmpArgs, false);
-                DispatchEUExCallback(tmpCb);
+                Object[] args = { failedRecipient, EUExErrCode.ERRCODE_1180201, EUExErrCode.ERRCODE_DESCRIPT_1180201 };
+                ScriptCallback cb = new ScriptCallback(EUExSMS.ErrorCB, args, false);
+                DispatchEUExCallback(cb);
                 smsDevice = null;
                 return;
             }
