@@ -507,8 +507,8 @@ namespace TelmeTia.EUEx
                 //文件的实际物理位置
                 string actualPath = FileSystem.GetActualPath(fullName);
                 //判断文件是否存在
-                bool ret = await FileSystem.isFileExitByPath(actualPath);
-                if (ret)
+                bool fileExists = await FileSystem.isFileExitByPath(actualPath);
+                if (fileExists)
                 {
                     //根据文件路径获取文件对象
                     StorageFile file = await StorageFile.GetFileFromPathAsync(actualPath);
@@ -527,14 +527,14 @@ namespace TelmeTia.EUEx
                         string readStr = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
                         //将字符串组成CookieCollection集合
-                        string[] str = readStr.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string line in str)
+                        string[] lines = readStr.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string line in lines)
                         {
-                            string[] strArr = line.Split(";".ToCharArray());
-                            DateTime datetime = DateTime.Parse(strArr[4]);
+                            string[] fields = line.Split(";".ToCharArray());
+                            DateTime datetime = DateTime.Parse(fields[4]);
                             Cookie cookie = new Cookie();
                             cookie.Discard = false;
-                            cookie.Domain = strArr[0];
+                            cookie.Domain = fields[0];
 
                             //Cookie过期判断
                             if ((datetime.CompareTo(DateTime.Now)<0))
@@ -546,11 +546,11 @@ namespace TelmeTia.EUEx
                                 cookie.Expired = false;
                             }
                             cookie.HttpOnly = true;
-                            cookie.Path = strArr[1];
-                            cookie.Name = strArr[2];
-                            cookie.Value = strArr[3];
+                            cookie.Path = fields[1];
+                            cookie.Name = fields[2];
+                            cookie.Value = fields[3];
                             cookie.Expires = datetime;
-                            cookie.Secure = Boolean.Parse(strArr[5]);
+                            cookie.Secure = Boolean.Parse(fields[5]);
 
                             //将cookie添加到collection中
                             collection.Add(cookie);
