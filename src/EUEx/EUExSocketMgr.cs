@@ -472,17 +472,17 @@ namespace TelmeTia.EUEx
 
                     if (socketInfo.DataType.Equals("1"))
                     {
-                        List<Byte> arrayList = new List<Byte>();
+                        List<Byte> byteList = new List<Byte>();
                         // Only whole groups of eight digits are converted, so a length that is not
                         // a multiple of eight drops the trailing digits; "0000000101" sends the
                         // single byte 1. A character other than 0 or 1 throws, and the send is
                         // abandoned with a failure callback.
                         for (int i = 0; i < inStrData.Length / 8; i++)
                         {
-                            var bytes = Convert.ToByte(inStrData.Substring(i * 8, 8), 2);
-                            arrayList.Add(bytes);
+                            var value = Convert.ToByte(inStrData.Substring(i * 8, 8), 2);
+                            byteList.Add(value);
                         }
-                        valueBuffer = arrayList.ToArray();
+                        valueBuffer = byteList.ToArray();
                     }
                     else
                     {
