@@ -208,8 +208,8 @@ namespace TelmeTia.EUEx
                 {
                     // The whole file is buffered in memory before it is written into the single
                     // entry named after the file.
-                    IBuffer stream = await FileIO.ReadBufferAsync(file);
-                    byte[] buffer = stream.ToArray();
+                    IBuffer fileBuffer = await FileIO.ReadBufferAsync(file);
+                    byte[] buffer = fileBuffer.ToArray();
                     // The entry has only the file name, so extracting it gives one file at the
                     // destination root.
                     ZipArchiveEntry entry = archive.CreateEntry(file.Name);
@@ -249,12 +249,12 @@ namespace TelmeTia.EUEx
             {// 压缩文件
                 // Each file is read fully into memory; the archive also grows in the MemoryStream
                 // until ZipFolder returns.
-                IBuffer sFileStream = await FileIO.ReadBufferAsync(fileinfo);
-                byte[] bytesin = sFileStream.ToArray();
+                IBuffer fileBuffer = await FileIO.ReadBufferAsync(fileinfo);
+                byte[] buffer = fileBuffer.ToArray();
                 ZipArchiveEntry entry = zipArchive.CreateEntry(entryPrefix + fileinfo.Name);
                 using (Stream entryStream = entry.Open())
                 {
-                    await entryStream.WriteAsync(bytesin, 0, bytesin.Length);
+                    await entryStream.WriteAsync(buffer, 0, buffer.Length);
                 }
             }
             IReadOnlyList<StorageFolder> folders = await folder.GetFoldersAsync();// 压缩文件夹
@@ -271,8 +271,8 @@ namespace TelmeTia.EUEx
         private async Task UnZipFile(StorageFile file, StorageFolder folder)
         {
             // The whole archive is loaded into memory before it is read.
-            IBuffer stream = await FileIO.ReadBufferAsync(file);
-            byte[] buffer = stream.ToArray();
+            IBuffer fileBuffer = await FileIO.ReadBufferAsync(file);
+            byte[] buffer = fileBuffer.ToArray();
             using (MemoryStream m = new MemoryStream(buffer))
             {
                 using (ZipArchive archive = new ZipArchive(m, ZipArchiveMode.Read))
