@@ -260,7 +260,7 @@ namespace TelmeTia.EUEx
                     // Disposing the StreamSocket in closeSocket makes this blocking read throw,
                     // which ends the loop through the empty catch.
                     Stream streamIn = socketInfo.SSocket.InputStream.AsStreamForRead(1024 * 2);
-                    byte[] reciveBuffer = new byte[1024 * 2];
+                    byte[] receiveBuffer = new byte[1024 * 2];
                     // One decoder for the whole stream keeps a UTF-8 character split between two
                     // reads whole.
                     Decoder decoder = Encoding.UTF8.GetDecoder();
@@ -269,7 +269,7 @@ namespace TelmeTia.EUEx
                     {
                         // A zero-length read means the remote side closed the stream, so the loop
                         // ends and the work item completes.
-                        int len = streamIn.Read(reciveBuffer, 0, reciveBuffer.Length);
+                        int len = streamIn.Read(receiveBuffer, 0, receiveBuffer.Length);
                         if (len == 0)
                         {
                             return;
@@ -284,7 +284,7 @@ namespace TelmeTia.EUEx
                             StringBuilder sb = new StringBuilder();
                             for (int i = 0; i < len; i++)
                             {
-                                var str = Convert.ToString(reciveBuffer[i], 2);
+                                var str = Convert.ToString(receiveBuffer[i], 2);
                                 sb.Append(str.PadLeft(8, '0'));
 
                             }
@@ -292,8 +292,8 @@ namespace TelmeTia.EUEx
                         }
                         else
                         {
-                            char[] chars = new char[decoder.GetCharCount(reciveBuffer, 0, len)];
-                            decoder.GetChars(reciveBuffer, 0, len, chars, 0);
+                            char[] chars = new char[decoder.GetCharCount(receiveBuffer, 0, len)];
+                            decoder.GetChars(receiveBuffer, 0, len, chars, 0);
                             data = new string(chars);
                         }
 
@@ -472,17 +472,17 @@ namespace TelmeTia.EUEx
 
                     if (socketInfo.DataType.Equals("1"))
                     {
-                        List<Byte> arrayList = new List<Byte>();
+                        List<Byte> byteList = new List<Byte>();
                         // Only whole groups of eight digits are converted, so a length that is not
                         // a multiple of eight drops the trailing digits; "0000000101" sends the
                         // single byte 1. A character other than 0 or 1 throws, and the send is
                         // abandoned with a failure callback.
                         for (int i = 0; i < inStrData.Length / 8; i++)
                         {
-                            var bytes = Convert.ToByte(inStrData.Substring(i * 8, 8), 2);
-                            arrayList.Add(bytes);
+                            var value = Convert.ToByte(inStrData.Substring(i * 8, 8), 2);
+                            byteList.Add(value);
                         }
-                        valueBuffer = arrayList.ToArray();
+                        valueBuffer = byteList.ToArray();
                     }
                     else
                     {

@@ -116,9 +116,9 @@ namespace TelmeTia.EUEx
 
         }
 
-        public void setHeaders(string inParaeters)
+        public void setHeaders(string inParameters)
         {
-            string[] data = GetParameters(inParaeters);
+            string[] data = GetParameters(inParameters);
             //请求的ID
             string id;
             //json字符串
@@ -423,8 +423,6 @@ namespace TelmeTia.EUEx
             StringBuilder stringBuilder = new StringBuilder();
             try
             {
-                string str;
-
                 //客户端携带数据类型为CONSTANT_TYPE_TEXT
                 if (Convert.ToInt32(type) == EUExConstants.Constant_CallbackDataType_Text)
                 {
@@ -446,8 +444,8 @@ namespace TelmeTia.EUEx
                     IRandomAccessStream accessStream = await file.OpenAsync(Windows.Storage.FileAccessMode.Read);
 
                     using (accessStream)
-                    using (IInputStream outstream = accessStream.GetInputStreamAt(0))
-                    using (DataReader read = new DataReader(outstream))
+                    using (IInputStream inputStream = accessStream.GetInputStreamAt(0))
+                    using (DataReader read = new DataReader(inputStream))
                     {
                         read.UnicodeEncoding = Windows.Storage.Streams.UnicodeEncoding.Utf8;
                         await read.LoadAsync((uint)accessStream.Size);
@@ -477,8 +475,7 @@ namespace TelmeTia.EUEx
                     }
                 }
 
-                str = stringBuilder.ToString();
-                return Encoding.UTF8.GetBytes(str);
+                return Encoding.UTF8.GetBytes(stringBuilder.ToString());
             }
             catch (Exception)
             {
@@ -510,8 +507,8 @@ namespace TelmeTia.EUEx
                 //文件的实际物理位置
                 string actualPath = FileSystem.GetActualPath(fullName);
                 //判断文件是否存在
-                bool ret = await FileSystem.isFileExitByPath(actualPath);
-                if (ret)
+                bool fileExists = await FileSystem.isFileExitByPath(actualPath);
+                if (fileExists)
                 {
                     //根据文件路径获取文件对象
                     StorageFile file = await StorageFile.GetFileFromPathAsync(actualPath);
@@ -530,14 +527,14 @@ namespace TelmeTia.EUEx
                         string readStr = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
                         //将字符串组成CookieCollection集合
-                        string[] str = readStr.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                        foreach (string line in str)
+                        string[] lines = readStr.Split("\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                        foreach (string line in lines)
                         {
-                            string[] strArr = line.Split(";".ToCharArray());
-                            DateTime datetime = DateTime.Parse(strArr[4]);
+                            string[] fields = line.Split(";".ToCharArray());
+                            DateTime datetime = DateTime.Parse(fields[4]);
                             Cookie cookie = new Cookie();
                             cookie.Discard = false;
-                            cookie.Domain = strArr[0];
+                            cookie.Domain = fields[0];
 
                             //Cookie过期判断
                             if ((datetime.CompareTo(DateTime.Now)<0))
@@ -549,11 +546,11 @@ namespace TelmeTia.EUEx
                                 cookie.Expired = false;
                             }
                             cookie.HttpOnly = true;
-                            cookie.Path = strArr[1];
-                            cookie.Name = strArr[2];
-                            cookie.Value = strArr[3];
+                            cookie.Path = fields[1];
+                            cookie.Name = fields[2];
+                            cookie.Value = fields[3];
                             cookie.Expires = datetime;
-                            cookie.Secure = Boolean.Parse(strArr[5]);
+                            cookie.Secure = Boolean.Parse(fields[5]);
 
                             //将cookie添加到collection中
                             collection.Add(cookie);
