@@ -15,7 +15,7 @@ namespace TelmeTia.Engineer
     public class EventWidgetStarted : EventArgs
     {
         public int Result;
-        public EventWidgetStarted(int reslut) { this.Result = reslut; }
+        public EventWidgetStarted(int result) { this.Result = result; }
     }
 
     /// <summary>
@@ -35,9 +35,9 @@ namespace TelmeTia.Engineer
     {
         public bool flag;
         public XElement result;
-        public EventCheckUpdateArgs(bool suceess, XElement e)
+        public EventCheckUpdateArgs(bool success, XElement e)
         {
-            flag = suceess;
+            flag = success;
             result = e;
         }
 
