@@ -122,11 +122,11 @@ namespace TelmeTia.Engineer
         /// </summary>
         private async void timer_Tick(object sender, object e)
         {
-            await ad.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, this.cy);
+            await ad.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, this.ToggleVisibility);
         }
 
 
-        private void cy() {
+        private void ToggleVisibility() {
             if (this.ad.Visibility == Visibility.Visible)
             {
                 this.ad.Visibility = Visibility.Collapsed;
