@@ -89,7 +89,7 @@ namespace TelmeTia.Engineer
         /// </summary>
         private async void InvokeScriptCallback(ScriptCallback script)
         {
-            DispatchedHandler DH = null;
+            DispatchedHandler handler = null;
             if (script == null)
             {
                 throw new ArgumentNullException("script");
@@ -116,8 +116,8 @@ namespace TelmeTia.Engineer
             else
             {
                 // run on UI thread
-                if (DH == null)
-                   DH = delegate()
+                if (handler == null)
+                   handler = delegate()
                    {
                        try
                        {
@@ -128,7 +128,7 @@ namespace TelmeTia.Engineer
                            // swallow all the exception to prevent from it crashing
                        }
                    };
-                await webBrowser.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, DH);
+                await webBrowser.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, handler);
             }
         }
 
@@ -144,7 +144,7 @@ namespace TelmeTia.Engineer
             return null;
         }
 
-        private string GetAssemblyPathByServer(string name)
+        private string GetAssemblyPathByService(string name)
         {
             string modelDirectory = @"./Models";
             // "xyzFoo" gives ./Models/FooPlugin/lib/xyzFoo.
