@@ -55,7 +55,7 @@ namespace TelmeTia.Engineer
         private EWidget parentWidget;
         private string inInfo;
         private string inForResult;
-        private int inAnimiId;
+        private int inAnimId;
         private int inAnimDuration;
         private string inResultInfo;
         private bool _isMainWidget = false;
@@ -400,7 +400,7 @@ namespace TelmeTia.Engineer
             if (!this.isMainWidget)
             {
 				//其他widget 启动后 启动动画
-                AnimalHelper.start(this.parentWidget.windowsHistory.GetCurrent(), control.window, this.inAnimiId, this.inAnimDuration, widgetOpenCallback);
+                AnimalHelper.start(this.parentWidget.windowsHistory.GetCurrent(), control.window, this.inAnimId, this.inAnimDuration, widgetOpenCallback);
 			}
             else
             {
@@ -432,12 +432,12 @@ namespace TelmeTia.Engineer
             newWin.widget.widgetRootVisual.Visibility = Windows.UI.Xaml.Visibility.Visible;
         }
 
-        public void SetWidgetStartInfo(string info, string forResult, string animiId, string animDuration)
+        public void SetWidgetStartInfo(string info, string forResult, string animId, string animDuration)
         {
             // A missing or non-numeric animation id or duration falls back to 0.
-            if (!int.TryParse(animiId, out this.inAnimiId))
+            if (!int.TryParse(animId, out this.inAnimId))
             {
-                this.inAnimiId = 0;
+                this.inAnimId = 0;
             }
 
             if (!int.TryParse(animDuration, out this.inAnimDuration))
@@ -473,7 +473,7 @@ namespace TelmeTia.Engineer
             this.parentWidget = null;
             this.inInfo = null;
             this.inForResult = null;
-            this.inAnimiId = 0;
+            this.inAnimId = 0;
             this.inAnimDuration = 0;
             this.inResultInfo = null;
         }
@@ -483,7 +483,7 @@ namespace TelmeTia.Engineer
             // The close animation runs from this widget's current window back to the opener's
             // current window. It reuses the animation id and duration given at open, then calls
             // widgetCloseCallback.
-            AnimalHelper.start(this.windowsHistory.GetCurrent(), this.parentWidget.windowsHistory.GetCurrent(), this.inAnimiId, this.inAnimDuration, widgetCloseCallback);
+            AnimalHelper.start(this.windowsHistory.GetCurrent(), this.parentWidget.windowsHistory.GetCurrent(), this.inAnimId, this.inAnimDuration, widgetCloseCallback);
         }
 
         public void FinishCurrentWidget(string resultInfo)
