@@ -253,22 +253,22 @@ namespace TelmeTia.Engineer
         /// </summary>
         public string GetHomePage()
         {
-            string indexup;
+            string homeIndex;
             if ((indexUrl == "#") || string.IsNullOrWhiteSpace(indexUrl))
             {
-                indexup = "index.html";
+                homeIndex = "index.html";
             }
             else
             {
-                indexup = indexUrl;
+                homeIndex = indexUrl;
             }
 
-            if (indexup.Contains(":/") || indexup.Contains(":\\"))
+            if (homeIndex.Contains(":/") || homeIndex.Contains(":\\"))
             {
-                return indexup;
+                return homeIndex;
             }
 
-            return this.widgetPath + indexup;
+            return this.widgetPath + homeIndex;
         }
                
         public void SetMySpaceButtonVisual(bool flag)
@@ -331,25 +331,25 @@ namespace TelmeTia.Engineer
 
                 if (!string.IsNullOrWhiteSpace(this.appId))
                 {
-                    string path1 = Path.Combine("apps/", this.appId);
-                    FileSystem.CreateDir(path1);
+                    string appPath = Path.Combine("apps/", this.appId);
+                    FileSystem.CreateDir(appPath);
 
-                    string path2 = Path.Combine(path1, ISO_WIDGET_PHOTO_DIR);
-                    FileSystem.CreateDir(path2);
+                    string photoPath = Path.Combine(appPath, ISO_WIDGET_PHOTO_DIR);
+                    FileSystem.CreateDir(photoPath);
 
-                    string path3 = Path.Combine(path1, ISO_WIDGET_AUDIO_DIR);
-                    FileSystem.CreateDir(path3);
+                    string audioPath = Path.Combine(appPath, ISO_WIDGET_AUDIO_DIR);
+                    FileSystem.CreateDir(audioPath);
 
-                    string path4 = Path.Combine(path1, ISO_WIDGET_VIDEO_DIR);
-                    FileSystem.CreateDir(path4);
+                    string videoPath = Path.Combine(appPath, ISO_WIDGET_VIDEO_DIR);
+                    FileSystem.CreateDir(videoPath);
 
-                    string path5 = Path.Combine(path1, ISO_WIDGET_DATA_DIR);
-                    FileSystem.CreateDir(path5);
+                    string dataPath = Path.Combine(appPath, ISO_WIDGET_DATA_DIR);
+                    FileSystem.CreateDir(dataPath);
 
                     if (isMainWidget)
                     {
-                        string path6 = Path.Combine(path1, ISO_WIDGET_MYSPACE_DIR);
-                        FileSystem.CreateDir(path6);
+                        string mySpacePath = Path.Combine(appPath, ISO_WIDGET_MYSPACE_DIR);
+                        FileSystem.CreateDir(mySpacePath);
                     }
                 }
             }
