@@ -57,8 +57,6 @@ namespace TelmeTia.Engineer
                 FileSystem.CreateDir("widgets/");
                 FileSystem.CreateDir("box/");                
 
-                bool isdev = IsDevelopVersion;
-
                 EWidgetsMgr.APP_BASE_DIR = "ms-appx:///widget/";
 
                 widgetsMgr = new EWidgetsMgr(this);
@@ -126,8 +124,6 @@ namespace TelmeTia.Engineer
                 if(this.SetRootVisual(root)==false)
                     return 0;
                 
-                bool isdev1 = IsDevelopVersion;
-
                 // 启动主widget
                 if (this.widgetsMgr != null)
                 {
@@ -248,10 +244,9 @@ namespace TelmeTia.Engineer
             {
                 // Looks up by the name given in SetRootVisual, which only resolves if that name is
                 // registered in the page's name scope.
-                Grid intial = rootPage.FindName("WidgetRoot") as Grid;
-                return intial;
+                return rootPage.FindName("WidgetRoot") as Grid;
             }
-            return null; ;
+            return null;
         }
     }
 }
