@@ -297,8 +297,7 @@ namespace TelmeTia.Engineer
                 this.widgetRootVisual = new WidgetControl(this);
                 this.widgetRootVisual.HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Stretch;
                 this.widgetRootVisual.VerticalAlignment = Windows.UI.Xaml.VerticalAlignment.Stretch;
-                Thickness t = new Thickness(0, 0, 0, 0);
-                this.widgetRootVisual.Margin = t;
+                this.widgetRootVisual.Margin = new Thickness(0, 0, 0, 0);
                 this.widgetRootVisual.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
                 widgetVisual.Children.Add(this.widgetRootVisual);
 

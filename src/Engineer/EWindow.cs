@@ -147,8 +147,7 @@ namespace TelmeTia.Engineer
             winControl.Name = winName;
             winControl.HorizontalAlignment = HorizontalAlignment.Stretch;
             winControl.VerticalAlignment = VerticalAlignment.Stretch;
-            Thickness t = new Thickness(0, 0, 0, 0);
-            winControl.Margin = t;
+            winControl.Margin = new Thickness(0, 0, 0, 0);
             winControl.Visibility = Visibility.Collapsed;
 
             wins.Children.Add(winControl);
@@ -168,9 +167,7 @@ namespace TelmeTia.Engineer
                 return null;
             }
 
-            Grid gr = popOverControl.GetView(WINDOW_VIEW_NAME);
-
-            return gr;
+            return popOverControl.GetView(WINDOW_VIEW_NAME);
         }
 
         /// <summary>
