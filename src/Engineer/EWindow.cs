@@ -102,16 +102,16 @@ namespace TelmeTia.Engineer
         /// </summary>
         public void openWithParams(String wndName, int dataType, String data)
         {
-            EWindow nextWindowLocationIfOld = widget.windowsHistory.GetWindowByName(wndName);
-            if ((nextWindowLocationIfOld != null) && (openParams.flag & EUExConstants.Constant_UexWindowFlag_Reload) == EUExConstants.Constant_UexWindowFlag_Reload)
+            EWindow existingWindow = widget.windowsHistory.GetWindowByName(wndName);
+            if ((existingWindow != null) && (openParams.flag & EUExConstants.Constant_UexWindowFlag_Reload) == EUExConstants.Constant_UexWindowFlag_Reload)
             {
-                widget.windowsHistory.winHistory.Remove(nextWindowLocationIfOld);
+                widget.windowsHistory.winHistory.Remove(existingWindow);
                 var panel = widget.windowsVisual as Grid;
-                panel.Children.Remove(nextWindowLocationIfOld.windowRootControl);
+                panel.Children.Remove(existingWindow.windowRootControl);
             }
 
-            var o = widget.widgetRootVisual;
-            var windows = o.FindName("windows") as Grid;
+            var widgetRoot = widget.widgetRootVisual;
+            var windows = widgetRoot.FindName("windows") as Grid;
             
             var win = SetWindowDisplayComponents(windows, wndName);
 
