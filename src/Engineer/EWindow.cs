@@ -225,11 +225,11 @@ namespace TelmeTia.Engineer
         /// </summary>
         public void close(FrameControl control, int aniId, int aniDuration)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 control.window.ClosePopOver(null, control.Name);
             }
-            else if (control.controlArgs.type == -2)
+            else if (control.controlArgs.type == Parameters.FrameControl_Type_AD)
             {
             }
             else
@@ -522,7 +522,7 @@ namespace TelmeTia.Engineer
         /// </summary>
         public void BringToFront(FrameControl control)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 // bring popover to front
                 popOverControl.BringToFront(control);
@@ -531,7 +531,7 @@ namespace TelmeTia.Engineer
 
         public void SendToBack(FrameControl control)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 // send popover to back
                 popOverControl.SendToBack(control);
@@ -540,7 +540,7 @@ namespace TelmeTia.Engineer
 
         public void InsertAbove(FrameControl control, String inName)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 popOverControl.InsertAbove(control, inName);
             }
@@ -548,7 +548,7 @@ namespace TelmeTia.Engineer
 
         public void InsertBelow(FrameControl control, String inName)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 popOverControl.InsertBelow(control, inName);
             }

@@ -512,11 +512,11 @@ namespace TelmeTia.Engineer.WindowControl
                         // Type -1 forwards each loaded address to the parent control's OAuth
                         // handler. Type -2 rewires links that start with http so a click opens
                         // them through openAdBrowser.
-                        if (controlArgs.type == -1)
+                        if (controlArgs.type == Parameters.FrameControl_Type_PopOver)
                         {
                             parentControl.OAuthCallback(parentControl.controlArgs.name, Browser.Source.ToString());
                         }
-                        else if (controlArgs.type == -2)
+                        else if (controlArgs.type == Parameters.FrameControl_Type_AD)
                         {
                             try
                             {

@@ -49,7 +49,7 @@ namespace TelmeTia.Engineer.WindowControl
             view.Width = PhoneInfo.GetPhoneScreenWidth();
 
             //创建normal类型窗口
-            mainFrame = new FrameControl(eWindow, param, 0);
+            mainFrame = new FrameControl(eWindow, param, WINDOW_TYPE_MAIN);
             mainFrame.HorizontalAlignment = HorizontalAlignment.Stretch;
             mainFrame.VerticalAlignment = VerticalAlignment.Stretch;
             mainFrame.Margin = new Windows.UI.Xaml.Thickness(0, 0, 0, 0);
