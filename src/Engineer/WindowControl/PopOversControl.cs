@@ -80,7 +80,7 @@ namespace TelmeTia.Engineer.WindowControl
             popOverList.Add(newPopOver);
 
             //预加载popover
-            if (((window.openParams.flag & EUExConstants.Constant_UexWindowFlag_PreOpen) == EUExConstants.Constant_UexWindowFlag_PreOpen) && window.IsPreOpening == 1)
+            if (((window.openParams.flag & EUExConstants.Constant_UexWindowFlag_PreOpen) == EUExConstants.Constant_UexWindowFlag_PreOpen) && window.IsPreOpening == EWindow.PreOpening_OnGoing)
             {
                 newPopOver.Visibility = Visibility.Collapsed;
                 preOpenDict.Add(newPopOver, false);
@@ -107,7 +107,7 @@ namespace TelmeTia.Engineer.WindowControl
                     preOpenDict[control] = true;
                 }
                 //当全部加载完成
-                if (window.IsPreOpening == 2)
+                if (window.IsPreOpening == EWindow.PreOpening_Finish)
                 {
                     foreach (KeyValuePair<FrameControl, bool> keyPair in preOpenDict)
                     {
@@ -124,7 +124,7 @@ namespace TelmeTia.Engineer.WindowControl
                     // empty dictionary.
                     preOpenDict.Clear();
                     preLoadFinishCb();
-                    window.IsPreOpening = 0;
+                    window.IsPreOpening = EWindow.PreOpening_None;
                 }
             }
         }
