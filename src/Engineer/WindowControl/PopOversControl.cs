@@ -252,24 +252,24 @@ namespace TelmeTia.Engineer.WindowControl
         //将popover插入此popover之上
         public void InsertAbove(FrameControl control, string inName) 
         {
-            FrameControl Another = null;
-            int AnotherInde = -1;
-            int ControlIndex = -1;
+            FrameControl target = null;
+            int targetIndex = -1;
+            int controlIndex = -1;
             for (int i = 0; i < popOverList.Count; i++)
             {
                 if (control == popOverList[i])
                 {
-                    ControlIndex = i;
+                    controlIndex = i;
                 }
                 if (inName == popOverList[i].Name)
                 {
-                    Another = popOverList[i];
-                    AnotherInde = i;
+                    target = popOverList[i];
+                    targetIndex = i;
                 }
             }
             // Both the moving popover and the named target must be in the list; otherwise nothing
             // changes.
-            if (control == null || Another == null || ControlIndex == -1 || AnotherInde == -1) 
+            if (control == null || target == null || controlIndex == -1 || targetIndex == -1) 
             {
                 return;
             }
@@ -280,9 +280,9 @@ namespace TelmeTia.Engineer.WindowControl
             {
                 if (inName == popOverList[i].Name)
                 {
-                    Another = popOverList[i];
-                    AnotherInde = i;
-                    popOverList.Insert(AnotherInde + 1, control);
+                    target = popOverList[i];
+                    targetIndex = i;
+                    popOverList.Insert(targetIndex + 1, control);
                     break;
                 }
             }
@@ -297,22 +297,22 @@ namespace TelmeTia.Engineer.WindowControl
         //将popover插入此popover之下
         public void InsertBelow(FrameControl control, string inName)
         {
-            FrameControl Another = null;
-            int AnotherInde = -1;
-            int ControlIndex = -1;
+            FrameControl target = null;
+            int targetIndex = -1;
+            int controlIndex = -1;
             for (int i = 0; i < popOverList.Count; i++)
             {
                 if (control == popOverList[i])
                 {
-                    ControlIndex = i;
+                    controlIndex = i;
                 }
                 if (inName == popOverList[i].Name)
                 {
-                    Another = popOverList[i];
-                    AnotherInde = i;
+                    target = popOverList[i];
+                    targetIndex = i;
                 }
             }
-            if (control == null || Another == null || ControlIndex == -1 || AnotherInde == -1)
+            if (control == null || target == null || controlIndex == -1 || targetIndex == -1)
             {
                 return;
             }
@@ -322,9 +322,9 @@ namespace TelmeTia.Engineer.WindowControl
             {
                 if (inName == popOverList[i].Name)
                 {
-                    Another = popOverList[i];
-                    AnotherInde = i;
-                    popOverList.Insert(AnotherInde, control);
+                    target = popOverList[i];
+                    targetIndex = i;
+                    popOverList.Insert(targetIndex, control);
                     break;
                 }
             }
@@ -337,36 +337,36 @@ namespace TelmeTia.Engineer.WindowControl
         //将popover插入另一popover之上
         public void InsertPopoverAbovePopover(FrameControl control, string inNameA, string inNameB)
         {
-            FrameControl NameA = null;
-            int NameAIndex = -1;
-            int NameBIndex = -1;
-            FrameControl NameB = null;
+            FrameControl popoverA = null;
+            int popoverAIndex = -1;
+            int popoverBIndex = -1;
+            FrameControl popoverB = null;
             for (int i = 0; i < popOverList.Count; i++)
             {
                 if (inNameA == popOverList[i].Name)
                 {
-                    NameA = popOverList[i];
-                    NameAIndex = i;
+                    popoverA = popOverList[i];
+                    popoverAIndex = i;
                 }
                 if (inNameB == popOverList[i].Name)
                 {
-                    NameB = popOverList[i];
-                    NameBIndex = i;
+                    popoverB = popOverList[i];
+                    popoverBIndex = i;
                 }
             }
-            if (NameA == null || NameB == null || NameAIndex == -1 || NameBIndex == -1)
+            if (popoverA == null || popoverB == null || popoverAIndex == -1 || popoverBIndex == -1)
             {
                 return;
             }
             // B is searched again after removing A since A's removal may shift B's index.
-            popOverList.Remove(NameA);
+            popOverList.Remove(popoverA);
             for (int i = 0; i < popOverList.Count; i++)
             {
                 if (inNameB == popOverList[i].Name)
                 {
-                    NameB = popOverList[i];
-                    NameBIndex = i;
-                    popOverList.Insert(NameBIndex + 1, NameA);
+                    popoverB = popOverList[i];
+                    popoverBIndex = i;
+                    popOverList.Insert(popoverBIndex + 1, popoverA);
                     break;
                 }
             }
@@ -379,36 +379,36 @@ namespace TelmeTia.Engineer.WindowControl
         //将popover插入另一popover之下
         public void InsertPopoverBelowPopover(FrameControl control, string inNameA, string inNameB)
         {
-            FrameControl NameA = null;
-            int NameAIndex = -1;
-            int NameBIndex = -1;
-            FrameControl NameB = null;
+            FrameControl popoverA = null;
+            int popoverAIndex = -1;
+            int popoverBIndex = -1;
+            FrameControl popoverB = null;
             for (int i = 0; i < popOverList.Count; i++)
             {
                 if (inNameA == popOverList[i].Name)
                 {
-                    NameA = popOverList[i];
-                    NameAIndex = i;
+                    popoverA = popOverList[i];
+                    popoverAIndex = i;
                 }
                 if (inNameB == popOverList[i].Name)
                 {
-                    NameB = popOverList[i];
-                    NameBIndex = i;
+                    popoverB = popOverList[i];
+                    popoverBIndex = i;
                 }
             }
-            if (NameA == null || NameB == null || NameAIndex == -1 || NameBIndex == -1)
+            if (popoverA == null || popoverB == null || popoverAIndex == -1 || popoverBIndex == -1)
             {
                 return;
             }
-            popOverList.Remove(NameA);
+            popOverList.Remove(popoverA);
             for (int i = 0; i < popOverList.Count; i++)
             {
                 if (inNameB == popOverList[i].Name)
                 {
-                    NameB = popOverList[i];
-                    NameBIndex = i;
+                    popoverB = popOverList[i];
+                    popoverBIndex = i;
                     // Inserting at B's index puts A directly below B.
-                    popOverList.Insert(NameBIndex, NameA);
+                    popOverList.Insert(popoverBIndex, popoverA);
                     break;
                 }
             }
