@@ -51,18 +51,18 @@ namespace TelmeTia.Engineer.WindowControl
         {
             controlArgs = new Parameters(parameters);
             window = win;
-            string tmp = controlArgs.url;
+            string address = controlArgs.url;
             // Split rule: "index.html?a=1" gives startUrl "index.html" and UrlParams "a=1". An
             // address with no '?' or ending in '?' is kept whole, and UrlParams stays null.
-            int queryStart = tmp.IndexOf('?');
-            if (queryStart == -1 || tmp.EndsWith("?"))
+            int queryStart = address.IndexOf('?');
+            if (queryStart == -1 || address.EndsWith("?"))
             {
-                startUrl = tmp;
+                startUrl = address;
             }
             else
             {
-                startUrl = tmp.Substring(0, queryStart);
-                UrlParams = tmp.Substring(queryStart + 1);
+                startUrl = address.Substring(0, queryStart);
+                UrlParams = address.Substring(queryStart + 1);
             }
             data = null;
             createBrowser();
@@ -76,19 +76,19 @@ namespace TelmeTia.Engineer.WindowControl
         {
             controlArgs = new Parameters(parameters);
             window = win;
-            string tmp = controlArgs.url;
-            string tmp2 = controlArgs.data;
+            string address = controlArgs.url;
+            string inlineData = controlArgs.data;
             if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Url)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -97,34 +97,34 @@ namespace TelmeTia.Engineer.WindowControl
                 // Inline-data pages have no start address, and UexBrowser_Loaded renders the data
                 // string instead.
                 startUrl = null;
-                data = tmp2;
+                data = inlineData;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_UrlAndData)
             {
                 // URL-and-data pages keep both values, but UexBrowser_Loaded navigates only for
                 // the Url and Data types, so nothing is loaded from here on first show.
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
-                data = tmp2;
+                data = inlineData;
             }
             else {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -139,51 +139,51 @@ namespace TelmeTia.Engineer.WindowControl
         {
             controlArgs = new Parameters(parameters,inType);
             window = win;
-            string tmp = controlArgs.url;
-            string tmp2 = controlArgs.data;
+            string address = controlArgs.url;
+            string inlineData = controlArgs.data;
             if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Url)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Data)
             {
                 startUrl = null;
-                data = tmp2;
+                data = inlineData;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_UrlAndData)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
-                data = tmp2;
+                data = inlineData;
             }
             else {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -194,38 +194,38 @@ namespace TelmeTia.Engineer.WindowControl
         {
             window = win;
             controlArgs = new Parameters(parameters,inType);
-            string tmp = controlArgs.url;
-            string tmp2 = controlArgs.data;
+            string address = controlArgs.url;
+            string inlineData = controlArgs.data;
             if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Url)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?") || tmp.StartsWith("http://") || tmp.StartsWith("https://"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?") || address.StartsWith("http://") || address.StartsWith("https://"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Data)
             {
                 startUrl = null;
-                data = tmp2;
+                data = inlineData;
             }
             else
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
