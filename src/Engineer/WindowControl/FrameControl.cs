@@ -23,14 +23,14 @@ namespace TelmeTia.Engineer.WindowControl
         private string UrlParams;
         public string currentUrl;
         internal Parameters controlArgs;
-        private LoadCompleteCallback df;
+        private LoadCompleteCallback loadCompleteHandler;
         private WebView UexBrowser;
         public string WgtPath = "";
 
         public event LoadCompleteCallback loadCompleteCB
         {
-            add { df += value; }
-            remove { df -= value; }
+            add { loadCompleteHandler += value; }
+            remove { loadCompleteHandler -= value; }
         }
 
         public Grid _LayoutRoot
@@ -289,15 +289,15 @@ namespace TelmeTia.Engineer.WindowControl
         }
 
         /// <summary>
-        /// The load callback fires at most once. Clearing df means a later success or failure on
-        /// the same control reports nothing.
+        /// The load callback fires at most once. Clearing loadCompleteHandler means a later success
+        /// or failure on the same control reports nothing.
         /// </summary>
         private void UexBrowser_NavigationFailed(object sender, WebViewNavigationFailedEventArgs e)
         {
-            if (df != null)
+            if (loadCompleteHandler != null)
             {
-                df(this, EUEx.EUExConstants.Constant_CallbackIntValue_Failed);
-                df = null;
+                loadCompleteHandler(this, EUEx.EUExConstants.Constant_CallbackIntValue_Failed);
+                loadCompleteHandler = null;
             }
         }
 
@@ -551,12 +551,12 @@ namespace TelmeTia.Engineer.WindowControl
                     s += ");";
                     UexBrowser.InvokeScript("eval", new string[] { s });
                 }
-                // Success is reported once. Clearing df means later navigations in the same view
-                // do not call it again.
-                if (df != null)
+                // Success is reported once. Clearing loadCompleteHandler means later navigations in
+                // the same view do not call it again.
+                if (loadCompleteHandler != null)
                 {
-                    df(this, EUEx.EUExConstants.Constant_CallbackIntValue_Success);
-                    df = null;
+                    loadCompleteHandler(this, EUEx.EUExConstants.Constant_CallbackIntValue_Success);
+                    loadCompleteHandler = null;
                 }
             }
             catch (Exception ex)
