@@ -832,13 +832,13 @@ namespace TelmeTia.Engineer.WindowControl
         /// </summary>
         /// <param name="degrees">volume of degrees to rotate</param>
         /// <param name="rotateX">is-X-axis enabled</param>
-        /// <param name="roatateY">is-Y-axis enabled</param>
+        /// <param name="rotateY">is-Y-axis enabled</param>
         /// <param name="rotateZ">is-Z-axis enabled</param>
-        internal void MakeRotate(int degrees, bool rotateX, bool roatateY, bool rotateZ)
+        internal void MakeRotate(int degrees, bool rotateX, bool rotateY, bool rotateZ)
         {
             _degrees = degrees;
             _rotateX = rotateX;
-            _rotateY = roatateY;
+            _rotateY = rotateY;
             _rotateZ = rotateZ;
         }
 
@@ -882,7 +882,7 @@ namespace TelmeTia.Engineer.WindowControl
                     Windows.UI.Xaml.Duration duration = new Windows.UI.Xaml.Duration(TimeSpan.FromMilliseconds(_duration));
                     // Translation, scale and fade take half the duration, using integer division:
                     // 250 gives 125 ms and 251 also gives 125 ms. Rotation uses the full duration.
-                    Windows.UI.Xaml.Duration duration2 = new Windows.UI.Xaml.Duration(TimeSpan.FromMilliseconds(_duration / 2));
+                    Windows.UI.Xaml.Duration halfDuration = new Windows.UI.Xaml.Duration(TimeSpan.FromMilliseconds(_duration / 2));
                     Windows.UI.Xaml.Media.Animation.BeginStoryboard _beginStoryBoard = new BeginStoryboard();
                     _storyBoard = new Storyboard();
                     _storyBoard.RepeatBehavior = new Windows.UI.Xaml.Media.Animation.RepeatBehavior(_repeatBehavior);
@@ -898,45 +898,45 @@ namespace TelmeTia.Engineer.WindowControl
                     {
                         if (_rotateX)
                         {
-                            var rotationAnimation1 = new DoubleAnimation();
-                            rotationAnimation1.Duration = duration;
-                            rotationAnimation1.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation1.To = _degrees;
-                            rotationAnimation1.EasingFunction = easeMode;
-                            Storyboard.SetTarget(rotationAnimation1, Browser);
-                            Storyboard.SetTargetProperty(rotationAnimation1, "(UIElement.Projection).(PlaneProjection.RotationX)");
-                            _storyBoard.Children.Add(rotationAnimation1);
+                            var rotationAnimationX = new DoubleAnimation();
+                            rotationAnimationX.Duration = duration;
+                            rotationAnimationX.FillBehavior = FillBehavior.HoldEnd;
+                            rotationAnimationX.To = _degrees;
+                            rotationAnimationX.EasingFunction = easeMode;
+                            Storyboard.SetTarget(rotationAnimationX, Browser);
+                            Storyboard.SetTargetProperty(rotationAnimationX, "(UIElement.Projection).(PlaneProjection.RotationX)");
+                            _storyBoard.Children.Add(rotationAnimationX);
                         }
 
                         if (_rotateY)
                         {
-                            var rotationAnimation2 = new DoubleAnimation();
-                            rotationAnimation2.Duration = duration;
-                            rotationAnimation2.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation2.To = _degrees;
-                            rotationAnimation2.EasingFunction = easeMode;
-                            Storyboard.SetTarget(rotationAnimation2, Browser);
-                            Storyboard.SetTargetProperty(rotationAnimation2, "(UIElement.Projection).(PlaneProjection.RotationY)");
-                            _storyBoard.Children.Add(rotationAnimation2);
+                            var rotationAnimationY = new DoubleAnimation();
+                            rotationAnimationY.Duration = duration;
+                            rotationAnimationY.FillBehavior = FillBehavior.HoldEnd;
+                            rotationAnimationY.To = _degrees;
+                            rotationAnimationY.EasingFunction = easeMode;
+                            Storyboard.SetTarget(rotationAnimationY, Browser);
+                            Storyboard.SetTargetProperty(rotationAnimationY, "(UIElement.Projection).(PlaneProjection.RotationY)");
+                            _storyBoard.Children.Add(rotationAnimationY);
                         }
 
                         if (_rotateZ)
                         {
-                            var rotationAnimation3 = new DoubleAnimation();
-                            rotationAnimation3.Duration = duration;
-                            rotationAnimation3.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation3.To = _degrees;
-                            rotationAnimation3.EasingFunction = easeMode;
-                            Storyboard.SetTarget(rotationAnimation3, Browser);
-                            Storyboard.SetTargetProperty(rotationAnimation3, "(UIElement.Projection).(PlaneProjection.RotationZ)");
-                            _storyBoard.Children.Add(rotationAnimation3);
+                            var rotationAnimationZ = new DoubleAnimation();
+                            rotationAnimationZ.Duration = duration;
+                            rotationAnimationZ.FillBehavior = FillBehavior.HoldEnd;
+                            rotationAnimationZ.To = _degrees;
+                            rotationAnimationZ.EasingFunction = easeMode;
+                            Storyboard.SetTarget(rotationAnimationZ, Browser);
+                            Storyboard.SetTargetProperty(rotationAnimationZ, "(UIElement.Projection).(PlaneProjection.RotationZ)");
+                            _storyBoard.Children.Add(rotationAnimationZ);
                         }
 
                     }
                     if (_translateX != 0)
                     {
                         var translationAnimationX = new DoubleAnimation();
-                        translationAnimationX.Duration = duration2;
+                        translationAnimationX.Duration = halfDuration;
                         translationAnimationX.FillBehavior = FillBehavior.HoldEnd;
                         translationAnimationX.EasingFunction = easeMode;
                         translationAnimationX.To = _translateX;
@@ -947,7 +947,7 @@ namespace TelmeTia.Engineer.WindowControl
                     if (_translateY != 0)
                     {
                         var translationAnimationY = new DoubleAnimation();
-                        translationAnimationY.Duration = duration2;
+                        translationAnimationY.Duration = halfDuration;
                         translationAnimationY.FillBehavior = FillBehavior.HoldEnd;
                         translationAnimationY.EasingFunction = easeMode;
                         translationAnimationY.To = _translateY;
@@ -962,7 +962,7 @@ namespace TelmeTia.Engineer.WindowControl
                         if (_scaleX != 0)
                         {
                             var scaleAnimationX = new DoubleAnimation();
-                            scaleAnimationX.Duration = duration2;
+                            scaleAnimationX.Duration = halfDuration;
                             scaleAnimationX.FillBehavior = FillBehavior.HoldEnd;
                             scaleAnimationX.To = _scaleX;
                             scaleAnimationX.EasingFunction = easeMode;
@@ -973,7 +973,7 @@ namespace TelmeTia.Engineer.WindowControl
                         if (_scaleY != 0)
                         {
                             var scaleAnimationY = new DoubleAnimation();
-                            scaleAnimationY.Duration = duration2;
+                            scaleAnimationY.Duration = halfDuration;
                             scaleAnimationY.FillBehavior = FillBehavior.HoldEnd;
                             scaleAnimationY.To = _scaleY;
                             scaleAnimationY.EasingFunction = easeMode;
@@ -990,7 +990,7 @@ namespace TelmeTia.Engineer.WindowControl
                         double scaleRateX = _translateZ / browserActualWidth;
                         double scaleRateY = _translateZ / browserActualHeight;
                         var scaleAnimationX = new DoubleAnimation();
-                        scaleAnimationX.Duration = duration2;
+                        scaleAnimationX.Duration = halfDuration;
                         scaleAnimationX.FillBehavior = FillBehavior.HoldEnd;
                         scaleAnimationX.To = scaleRateX;
                         scaleAnimationX.EasingFunction = easeMode;
@@ -998,7 +998,7 @@ namespace TelmeTia.Engineer.WindowControl
                         Storyboard.SetTargetProperty(scaleAnimationX, "(UIElement.RenderTransform).(TransformGroup.Children)[0].(CompositeTransform.ScaleX)");
                         _storyBoard.Children.Add(scaleAnimationX);
                         var scaleAnimationY = new DoubleAnimation();
-                        scaleAnimationY.Duration = duration2;
+                        scaleAnimationY.Duration = halfDuration;
                         scaleAnimationY.FillBehavior = FillBehavior.HoldEnd;
                         scaleAnimationY.To = scaleRateY;
                         scaleAnimationY.EasingFunction = easeMode;
@@ -1010,7 +1010,7 @@ namespace TelmeTia.Engineer.WindowControl
                     if (_alpha >= 0 && _alpha < 1)
                     {
                         var alphaAnimation = new DoubleAnimation();
-                        alphaAnimation.Duration = duration2;
+                        alphaAnimation.Duration = halfDuration;
                         alphaAnimation.FillBehavior = FillBehavior.HoldEnd;
                         alphaAnimation.To = _alpha;
                         alphaAnimation.EasingFunction = easeMode;
