@@ -278,7 +278,7 @@ namespace TelmeTia.Engineer.WindowControl
         /// </summary>
         private void UexBrowser_ScriptNotify(object sender, NotifyEventArgs e)
         {
-            String s = Uri.UnescapeDataString((string)e.Value);
+            String s = Uri.UnescapeDataString(e.Value);
             
             Utilities.CommandParse cp = Utilities.CommandParse.Parse(s);
             if (cp == null)
@@ -463,8 +463,7 @@ namespace TelmeTia.Engineer.WindowControl
                 }
                 else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Data)
                 {
-                    string resData = data;
-                    string html = Platform.FileSystem.GetHtmlForBrowserNavigate(resData);
+                    string html = Platform.FileSystem.GetHtmlForBrowserNavigate(data);
                     UexBrowser.NavigateToString(html);
                 }
             }
