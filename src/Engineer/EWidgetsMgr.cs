@@ -51,9 +51,9 @@ namespace TelmeTia.Engineer
         internal static String APP_BASE_DIR = "widget/";
         /// <summary>
         /// Static initializers run in text order, so this reads APP_BASE_DIR after it is set; the
-        /// const APP_MYSAPCE_DIR is inlined and never unset.
+        /// const APP_MYSPACE_DIR is inlined and never unset.
         /// </summary>
-        private static String WIDGET_PATH_MYSPACE = APP_BASE_DIR + APP_MYSAPCE_DIR;
+        private static String WIDGET_PATH_MYSPACE = APP_BASE_DIR + APP_MYSPACE_DIR;
         public EWidget MainWidget;
         public EWidget MySpaceWidget;
 
@@ -62,14 +62,14 @@ namespace TelmeTia.Engineer
         /// folder.
         /// </summary>
         private static String CONFIG_PATH_MAIN_WIDGET = APP_BASE_DIR + CONFIG_FILE_NAME;
-        private static String CONFIG_PATH_MYSAPCE_WIDGET = APP_BASE_DIR  + APP_MYSAPCE_DIR + CONFIG_FILE_NAME;
+        private static String CONFIG_PATH_MYSPACE_WIDGET = APP_BASE_DIR  + APP_MYSPACE_DIR + CONFIG_FILE_NAME;
         private static String CONFIG_DIR_NORMAL_WIDGETS = APP_BASE_DIR + APP_NORMAL_WIDGETS_DIR;
 
         public const String ISO_APPS_ROOT_DIR = "apps/";
         public const String ISO_WIDGETAPP_ROOT_DIR = "widgetapp/";
         public const String ISO_WIDGETS_ROOT_DIR = "widgets/";
         public const String ISO_BOX_ROOT_DIR = "box/";
-        public const String APP_MYSAPCE_DIR = "myspace/";
+        public const String APP_MYSPACE_DIR = "myspace/";
         public const String APP_NORMAL_WIDGETS_DIR = "plugin/";
         public const String CONFIG_FILE_NAME = "config.xml";
 
@@ -160,7 +160,7 @@ namespace TelmeTia.Engineer
                 else
                 {
                     //发布版本加载myspace和widgets下面的widget
-                    MySpaceWidget = await CreateWidget(CONFIG_PATH_MYSAPCE_WIDGET);
+                    MySpaceWidget = await CreateWidget(CONFIG_PATH_MYSPACE_WIDGET);
                     if (MySpaceWidget != null)
                     {
                         MySpaceWidget.widgetPath = WIDGET_PATH_MYSPACE;

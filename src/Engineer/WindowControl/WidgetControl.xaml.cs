@@ -12,7 +12,7 @@ namespace TelmeTia.Engineer.WindowControl
         // 当前的WidgetControl控件的名字规则为：CONTROL_WIDGET_NAME_PREFIX + wgt.appId
         private const string CONTROL_WIDGET_NAME_PREFIX = "Wgt_";
         // 控件的子元素的名字规则
-        private const string CONTROL_WIDGET_MYSAPCE_NAME = "MySpaceBtn";
+        private const string CONTROL_WIDGET_MYSPACE_NAME = "MySpaceBtn";
         // rootVisual的名字 以便查找到
         private string rootVisualName = string.Empty;
         internal Button buttonVisual;
