@@ -313,10 +313,10 @@ namespace TelmeTia.Engineer
                 }
                 else
                 {
-                    int tmp = -1;
-                    if (int.TryParse(orientation, out tmp))
+                    int parsedOrientation = -1;
+                    if (int.TryParse(orientation, out parsedOrientation))
                     {
-                        wt.orientation = tmp;
+                        wt.orientation = parsedOrientation;
                     }
                     else
                     {
