@@ -231,7 +231,7 @@ namespace TelmeTia.Engineer
 		{
 			// The window named "root" can never be removed. Windows at index 0 or not in the
 			// history also return false.
-			if (win.openParams.wndName == "root")
+			if (win.openParams.wndName == EWindow.WIDGET_MAIN_WINDOW_NAME)
 			{
 				return false;
 			}
@@ -347,7 +347,7 @@ namespace TelmeTia.Engineer
 		{
 			// The root window cannot go back. The method also returns false when no non-hidden
 			// window lies below win.
-			if (win.openParams.wndName == "root")
+			if (win.openParams.wndName == EWindow.WIDGET_MAIN_WINDOW_NAME)
 			{
 				return false;
 			}
@@ -457,7 +457,7 @@ namespace TelmeTia.Engineer
 		{
 			// Only the name is checked, so any window not named "root" reports that it can go
 			// back, even one at index 0.
-			if (current.openParams.wndName != "root")
+			if (current.openParams.wndName != EWindow.WIDGET_MAIN_WINDOW_NAME)
 			{
 				return true;
 			}
