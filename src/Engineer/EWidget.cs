@@ -323,14 +323,14 @@ namespace TelmeTia.Engineer
         {
             try
             {
-                FileSystem.CreateDir("apps/");
-                FileSystem.CreateDir("widgetapp/");
-                FileSystem.CreateDir("widgets/");
-                FileSystem.CreateDir("box/");
+                FileSystem.CreateDir(EWidgetsMgr.ISO_APPS_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_WIDGETAPP_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_WIDGETS_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_BOX_ROOT_DIR);
 
                 if (!string.IsNullOrWhiteSpace(this.appId))
                 {
-                    string appPath = Path.Combine("apps/", this.appId);
+                    string appPath = Path.Combine(EWidgetsMgr.ISO_APPS_ROOT_DIR, this.appId);
                     FileSystem.CreateDir(appPath);
 
                     string photoPath = Path.Combine(appPath, ISO_WIDGET_PHOTO_DIR);

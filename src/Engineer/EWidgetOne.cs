@@ -52,10 +52,10 @@ namespace TelmeTia.Engineer
                 // even if a later step throws.
                 EUExBase.WidgetOne = this;
 
-                FileSystem.CreateDir("apps/");
-                FileSystem.CreateDir("widgetapp/");
-                FileSystem.CreateDir("widgets/");
-                FileSystem.CreateDir("box/");                
+                FileSystem.CreateDir(EWidgetsMgr.ISO_APPS_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_WIDGETAPP_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_WIDGETS_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_BOX_ROOT_DIR);                
 
                 EWidgetsMgr.APP_BASE_DIR = "ms-appx:///widget/";
 
