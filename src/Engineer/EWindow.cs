@@ -508,11 +508,11 @@ namespace TelmeTia.Engineer
             }
             else
             {
-                var tempWnd = widget.windowsHistory.GetWindowByName(inWndName);
+                var namedWindow = widget.windowsHistory.GetWindowByName(inWndName);
             
-                if(tempWnd != null)
+                if(namedWindow != null)
                 {
-                    tempWnd.popOverControl.EvaluatePopOverScript(this, control, inPopName, inScript);
+                    namedWindow.popOverControl.EvaluatePopOverScript(this, control, inPopName, inScript);
                 }
             }
         }
@@ -600,9 +600,9 @@ namespace TelmeTia.Engineer
             if (popOverControl != null)
             {
                 List<FrameControl> list = popOverControl.GetAllPopOvers();
-                foreach (var tempFrameControl in list)
+                foreach (var popOver in list)
                 {
-                    res.Add(tempFrameControl);
+                    res.Add(popOver);
                 }
             }
 
