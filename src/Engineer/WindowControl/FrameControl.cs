@@ -330,8 +330,8 @@ namespace TelmeTia.Engineer.WindowControl
             }
             else
             {
-                double odd = scrollHeight - scrollTop - (clientWidth * zoom);
-                if (odd < 1d)
+                double remaining = scrollHeight - scrollTop - (clientWidth * zoom);
+                if (remaining < 1d)
                 {
                     return 2; // scroll to bottom
                 }
