@@ -114,8 +114,8 @@ namespace TelmeTia.Engineer
 
 		/**
 		 * Close current window
-		 * @param oldWin get the preivous window from current window
-		 * @param newWin the preivous window
+		 * @param oldWin get the previous window from current window
+		 * @param newWin the previous window
 		 */
 		public void closeCallback(EWindow oldWin, EWindow newWin)
 		{
@@ -139,9 +139,9 @@ namespace TelmeTia.Engineer
 		}
 
 		/**
-		 * open the preivous window
+		 * open the previous window
 		 * @param oldWin the current window
-		 * @param newWin the preivous window
+		 * @param newWin the previous window
 		 */
 		public void backCallback(EWindow oldWin, EWindow newWin)
 		{
@@ -341,7 +341,7 @@ namespace TelmeTia.Engineer
 		}
 
 		/**
-		 * recover the preivous windows visible
+		 * recover the previous windows visible
 		 */
 		public bool back(EWindow win, int aniId, int aniDuration)
 		{
