@@ -55,7 +55,7 @@ namespace TelmeTia.Engineer
         private EWidget parentWidget;
         private string inInfo;
         private string inForResult;
-        private int inAnimiId;
+        private int inAnimId;
         private int inAnimDuration;
         private string inResultInfo;
         private bool _isMainWidget = false;
@@ -253,22 +253,22 @@ namespace TelmeTia.Engineer
         /// </summary>
         public string GetHomePage()
         {
-            string indexup;
+            string homeIndex;
             if ((indexUrl == "#") || string.IsNullOrWhiteSpace(indexUrl))
             {
-                indexup = "index.html";
+                homeIndex = "index.html";
             }
             else
             {
-                indexup = indexUrl;
+                homeIndex = indexUrl;
             }
 
-            if (indexup.Contains(":/") || indexup.Contains(":\\"))
+            if (homeIndex.Contains(":/") || homeIndex.Contains(":\\"))
             {
-                return indexup;
+                return homeIndex;
             }
 
-            return this.widgetPath + indexup;
+            return this.widgetPath + homeIndex;
         }
                
         public void SetMySpaceButtonVisual(bool flag)
@@ -297,8 +297,7 @@ namespace TelmeTia.Engineer
                 this.widgetRootVisual = new WidgetControl(this);
                 this.widgetRootVisual.HorizontalAlignment = Windows.UI.Xaml.HorizontalAlignment.Stretch;
                 this.widgetRootVisual.VerticalAlignment = Windows.UI.Xaml.VerticalAlignment.Stretch;
-                Thickness t = new Thickness(0, 0, 0, 0);
-                this.widgetRootVisual.Margin = t;
+                this.widgetRootVisual.Margin = new Thickness(0, 0, 0, 0);
                 this.widgetRootVisual.Visibility = Windows.UI.Xaml.Visibility.Collapsed;
                 widgetVisual.Children.Add(this.widgetRootVisual);
 
@@ -324,32 +323,32 @@ namespace TelmeTia.Engineer
         {
             try
             {
-                FileSystem.CreateDir("apps/");
-                FileSystem.CreateDir("widgetapp/");
-                FileSystem.CreateDir("widgets/");
-                FileSystem.CreateDir("box/");
+                FileSystem.CreateDir(EWidgetsMgr.ISO_APPS_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_WIDGETAPP_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_WIDGETS_ROOT_DIR);
+                FileSystem.CreateDir(EWidgetsMgr.ISO_BOX_ROOT_DIR);
 
                 if (!string.IsNullOrWhiteSpace(this.appId))
                 {
-                    string path1 = Path.Combine("apps/", this.appId);
-                    FileSystem.CreateDir(path1);
+                    string appPath = Path.Combine(EWidgetsMgr.ISO_APPS_ROOT_DIR, this.appId);
+                    FileSystem.CreateDir(appPath);
 
-                    string path2 = Path.Combine(path1, ISO_WIDGET_PHOTO_DIR);
-                    FileSystem.CreateDir(path2);
+                    string photoPath = Path.Combine(appPath, ISO_WIDGET_PHOTO_DIR);
+                    FileSystem.CreateDir(photoPath);
 
-                    string path3 = Path.Combine(path1, ISO_WIDGET_AUDIO_DIR);
-                    FileSystem.CreateDir(path3);
+                    string audioPath = Path.Combine(appPath, ISO_WIDGET_AUDIO_DIR);
+                    FileSystem.CreateDir(audioPath);
 
-                    string path4 = Path.Combine(path1, ISO_WIDGET_VIDEO_DIR);
-                    FileSystem.CreateDir(path4);
+                    string videoPath = Path.Combine(appPath, ISO_WIDGET_VIDEO_DIR);
+                    FileSystem.CreateDir(videoPath);
 
-                    string path5 = Path.Combine(path1, ISO_WIDGET_DATA_DIR);
-                    FileSystem.CreateDir(path5);
+                    string dataPath = Path.Combine(appPath, ISO_WIDGET_DATA_DIR);
+                    FileSystem.CreateDir(dataPath);
 
                     if (isMainWidget)
                     {
-                        string path6 = Path.Combine(path1, ISO_WIDGET_MYSPACE_DIR);
-                        FileSystem.CreateDir(path6);
+                        string mySpacePath = Path.Combine(appPath, ISO_WIDGET_MYSPACE_DIR);
+                        FileSystem.CreateDir(mySpacePath);
                     }
                 }
             }
@@ -400,7 +399,7 @@ namespace TelmeTia.Engineer
             if (!this.isMainWidget)
             {
 				//其他widget 启动后 启动动画
-                AnimalHelper.start(this.parentWidget.windowsHistory.GetCurrent(), control.window, this.inAnimiId, this.inAnimDuration, widgetOpenCallback);
+                AnimalHelper.start(this.parentWidget.windowsHistory.GetCurrent(), control.window, this.inAnimId, this.inAnimDuration, widgetOpenCallback);
 			}
             else
             {
@@ -432,12 +431,12 @@ namespace TelmeTia.Engineer
             newWin.widget.widgetRootVisual.Visibility = Windows.UI.Xaml.Visibility.Visible;
         }
 
-        public void SetWidgetStartInfo(string info, string forResult, string animiId, string animDuration)
+        public void SetWidgetStartInfo(string info, string forResult, string animId, string animDuration)
         {
             // A missing or non-numeric animation id or duration falls back to 0.
-            if (!int.TryParse(animiId, out this.inAnimiId))
+            if (!int.TryParse(animId, out this.inAnimId))
             {
-                this.inAnimiId = 0;
+                this.inAnimId = 0;
             }
 
             if (!int.TryParse(animDuration, out this.inAnimDuration))
@@ -473,7 +472,7 @@ namespace TelmeTia.Engineer
             this.parentWidget = null;
             this.inInfo = null;
             this.inForResult = null;
-            this.inAnimiId = 0;
+            this.inAnimId = 0;
             this.inAnimDuration = 0;
             this.inResultInfo = null;
         }
@@ -483,7 +482,7 @@ namespace TelmeTia.Engineer
             // The close animation runs from this widget's current window back to the opener's
             // current window. It reuses the animation id and duration given at open, then calls
             // widgetCloseCallback.
-            AnimalHelper.start(this.windowsHistory.GetCurrent(), this.parentWidget.windowsHistory.GetCurrent(), this.inAnimiId, this.inAnimDuration, widgetCloseCallback);
+            AnimalHelper.start(this.windowsHistory.GetCurrent(), this.parentWidget.windowsHistory.GetCurrent(), this.inAnimId, this.inAnimDuration, widgetCloseCallback);
         }
 
         public void FinishCurrentWidget(string resultInfo)

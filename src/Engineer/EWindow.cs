@@ -102,16 +102,16 @@ namespace TelmeTia.Engineer
         /// </summary>
         public void openWithParams(String wndName, int dataType, String data)
         {
-            EWindow nextWindowLocationIfOld = widget.windowsHistory.GetWindowByName(wndName);
-            if ((nextWindowLocationIfOld != null) && (openParams.flag & EUExConstants.Constant_UexWindowFlag_Reload) == EUExConstants.Constant_UexWindowFlag_Reload)
+            EWindow existingWindow = widget.windowsHistory.GetWindowByName(wndName);
+            if ((existingWindow != null) && (openParams.flag & EUExConstants.Constant_UexWindowFlag_Reload) == EUExConstants.Constant_UexWindowFlag_Reload)
             {
-                widget.windowsHistory.winHistory.Remove(nextWindowLocationIfOld);
+                widget.windowsHistory.winHistory.Remove(existingWindow);
                 var panel = widget.windowsVisual as Grid;
-                panel.Children.Remove(nextWindowLocationIfOld.windowRootControl);
+                panel.Children.Remove(existingWindow.windowRootControl);
             }
 
-            var o = widget.widgetRootVisual;
-            var windows = o.FindName("windows") as Grid;
+            var widgetRoot = widget.widgetRootVisual;
+            var windows = widgetRoot.FindName("windows") as Grid;
             
             var win = SetWindowDisplayComponents(windows, wndName);
 
@@ -147,8 +147,7 @@ namespace TelmeTia.Engineer
             winControl.Name = winName;
             winControl.HorizontalAlignment = HorizontalAlignment.Stretch;
             winControl.VerticalAlignment = VerticalAlignment.Stretch;
-            Thickness t = new Thickness(0, 0, 0, 0);
-            winControl.Margin = t;
+            winControl.Margin = new Thickness(0, 0, 0, 0);
             winControl.Visibility = Visibility.Collapsed;
 
             wins.Children.Add(winControl);
@@ -168,9 +167,7 @@ namespace TelmeTia.Engineer
                 return null;
             }
 
-            Grid gr = popOverControl.GetView(WINDOW_VIEW_NAME);
-
-            return gr;
+            return popOverControl.GetView(WINDOW_VIEW_NAME);
         }
 
         /// <summary>
@@ -228,11 +225,11 @@ namespace TelmeTia.Engineer
         /// </summary>
         public void close(FrameControl control, int aniId, int aniDuration)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 control.window.ClosePopOver(null, control.Name);
             }
-            else if (control.controlArgs.type == -2)
+            else if (control.controlArgs.type == Parameters.FrameControl_Type_AD)
             {
             }
             else
@@ -511,11 +508,11 @@ namespace TelmeTia.Engineer
             }
             else
             {
-                var tempWnd = widget.windowsHistory.GetWindowByName(inWndName);
+                var namedWindow = widget.windowsHistory.GetWindowByName(inWndName);
             
-                if(tempWnd != null)
+                if(namedWindow != null)
                 {
-                    tempWnd.popOverControl.EvaluatePopOverScript(this, control, inPopName, inScript);
+                    namedWindow.popOverControl.EvaluatePopOverScript(this, control, inPopName, inScript);
                 }
             }
         }
@@ -525,7 +522,7 @@ namespace TelmeTia.Engineer
         /// </summary>
         public void BringToFront(FrameControl control)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 // bring popover to front
                 popOverControl.BringToFront(control);
@@ -534,7 +531,7 @@ namespace TelmeTia.Engineer
 
         public void SendToBack(FrameControl control)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 // send popover to back
                 popOverControl.SendToBack(control);
@@ -543,7 +540,7 @@ namespace TelmeTia.Engineer
 
         public void InsertAbove(FrameControl control, String inName)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 popOverControl.InsertAbove(control, inName);
             }
@@ -551,7 +548,7 @@ namespace TelmeTia.Engineer
 
         public void InsertBelow(FrameControl control, String inName)
         {
-            if (control.controlArgs.type == -1)
+            if (control.controlArgs.type == Parameters.FrameControl_Type_PopOver)
             {
                 popOverControl.InsertBelow(control, inName);
             }
@@ -603,9 +600,9 @@ namespace TelmeTia.Engineer
             if (popOverControl != null)
             {
                 List<FrameControl> list = popOverControl.GetAllPopOvers();
-                foreach (var tempFrameControl in list)
+                foreach (var popOver in list)
                 {
-                    res.Add(tempFrameControl);
+                    res.Add(popOver);
                 }
             }
 

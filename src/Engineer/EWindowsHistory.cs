@@ -114,8 +114,8 @@ namespace TelmeTia.Engineer
 
 		/**
 		 * Close current window
-		 * @param oldWin get the preivous window from current window
-		 * @param newWin the preivous window
+		 * @param oldWin get the previous window from current window
+		 * @param newWin the previous window
 		 */
 		public void closeCallback(EWindow oldWin, EWindow newWin)
 		{
@@ -139,9 +139,9 @@ namespace TelmeTia.Engineer
 		}
 
 		/**
-		 * open the preivous window
+		 * open the previous window
 		 * @param oldWin the current window
-		 * @param newWin the preivous window
+		 * @param newWin the previous window
 		 */
 		public void backCallback(EWindow oldWin, EWindow newWin)
 		{
@@ -231,7 +231,7 @@ namespace TelmeTia.Engineer
 		{
 			// The window named "root" can never be removed. Windows at index 0 or not in the
 			// history also return false.
-			if (win.openParams.wndName == "root")
+			if (win.openParams.wndName == EWindow.WIDGET_MAIN_WINDOW_NAME)
 			{
 				return false;
 			}
@@ -341,13 +341,13 @@ namespace TelmeTia.Engineer
 		}
 
 		/**
-		 * recover the preivous windows visible
+		 * recover the previous windows visible
 		 */
 		public bool back(EWindow win, int aniId, int aniDuration)
 		{
 			// The root window cannot go back. The method also returns false when no non-hidden
 			// window lies below win.
-			if (win.openParams.wndName == "root")
+			if (win.openParams.wndName == EWindow.WIDGET_MAIN_WINDOW_NAME)
 			{
 				return false;
 			}
@@ -457,7 +457,7 @@ namespace TelmeTia.Engineer
 		{
 			// Only the name is checked, so any window not named "root" reports that it can go
 			// back, even one at index 0.
-			if (current.openParams.wndName != "root")
+			if (current.openParams.wndName != EWindow.WIDGET_MAIN_WINDOW_NAME)
 			{
 				return true;
 			}

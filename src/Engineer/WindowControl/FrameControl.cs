@@ -23,14 +23,14 @@ namespace TelmeTia.Engineer.WindowControl
         private string UrlParams;
         public string currentUrl;
         internal Parameters controlArgs;
-        private LoadCompleteCallback df;
+        private LoadCompleteCallback loadCompleteHandler;
         private WebView UexBrowser;
         public string WgtPath = "";
 
         public event LoadCompleteCallback loadCompleteCB
         {
-            add { df += value; }
-            remove { df -= value; }
+            add { loadCompleteHandler += value; }
+            remove { loadCompleteHandler -= value; }
         }
 
         public Grid _LayoutRoot
@@ -51,18 +51,18 @@ namespace TelmeTia.Engineer.WindowControl
         {
             controlArgs = new Parameters(parameters);
             window = win;
-            string tmp = controlArgs.url;
+            string address = controlArgs.url;
             // Split rule: "index.html?a=1" gives startUrl "index.html" and UrlParams "a=1". An
             // address with no '?' or ending in '?' is kept whole, and UrlParams stays null.
-            int queryStart = tmp.IndexOf('?');
-            if (queryStart == -1 || tmp.EndsWith("?"))
+            int queryStart = address.IndexOf('?');
+            if (queryStart == -1 || address.EndsWith("?"))
             {
-                startUrl = tmp;
+                startUrl = address;
             }
             else
             {
-                startUrl = tmp.Substring(0, queryStart);
-                UrlParams = tmp.Substring(queryStart + 1);
+                startUrl = address.Substring(0, queryStart);
+                UrlParams = address.Substring(queryStart + 1);
             }
             data = null;
             createBrowser();
@@ -76,19 +76,19 @@ namespace TelmeTia.Engineer.WindowControl
         {
             controlArgs = new Parameters(parameters);
             window = win;
-            string tmp = controlArgs.url;
-            string tmp2 = controlArgs.data;
+            string address = controlArgs.url;
+            string inlineData = controlArgs.data;
             if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Url)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -97,34 +97,34 @@ namespace TelmeTia.Engineer.WindowControl
                 // Inline-data pages have no start address, and UexBrowser_Loaded renders the data
                 // string instead.
                 startUrl = null;
-                data = tmp2;
+                data = inlineData;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_UrlAndData)
             {
                 // URL-and-data pages keep both values, but UexBrowser_Loaded navigates only for
                 // the Url and Data types, so nothing is loaded from here on first show.
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
-                data = tmp2;
+                data = inlineData;
             }
             else {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -139,51 +139,51 @@ namespace TelmeTia.Engineer.WindowControl
         {
             controlArgs = new Parameters(parameters,inType);
             window = win;
-            string tmp = controlArgs.url;
-            string tmp2 = controlArgs.data;
+            string address = controlArgs.url;
+            string inlineData = controlArgs.data;
             if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Url)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Data)
             {
                 startUrl = null;
-                data = tmp2;
+                data = inlineData;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_UrlAndData)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
-                data = tmp2;
+                data = inlineData;
             }
             else {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -194,38 +194,38 @@ namespace TelmeTia.Engineer.WindowControl
         {
             window = win;
             controlArgs = new Parameters(parameters,inType);
-            string tmp = controlArgs.url;
-            string tmp2 = controlArgs.data;
+            string address = controlArgs.url;
+            string inlineData = controlArgs.data;
             if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Url)
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?") || tmp.StartsWith("http://") || tmp.StartsWith("https://"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?") || address.StartsWith("http://") || address.StartsWith("https://"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
             else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Data)
             {
                 startUrl = null;
-                data = tmp2;
+                data = inlineData;
             }
             else
             {
-                int queryStart = tmp.IndexOf('?');
-                if (queryStart == -1 || tmp.EndsWith("?"))
+                int queryStart = address.IndexOf('?');
+                if (queryStart == -1 || address.EndsWith("?"))
                 {
-                    startUrl = tmp;
+                    startUrl = address;
                 }
                 else
                 {
-                    startUrl = tmp.Substring(0, queryStart);
-                    UrlParams = tmp.Substring(queryStart + 1);
+                    startUrl = address.Substring(0, queryStart);
+                    UrlParams = address.Substring(queryStart + 1);
                 }
                 data = null;
             }
@@ -278,7 +278,7 @@ namespace TelmeTia.Engineer.WindowControl
         /// </summary>
         private void UexBrowser_ScriptNotify(object sender, NotifyEventArgs e)
         {
-            String s = Uri.UnescapeDataString((string)e.Value);
+            String s = Uri.UnescapeDataString(e.Value);
             
             Utilities.CommandParse cp = Utilities.CommandParse.Parse(s);
             if (cp == null)
@@ -289,15 +289,15 @@ namespace TelmeTia.Engineer.WindowControl
         }
 
         /// <summary>
-        /// The load callback fires at most once. Clearing df means a later success or failure on
-        /// the same control reports nothing.
+        /// The load callback fires at most once. Clearing loadCompleteHandler means a later success
+        /// or failure on the same control reports nothing.
         /// </summary>
         private void UexBrowser_NavigationFailed(object sender, WebViewNavigationFailedEventArgs e)
         {
-            if (df != null)
+            if (loadCompleteHandler != null)
             {
-                df(this, EUEx.EUExConstants.Constant_CallbackIntValue_Failed);
-                df = null;
+                loadCompleteHandler(this, EUEx.EUExConstants.Constant_CallbackIntValue_Failed);
+                loadCompleteHandler = null;
             }
         }
 
@@ -330,8 +330,8 @@ namespace TelmeTia.Engineer.WindowControl
             }
             else
             {
-                double odd = scrollHeight - scrollTop - (clientWidth * zoom);
-                if (odd < 1d)
+                double remaining = scrollHeight - scrollTop - (clientWidth * zoom);
+                if (remaining < 1d)
                 {
                     return 2; // scroll to bottom
                 }
@@ -463,8 +463,7 @@ namespace TelmeTia.Engineer.WindowControl
                 }
                 else if (controlArgs.dataType == EUEx.EUExConstants.Constant_UexWindowSourceType_Data)
                 {
-                    string resData = data;
-                    string html = Platform.FileSystem.GetHtmlForBrowserNavigate(resData);
+                    string html = Platform.FileSystem.GetHtmlForBrowserNavigate(data);
                     UexBrowser.NavigateToString(html);
                 }
             }
@@ -512,11 +511,11 @@ namespace TelmeTia.Engineer.WindowControl
                         // Type -1 forwards each loaded address to the parent control's OAuth
                         // handler. Type -2 rewires links that start with http so a click opens
                         // them through openAdBrowser.
-                        if (controlArgs.type == -1)
+                        if (controlArgs.type == Parameters.FrameControl_Type_PopOver)
                         {
                             parentControl.OAuthCallback(parentControl.controlArgs.name, Browser.Source.ToString());
                         }
-                        else if (controlArgs.type == -2)
+                        else if (controlArgs.type == Parameters.FrameControl_Type_AD)
                         {
                             try
                             {
@@ -551,12 +550,12 @@ namespace TelmeTia.Engineer.WindowControl
                     s += ");";
                     UexBrowser.InvokeScript("eval", new string[] { s });
                 }
-                // Success is reported once. Clearing df means later navigations in the same view
-                // do not call it again.
-                if (df != null)
+                // Success is reported once. Clearing loadCompleteHandler means later navigations in
+                // the same view do not call it again.
+                if (loadCompleteHandler != null)
                 {
-                    df(this, EUEx.EUExConstants.Constant_CallbackIntValue_Success);
-                    df = null;
+                    loadCompleteHandler(this, EUEx.EUExConstants.Constant_CallbackIntValue_Success);
+                    loadCompleteHandler = null;
                 }
             }
             catch (Exception ex)
@@ -832,13 +831,13 @@ namespace TelmeTia.Engineer.WindowControl
         /// </summary>
         /// <param name="degrees">volume of degrees to rotate</param>
         /// <param name="rotateX">is-X-axis enabled</param>
-        /// <param name="roatateY">is-Y-axis enabled</param>
+        /// <param name="rotateY">is-Y-axis enabled</param>
         /// <param name="rotateZ">is-Z-axis enabled</param>
-        internal void MakeRotate(int degrees, bool rotateX, bool roatateY, bool rotateZ)
+        internal void MakeRotate(int degrees, bool rotateX, bool rotateY, bool rotateZ)
         {
             _degrees = degrees;
             _rotateX = rotateX;
-            _rotateY = roatateY;
+            _rotateY = rotateY;
             _rotateZ = rotateZ;
         }
 
@@ -882,7 +881,7 @@ namespace TelmeTia.Engineer.WindowControl
                     Windows.UI.Xaml.Duration duration = new Windows.UI.Xaml.Duration(TimeSpan.FromMilliseconds(_duration));
                     // Translation, scale and fade take half the duration, using integer division:
                     // 250 gives 125 ms and 251 also gives 125 ms. Rotation uses the full duration.
-                    Windows.UI.Xaml.Duration duration2 = new Windows.UI.Xaml.Duration(TimeSpan.FromMilliseconds(_duration / 2));
+                    Windows.UI.Xaml.Duration halfDuration = new Windows.UI.Xaml.Duration(TimeSpan.FromMilliseconds(_duration / 2));
                     Windows.UI.Xaml.Media.Animation.BeginStoryboard _beginStoryBoard = new BeginStoryboard();
                     _storyBoard = new Storyboard();
                     _storyBoard.RepeatBehavior = new Windows.UI.Xaml.Media.Animation.RepeatBehavior(_repeatBehavior);
@@ -898,45 +897,45 @@ namespace TelmeTia.Engineer.WindowControl
                     {
                         if (_rotateX)
                         {
-                            var rotationAnimation1 = new DoubleAnimation();
-                            rotationAnimation1.Duration = duration;
-                            rotationAnimation1.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation1.To = _degrees;
-                            rotationAnimation1.EasingFunction = easeMode;
-                            Storyboard.SetTarget(rotationAnimation1, Browser);
-                            Storyboard.SetTargetProperty(rotationAnimation1, "(UIElement.Projection).(PlaneProjection.RotationX)");
-                            _storyBoard.Children.Add(rotationAnimation1);
+                            var rotationAnimationX = new DoubleAnimation();
+                            rotationAnimationX.Duration = duration;
+                            rotationAnimationX.FillBehavior = FillBehavior.HoldEnd;
+                            rotationAnimationX.To = _degrees;
+                            rotationAnimationX.EasingFunction = easeMode;
+                            Storyboard.SetTarget(rotationAnimationX, Browser);
+                            Storyboard.SetTargetProperty(rotationAnimationX, "(UIElement.Projection).(PlaneProjection.RotationX)");
+                            _storyBoard.Children.Add(rotationAnimationX);
                         }
 
                         if (_rotateY)
                         {
-                            var rotationAnimation2 = new DoubleAnimation();
-                            rotationAnimation2.Duration = duration;
-                            rotationAnimation2.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation2.To = _degrees;
-                            rotationAnimation2.EasingFunction = easeMode;
-                            Storyboard.SetTarget(rotationAnimation2, Browser);
-                            Storyboard.SetTargetProperty(rotationAnimation2, "(UIElement.Projection).(PlaneProjection.RotationY)");
-                            _storyBoard.Children.Add(rotationAnimation2);
+                            var rotationAnimationY = new DoubleAnimation();
+                            rotationAnimationY.Duration = duration;
+                            rotationAnimationY.FillBehavior = FillBehavior.HoldEnd;
+                            rotationAnimationY.To = _degrees;
+                            rotationAnimationY.EasingFunction = easeMode;
+                            Storyboard.SetTarget(rotationAnimationY, Browser);
+                            Storyboard.SetTargetProperty(rotationAnimationY, "(UIElement.Projection).(PlaneProjection.RotationY)");
+                            _storyBoard.Children.Add(rotationAnimationY);
                         }
 
                         if (_rotateZ)
                         {
-                            var rotationAnimation3 = new DoubleAnimation();
-                            rotationAnimation3.Duration = duration;
-                            rotationAnimation3.FillBehavior = FillBehavior.HoldEnd;
-                            rotationAnimation3.To = _degrees;
-                            rotationAnimation3.EasingFunction = easeMode;
-                            Storyboard.SetTarget(rotationAnimation3, Browser);
-                            Storyboard.SetTargetProperty(rotationAnimation3, "(UIElement.Projection).(PlaneProjection.RotationZ)");
-                            _storyBoard.Children.Add(rotationAnimation3);
+                            var rotationAnimationZ = new DoubleAnimation();
+                            rotationAnimationZ.Duration = duration;
+                            rotationAnimationZ.FillBehavior = FillBehavior.HoldEnd;
+                            rotationAnimationZ.To = _degrees;
+                            rotationAnimationZ.EasingFunction = easeMode;
+                            Storyboard.SetTarget(rotationAnimationZ, Browser);
+                            Storyboard.SetTargetProperty(rotationAnimationZ, "(UIElement.Projection).(PlaneProjection.RotationZ)");
+                            _storyBoard.Children.Add(rotationAnimationZ);
                         }
 
                     }
                     if (_translateX != 0)
                     {
                         var translationAnimationX = new DoubleAnimation();
-                        translationAnimationX.Duration = duration2;
+                        translationAnimationX.Duration = halfDuration;
                         translationAnimationX.FillBehavior = FillBehavior.HoldEnd;
                         translationAnimationX.EasingFunction = easeMode;
                         translationAnimationX.To = _translateX;
@@ -947,7 +946,7 @@ namespace TelmeTia.Engineer.WindowControl
                     if (_translateY != 0)
                     {
                         var translationAnimationY = new DoubleAnimation();
-                        translationAnimationY.Duration = duration2;
+                        translationAnimationY.Duration = halfDuration;
                         translationAnimationY.FillBehavior = FillBehavior.HoldEnd;
                         translationAnimationY.EasingFunction = easeMode;
                         translationAnimationY.To = _translateY;
@@ -962,7 +961,7 @@ namespace TelmeTia.Engineer.WindowControl
                         if (_scaleX != 0)
                         {
                             var scaleAnimationX = new DoubleAnimation();
-                            scaleAnimationX.Duration = duration2;
+                            scaleAnimationX.Duration = halfDuration;
                             scaleAnimationX.FillBehavior = FillBehavior.HoldEnd;
                             scaleAnimationX.To = _scaleX;
                             scaleAnimationX.EasingFunction = easeMode;
@@ -973,7 +972,7 @@ namespace TelmeTia.Engineer.WindowControl
                         if (_scaleY != 0)
                         {
                             var scaleAnimationY = new DoubleAnimation();
-                            scaleAnimationY.Duration = duration2;
+                            scaleAnimationY.Duration = halfDuration;
                             scaleAnimationY.FillBehavior = FillBehavior.HoldEnd;
                             scaleAnimationY.To = _scaleY;
                             scaleAnimationY.EasingFunction = easeMode;
@@ -990,7 +989,7 @@ namespace TelmeTia.Engineer.WindowControl
                         double scaleRateX = _translateZ / browserActualWidth;
                         double scaleRateY = _translateZ / browserActualHeight;
                         var scaleAnimationX = new DoubleAnimation();
-                        scaleAnimationX.Duration = duration2;
+                        scaleAnimationX.Duration = halfDuration;
                         scaleAnimationX.FillBehavior = FillBehavior.HoldEnd;
                         scaleAnimationX.To = scaleRateX;
                         scaleAnimationX.EasingFunction = easeMode;
@@ -998,7 +997,7 @@ namespace TelmeTia.Engineer.WindowControl
                         Storyboard.SetTargetProperty(scaleAnimationX, "(UIElement.RenderTransform).(TransformGroup.Children)[0].(CompositeTransform.ScaleX)");
                         _storyBoard.Children.Add(scaleAnimationX);
                         var scaleAnimationY = new DoubleAnimation();
-                        scaleAnimationY.Duration = duration2;
+                        scaleAnimationY.Duration = halfDuration;
                         scaleAnimationY.FillBehavior = FillBehavior.HoldEnd;
                         scaleAnimationY.To = scaleRateY;
                         scaleAnimationY.EasingFunction = easeMode;
@@ -1010,7 +1009,7 @@ namespace TelmeTia.Engineer.WindowControl
                     if (_alpha >= 0 && _alpha < 1)
                     {
                         var alphaAnimation = new DoubleAnimation();
-                        alphaAnimation.Duration = duration2;
+                        alphaAnimation.Duration = halfDuration;
                         alphaAnimation.FillBehavior = FillBehavior.HoldEnd;
                         alphaAnimation.To = _alpha;
                         alphaAnimation.EasingFunction = easeMode;
