@@ -236,7 +236,7 @@ namespace TelmeTia.Utilities
             }
             else if (aniId == EUExConstants.Constant_UexWindowAnimalId_RigthFlip)
             {
-                AnimalHelper.RigthFlipAnimation(inObj, outObj, aniDuration, out inStoryboard, out outStoryboard);
+                AnimalHelper.RightFlipAnimation(inObj, outObj, aniDuration, out inStoryboard, out outStoryboard);
             }
             else if (aniId == EUExConstants.Constant_UexWindowAnimalId_Ripple)
             {
@@ -755,7 +755,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
 
 
         //9向右翻转；
-        private static void RigthFlipAnimation(WinControl inObj, WinControl outObj, int aniDuration,
+        private static void RightFlipAnimation(WinControl inObj, WinControl outObj, int aniDuration,
 out Storyboard inStoryboard, out Storyboard outStoryboard)
         {
             // A duration of 0 selects 250 ms, unlike the left flip's 1250 ms.
@@ -767,7 +767,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             inStoryboard = new Storyboard();
             outStoryboard = new Storyboard();
 
-            //RigthFlip
+            //RightFlip
             if (inObj != null)
             {
                 inObj.Projection = new PlaneProjection();
