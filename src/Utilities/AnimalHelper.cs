@@ -1023,7 +1023,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             if (inObj != null)
             {
                 inObj.RenderTransform = new TranslateTransform();
-                inObj.Visibility = Windows.UI.Xaml.Visibility.Visible; ;
+                inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 1);
                 DoubleAnimationUsingKeyFrames ani2 = new DoubleAnimationUsingKeyFrames();
                 EasingDoubleKeyFrame s2 = new EasingDoubleKeyFrame();
@@ -1081,8 +1081,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             {
                 // The incoming window gets an untouched transform and no animation, so it shows at
                 // offset 0 for the whole reveal.
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 // Reveal is the reverse layering of move-in. The incoming window sits still
                 // underneath at z-index 0, and the outgoing window on top slides away to expose
@@ -1145,8 +1144,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             //right to left
             if (inObj != null)
             {
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 0);
             }
@@ -1200,8 +1198,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
 
             if (inObj != null)
             {
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 0);
             }
@@ -1255,8 +1252,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             //bottom to top
             if (inObj != null)
             {
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 0);
             }
