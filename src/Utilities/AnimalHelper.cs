@@ -195,11 +195,11 @@ namespace TelmeTia.Utilities
             Storyboard outStoryboard = new Storyboard();
 
    
-            // Ids 6 and 7 have no effect of their own and are folded into the "no animation" path,
-            // so they call back at once without building any storyboard.
-            if (aniId == 6 || aniId == 7)
+            // The left and right flip ids are folded into the "no animation" path, so they call
+            // back at once without building any storyboard.
+            if (aniId == EUExConstants.Constant_UexWindowAnimalId_LeftFlip || aniId == EUExConstants.Constant_UexWindowAnimalId_RigthFlip)
             {
-                aniId = 0;
+                aniId = EUExConstants.Constant_UexWindowAnimalId_None;
             }
 
             // With no animation the callback runs synchronously, before this method returns. Every
