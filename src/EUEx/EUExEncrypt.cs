@@ -59,7 +59,7 @@ namespace TelmeTia.EUEx
         private static string startDecode(byte[] fileContent, byte[] byteLlenstr, byte[] byteFileName, int fileLength)
         {
 
-            MD5.MD5_Iint();
+            MD5.MD5_Init();
 
             MD5.MD5_update(byteLlenstr, 0, byteLlenstr.Length);
 
@@ -69,7 +69,7 @@ namespace TelmeTia.EUEx
             bmd1 = MD5.MD5_final();
 
 
-            MD5.MD5_Iint();
+            MD5.MD5_Init();
 
             MD5.MD5_update(bmd1, 0, OS_MD5_KEY_LEN_MAX);
 

@@ -4,13 +4,13 @@ using System.Text;
 namespace TelmeTia.Utilities
 {
     /// <summary>
-    /// MD5 digests: a running digest (MD5_Iint, MD5_update, MD5_final) and the hex digest of a string.
+    /// MD5 digests: a running digest (MD5_Init, MD5_update, MD5_final) and the hex digest of a string.
     /// </summary>
     public static class MD5
     {
         static IncrementalHash running;
 
-        public static void MD5_Iint()
+        public static void MD5_Init()
         {
             running = IncrementalHash.CreateHash(HashAlgorithmName.MD5);
         }
