@@ -11,8 +11,8 @@ namespace TelmeTia.Utilities
         /// Only strings that start with this prefix are parsed; anything else returns null.
         /// </summary>
         private const string STRING_ARGUMENTS_PREFIX = "uex://";
-        private const string STRING_METHOD_SPLITE_TAG = "/?";
-        private const string STRING_ARGUMENTS_SPLITE_TAG = "&&";
+        private const string STRING_METHOD_SPLIT_TAG = "/?";
+        private const string STRING_ARGUMENTS_SPLIT_TAG = "&&";
 
         public string Protocol { get; private set; }
         public string Service { get; private set; }
@@ -55,31 +55,31 @@ namespace TelmeTia.Utilities
 
             parse.Protocol = "uex";
 
-            string[] methodSplite = { STRING_METHOD_SPLITE_TAG };
+            string[] methodSplit = { STRING_METHOD_SPLIT_TAG };
 
             // Empty pieces are dropped, so "s.m/?" splits into one entry and is handled by the
             // last branch rather than the first.
-            string[] methodSpliteResult = commandArgumentStr.Split(methodSplite, StringSplitOptions.RemoveEmptyEntries);
+            string[] methodSplitResult = commandArgumentStr.Split(methodSplit, StringSplitOptions.RemoveEmptyEntries);
 
             // For example, "s.m/?a=1&&b=2" gives ["s.m", "a=1&&b=2"]. Service is "s", Method is
             // "m", and Args holds the whole tail as one element.
-            if (methodSpliteResult.Length == 2)
+            if (methodSplitResult.Length == 2)
             {
-                string[] serviceMethodPair = methodSpliteResult[0].Split(new char[] { '.' });
+                string[] serviceMethodPair = methodSplitResult[0].Split(new char[] { '.' });
 
                 // The name must contain exactly one dot, so "a.b.c" or "ab" returns null.
                 if (serviceMethodPair.Length == 2)
                 {
                     parse.Service = serviceMethodPair[0];
                     parse.Method = serviceMethodPair[1];
-                    parse.Args = new[] { methodSpliteResult[1] };
+                    parse.Args = new[] { methodSplitResult[1] };
                 }
                 else
                 {
                     return null;
                 }
             }
-            else if (methodSpliteResult.Length > 2)
+            else if (methodSplitResult.Length > 2)
             {
                 // A second "/?", as in "s.m/?x/?y", is rejected.
                 return null;
@@ -104,9 +104,9 @@ namespace TelmeTia.Utilities
                     parse.Method = serviceMethodPair[1];
                     parse.Args = new[] { "" };
                 }
-                else if (commandArgumentStr.EndsWith(STRING_METHOD_SPLITE_TAG))
+                else if (commandArgumentStr.EndsWith(STRING_METHOD_SPLIT_TAG))
                 {
-                    serviceMethod = methodSpliteResult[0];
+                    serviceMethod = methodSplitResult[0];
                     string[] serviceMethodPair = serviceMethod.Split(new char[] { '.' });
 
                     if (serviceMethodPair.Length != 2)
