@@ -104,7 +104,7 @@ namespace TelmeTia.Utilities.Dialog
             NDTitlePanel = (StackPanel)layoutNode.FindName("TitlePanel");
 
             //如果是操作单Dialog
-            if (dialogArgs.type == (int)DialogType.Sheet)
+            if (dialogArgs.type == DialogType.Sheet)
             {
                 // A sheet sits at the bottom and lists one button per label, plus a cancel button,
                 // instead of the three fixed buttons.
@@ -170,7 +170,7 @@ namespace TelmeTia.Utilities.Dialog
                 NDcontent.Text = dialogArgs.message;
 
                 //type 2 表示带文本框
-                if (dialogArgs.type == (int)DialogType.PromptDialog)
+                if (dialogArgs.type == DialogType.PromptDialog)
                 {
                     //设置可见性
                     NDtext.Visibility = Visibility.Visible;
@@ -186,12 +186,12 @@ namespace TelmeTia.Utilities.Dialog
                 //0:Alert
                 //1:Confirm
                 //2:Prompt
-                if (dialogArgs.type == (int)DialogType.AlertDialog)
+                if (dialogArgs.type == DialogType.AlertDialog)
                 {
                     // An alert reads buttonLable[0], so its labels must have at least one entry.
                     buttonCount = 1;
                 }
-                else if (dialogArgs.type == (int)DialogType.ConfirmDialog)
+                else if (dialogArgs.type == DialogType.ConfirmDialog)
                 {
                     //如果按钮params长度大于0
                     if (dialogArgs.buttonLable.Length > 0)
@@ -217,7 +217,7 @@ namespace TelmeTia.Utilities.Dialog
                         buttonCount = 0;
                     }
                 }
-                else if (dialogArgs.type == (int)DialogType.PromptDialog)
+                else if (dialogArgs.type == DialogType.PromptDialog)
                 {
                     // A prompt always uses two buttons, so buttonLable must hold at least two
                     // entries.
@@ -299,7 +299,7 @@ namespace TelmeTia.Utilities.Dialog
         public void show()
         {
             //如果是操作单，上移显示
-            if (paramters.type == (int)DialogType.Sheet)
+            if (paramters.type == DialogType.Sheet)
             {
                 //渲染控件，获得应有的大小
                 dialogControl.Measure(parentElement.DesiredSize);
@@ -401,14 +401,14 @@ namespace TelmeTia.Utilities.Dialog
             }
 
             //获取输入框的值
-            if (paramters.type == (int)DialogType.PromptDialog)
+            if (paramters.type == DialogType.PromptDialog)
             {
                 // Only a prompt reports text. The other types pass an empty string.
                 value = NDtext.Text;
             }
 
 
-            if (paramters.type == (int)DialogType.Sheet)
+            if (paramters.type == DialogType.Sheet)
             {
                 // A sheet lives inside the canvas added by show, so the canvas is found by name
                 // and removed with the dialog inside it.
@@ -442,7 +442,7 @@ namespace TelmeTia.Utilities.Dialog
             {
                 // The callback runs last, after the UI has been restored, so it can open another
                 // dialog on a clean tree.
-                dq((int)paramters.type, index, value);
+                dq(paramters.type, index, value);
             }
         }
 
