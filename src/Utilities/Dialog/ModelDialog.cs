@@ -36,7 +36,7 @@ namespace TelmeTia.Utilities.Dialog
         //窗口的根元素
         private Grid parentElement;
 
-        private DialogArgs paramters;
+        private DialogArgs parameters;
 
         //计算当前显示的按钮个数
         private int buttonCount;
@@ -82,7 +82,7 @@ namespace TelmeTia.Utilities.Dialog
             parentElement = (Grid)window.windowRootControl.FindName(window.openParams.wndName);
 
             //初始化Paramters
-            this.paramters = dialogArgs;
+            this.parameters = dialogArgs;
 
             //初始化回调函数
             this.dq = cb;
@@ -129,7 +129,7 @@ namespace TelmeTia.Utilities.Dialog
                 int i = 0;
                 // Each label gets its own row, and its Tag holds its index, so the callback
                 // reports 0 for the first label.
-                for (i = 0; i < paramters.buttonLable.Length; i++)
+                for (i = 0; i < parameters.buttonLable.Length; i++)
                 {
                     rowDefinition = new RowDefinition();
                     NDbuttonArray.RowDefinitions.Add(rowDefinition);
@@ -137,7 +137,7 @@ namespace TelmeTia.Utilities.Dialog
                     Button btn = new Button();
                     btn.Tag = i;
                     btn.Height = 72;
-                    btn.Content = paramters.buttonLable[i];
+                    btn.Content = parameters.buttonLable[i];
                     btn.Margin = new Thickness(20, 10, 20, 10);
                     btn.HorizontalAlignment = HorizontalAlignment.Stretch;
                     btn.Click += btn_Click;
@@ -150,17 +150,17 @@ namespace TelmeTia.Utilities.Dialog
                 rowDefinition = new RowDefinition();
                 NDbuttonArray.RowDefinitions.Add(rowDefinition);
 
-                Button btn_canel = new Button();
-                btn_canel.Content = paramters.buttonCancel;
+                Button btn_cancel = new Button();
+                btn_cancel.Content = parameters.buttonCancel;
                 // After the loop, i equals the number of labels. With three labels, cancel gets
                 // Tag 3 and goes in row 3, just after the last label.
-                btn_canel.Tag = i;
-                btn_canel.Height = 72;
-                btn_canel.Margin = new Thickness(20, 10, 20, 10);
-                btn_canel.HorizontalAlignment = HorizontalAlignment.Stretch;
-                btn_canel.Click += btn_Click;
-                NDbuttonArray.Children.Add(btn_canel);
-                Grid.SetRow(btn_canel, i);
+                btn_cancel.Tag = i;
+                btn_cancel.Height = 72;
+                btn_cancel.Margin = new Thickness(20, 10, 20, 10);
+                btn_cancel.HorizontalAlignment = HorizontalAlignment.Stretch;
+                btn_cancel.Click += btn_Click;
+                NDbuttonArray.Children.Add(btn_cancel);
+                Grid.SetRow(btn_cancel, i);
             }
             //如果是其他Dialog
             else
@@ -299,7 +299,7 @@ namespace TelmeTia.Utilities.Dialog
         public void show()
         {
             //如果是操作单，上移显示
-            if (paramters.type == DialogType.Sheet)
+            if (parameters.type == DialogType.Sheet)
             {
                 //渲染控件，获得应有的大小
                 dialogControl.Measure(parentElement.DesiredSize);
@@ -401,14 +401,14 @@ namespace TelmeTia.Utilities.Dialog
             }
 
             //获取输入框的值
-            if (paramters.type == DialogType.PromptDialog)
+            if (parameters.type == DialogType.PromptDialog)
             {
                 // Only a prompt reports text. The other types pass an empty string.
                 value = NDtext.Text;
             }
 
 
-            if (paramters.type == DialogType.Sheet)
+            if (parameters.type == DialogType.Sheet)
             {
                 // A sheet lives inside the canvas added by show, so the canvas is found by name
                 // and removed with the dialog inside it.
@@ -442,7 +442,7 @@ namespace TelmeTia.Utilities.Dialog
             {
                 // The callback runs last, after the UI has been restored, so it can open another
                 // dialog on a clean tree.
-                dq(paramters.type, index, value);
+                dq(parameters.type, index, value);
             }
         }
 
