@@ -42,7 +42,7 @@ namespace TelmeTia.Utilities.Dialog
         private int buttonCount;
 
 
-        private DialogCallBack dq;
+        private DialogCallBack callback;
 
         //从dialogControl获取的元素
         private Grid layoutNode;
@@ -60,8 +60,8 @@ namespace TelmeTia.Utilities.Dialog
         //回调事件
         public event DialogCallBack DialogCB
         {
-            add { dq += value; }
-            remove { dq -= value; }
+            add { callback += value; }
+            remove { callback -= value; }
         }
 
         #endregion
@@ -85,7 +85,7 @@ namespace TelmeTia.Utilities.Dialog
             this.parameters = dialogArgs;
 
             //初始化回调函数
-            this.dq = cb;
+            this.callback = cb;
 
             dialogControl = new ModelDialogControl();
 
@@ -438,11 +438,11 @@ namespace TelmeTia.Utilities.Dialog
             }
 
             //执行回调函数
-            if (dq != null)
+            if (callback != null)
             {
                 // The callback runs last, after the UI has been restored, so it can open another
                 // dialog on a clean tree.
-                dq(parameters.type, index, value);
+                callback(parameters.type, index, value);
             }
         }
 
