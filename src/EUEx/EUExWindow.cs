@@ -615,7 +615,7 @@ namespace TelmeTia.EUEx
                 type = DialogType.DIALOG_TYPE_ALERT,
                 title = inTitle,
                 message = inMsg,
-                buttonLable = buttonLable
+                buttonLabel = buttonLable
                 };
             ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
             // The modal state is set before show(), and mdDialogCB clears it when the dialog
@@ -670,7 +670,7 @@ namespace TelmeTia.EUEx
                 type = DialogType.DIALOG_TYPE_CONFIRM,
                 title = inTitle,
                 message = inMsg,
-                buttonLable = buttonLable
+                buttonLabel = buttonLable
             };
             ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
@@ -728,7 +728,7 @@ namespace TelmeTia.EUEx
                 title = inTitle,
                 message = inMsg,
                 inputText = inDefaultValue,
-                buttonLable = inButtonLable
+                buttonLabel = inButtonLable
             };
             ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
@@ -779,7 +779,7 @@ namespace TelmeTia.EUEx
             {
                 type = DialogType.DIALOG_TYPE_ACTION,
                 title = inTitle,
-                buttonLable = buttonLable,
+                buttonLabel = buttonLable,
                 buttonCancel = inCancelTitle
             };
             ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);

@@ -39,7 +39,7 @@ namespace TelmeTia.Utilities.Dialog
 		public string title;
 		public string message;
 		public string inputText;
-		public string[] buttonLable;
+		public string[] buttonLabel;
 		/// <summary>
 		/// Label of the cancel button.
 		/// </summary>

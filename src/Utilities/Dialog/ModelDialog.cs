@@ -129,7 +129,7 @@ namespace TelmeTia.Utilities.Dialog
                 int i = 0;
                 // Each label gets its own row, and its Tag holds its index, so the callback
                 // reports 0 for the first label.
-                for (i = 0; i < parameters.buttonLable.Length; i++)
+                for (i = 0; i < parameters.buttonLabel.Length; i++)
                 {
                     rowDefinition = new RowDefinition();
                     NDbuttonArray.RowDefinitions.Add(rowDefinition);
@@ -137,7 +137,7 @@ namespace TelmeTia.Utilities.Dialog
                     Button btn = new Button();
                     btn.Tag = i;
                     btn.Height = 72;
-                    btn.Content = parameters.buttonLable[i];
+                    btn.Content = parameters.buttonLabel[i];
                     btn.Margin = new Thickness(20, 10, 20, 10);
                     btn.HorizontalAlignment = HorizontalAlignment.Stretch;
                     btn.Click += btn_Click;
@@ -188,20 +188,20 @@ namespace TelmeTia.Utilities.Dialog
                 //2:Prompt
                 if (dialogArgs.type == DialogType.AlertDialog)
                 {
-                    // An alert reads buttonLable[0], so its labels must have at least one entry.
+                    // An alert reads buttonLabel[0], so its labels must have at least one entry.
                     buttonCount = 1;
                 }
                 else if (dialogArgs.type == DialogType.ConfirmDialog)
                 {
                     //如果按钮params长度大于0
-                    if (dialogArgs.buttonLable.Length > 0)
+                    if (dialogArgs.buttonLabel.Length > 0)
                     {
                         //如果按钮Params小于4
-                        if (dialogArgs.buttonLable.Length < 4)
+                        if (dialogArgs.buttonLabel.Length < 4)
                         {
                             // A confirm shows at most three buttons. Five labels give three
                             // buttons, and only the first three labels are used.
-                            buttonCount = dialogArgs.buttonLable.Length;
+                            buttonCount = dialogArgs.buttonLabel.Length;
                         }
                         //如果不小于4 限制3个
                         else
@@ -219,7 +219,7 @@ namespace TelmeTia.Utilities.Dialog
                 }
                 else if (dialogArgs.type == DialogType.PromptDialog)
                 {
-                    // A prompt always uses two buttons, so buttonLable must hold at least two
+                    // A prompt always uses two buttons, so buttonLabel must hold at least two
                     // entries.
                     buttonCount = 2;
                 }
@@ -232,7 +232,7 @@ namespace TelmeTia.Utilities.Dialog
                     NDbutton2.Visibility = Visibility.Visible;
                     NDbutton3.Visibility = Visibility.Collapsed;
                     NDbutton2.Tag = 0;
-                    NDbutton2.Content = dialogArgs.buttonLable[0];
+                    NDbutton2.Content = dialogArgs.buttonLabel[0];
                     NDbutton2.Click += btn_Click;
                 }
                 //给出两个按钮情况
@@ -245,8 +245,8 @@ namespace TelmeTia.Utilities.Dialog
                     NDbutton3.Visibility = Visibility.Visible;
                     NDbutton1.Tag = 0;
                     NDbutton3.Tag = 1;
-                    NDbutton1.Content = dialogArgs.buttonLable[0];
-                    NDbutton3.Content = dialogArgs.buttonLable[1];
+                    NDbutton1.Content = dialogArgs.buttonLabel[0];
+                    NDbutton3.Content = dialogArgs.buttonLabel[1];
 
                     NDbutton1.Click += btn_Click;
                     NDbutton3.Click += btn_Click;
@@ -260,9 +260,9 @@ namespace TelmeTia.Utilities.Dialog
                     NDbutton1.Tag = 0;
                     NDbutton2.Tag = 1;
                     NDbutton3.Tag = 2;
-                    NDbutton1.Content = dialogArgs.buttonLable[0];
-                    NDbutton2.Content = dialogArgs.buttonLable[1];
-                    NDbutton3.Content = dialogArgs.buttonLable[2];
+                    NDbutton1.Content = dialogArgs.buttonLabel[0];
+                    NDbutton2.Content = dialogArgs.buttonLabel[1];
+                    NDbutton3.Content = dialogArgs.buttonLabel[2];
 
                     NDbutton1.Click += btn_Click;
                     NDbutton2.Click += btn_Click;
