@@ -123,7 +123,7 @@ namespace TelmeTia.Utilities.Dialog
         /// </summary>
         public void Show()
         {
-            (this.gridContainer.Children as UIElementCollection).Add(this);
+            this.gridContainer.Children.Add(this);
             var frames = this.window.GetAllFrameControls();
             foreach (var frame in frames)
             {
@@ -137,7 +137,7 @@ namespace TelmeTia.Utilities.Dialog
                     // same way.
                     rect.Name = "rect_" + frame.Name;
                     rect.Fill = brush;
-                    (frame._LayoutRoot.Children as UIElementCollection).Add(rect);
+                    frame._LayoutRoot.Children.Add(rect);
                     frame.Browser.Visibility = Visibility.Collapsed;
                 }
             }
@@ -145,7 +145,7 @@ namespace TelmeTia.Utilities.Dialog
 
         private void GoBack(object sender, RoutedEventArgs e)
         {
-            (this.gridContainer.Children as UIElementCollection).Remove(this);
+            this.gridContainer.Children.Remove(this);
             var frames = this.window.GetAllFrameControls();
             foreach (var frame in frames)
             {
@@ -153,7 +153,7 @@ namespace TelmeTia.Utilities.Dialog
                 // Only frames that got a snapshot in Show have their browser shown again.
                 if (rect != null)
                 {
-                    (frame._LayoutRoot.Children as UIElementCollection).Remove(rect);
+                    frame._LayoutRoot.Children.Remove(rect);
                     frame.Browser.Visibility = Visibility.Visible;
                 }
             }
