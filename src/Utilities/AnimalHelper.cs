@@ -195,11 +195,11 @@ namespace TelmeTia.Utilities
             Storyboard outStoryboard = new Storyboard();
 
    
-            // Ids 6 and 7 have no effect of their own and are folded into the "no animation" path,
-            // so they call back at once without building any storyboard.
-            if (aniId == 6 || aniId == 7)
+            // The left and right flip ids are folded into the "no animation" path, so they call
+            // back at once without building any storyboard.
+            if (aniId == EUExConstants.Constant_UexWindowAnimalId_LeftFlip || aniId == EUExConstants.Constant_UexWindowAnimalId_RigthFlip)
             {
-                aniId = 0;
+                aniId = EUExConstants.Constant_UexWindowAnimalId_None;
             }
 
             // With no animation the callback runs synchronously, before this method returns. Every
@@ -236,7 +236,7 @@ namespace TelmeTia.Utilities
             }
             else if (aniId == EUExConstants.Constant_UexWindowAnimalId_RigthFlip)
             {
-                AnimalHelper.RigthFlipAnimation(inObj, outObj, aniDuration, out inStoryboard, out outStoryboard);
+                AnimalHelper.RightFlipAnimation(inObj, outObj, aniDuration, out inStoryboard, out outStoryboard);
             }
             else if (aniId == EUExConstants.Constant_UexWindowAnimalId_Ripple)
             {
@@ -755,7 +755,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
 
 
         //9向右翻转；
-        private static void RigthFlipAnimation(WinControl inObj, WinControl outObj, int aniDuration,
+        private static void RightFlipAnimation(WinControl inObj, WinControl outObj, int aniDuration,
 out Storyboard inStoryboard, out Storyboard outStoryboard)
         {
             // A duration of 0 selects 250 ms, unlike the left flip's 1250 ms.
@@ -767,7 +767,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             inStoryboard = new Storyboard();
             outStoryboard = new Storyboard();
 
-            //RigthFlip
+            //RightFlip
             if (inObj != null)
             {
                 inObj.Projection = new PlaneProjection();
@@ -1023,7 +1023,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             if (inObj != null)
             {
                 inObj.RenderTransform = new TranslateTransform();
-                inObj.Visibility = Windows.UI.Xaml.Visibility.Visible; ;
+                inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 1);
                 DoubleAnimationUsingKeyFrames ani2 = new DoubleAnimationUsingKeyFrames();
                 EasingDoubleKeyFrame s2 = new EasingDoubleKeyFrame();
@@ -1081,8 +1081,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             {
                 // The incoming window gets an untouched transform and no animation, so it shows at
                 // offset 0 for the whole reveal.
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 // Reveal is the reverse layering of move-in. The incoming window sits still
                 // underneath at z-index 0, and the outgoing window on top slides away to expose
@@ -1145,8 +1144,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             //right to left
             if (inObj != null)
             {
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 0);
             }
@@ -1200,8 +1198,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
 
             if (inObj != null)
             {
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 0);
             }
@@ -1255,8 +1252,7 @@ out Storyboard inStoryboard, out Storyboard outStoryboard)
             //bottom to top
             if (inObj != null)
             {
-                TranslateTransform traTran = new TranslateTransform();
-                inObj.RenderTransform = traTran;
+                inObj.RenderTransform = new TranslateTransform();
                 inObj.Visibility = Windows.UI.Xaml.Visibility.Visible;
                 Canvas.SetZIndex(inObj, 0);
             }

@@ -36,13 +36,13 @@ namespace TelmeTia.Utilities.Dialog
         //窗口的根元素
         private Grid parentElement;
 
-        private DialogArgs paramters;
+        private DialogArgs parameters;
 
         //计算当前显示的按钮个数
         private int buttonCount;
 
 
-        private DialogCallBack dq;
+        private DialogCallBack callback;
 
         //从dialogControl获取的元素
         private Grid layoutNode;
@@ -60,8 +60,8 @@ namespace TelmeTia.Utilities.Dialog
         //回调事件
         public event DialogCallBack DialogCB
         {
-            add { dq += value; }
-            remove { dq -= value; }
+            add { callback += value; }
+            remove { callback -= value; }
         }
 
         #endregion
@@ -82,10 +82,10 @@ namespace TelmeTia.Utilities.Dialog
             parentElement = (Grid)window.windowRootControl.FindName(window.openParams.wndName);
 
             //初始化Paramters
-            this.paramters = dialogArgs;
+            this.parameters = dialogArgs;
 
             //初始化回调函数
-            this.dq = cb;
+            this.callback = cb;
 
             dialogControl = new ModelDialogControl();
 
@@ -104,7 +104,7 @@ namespace TelmeTia.Utilities.Dialog
             NDTitlePanel = (StackPanel)layoutNode.FindName("TitlePanel");
 
             //如果是操作单Dialog
-            if (dialogArgs.type == (int)DialogType.Sheet)
+            if (dialogArgs.type == DialogType.Sheet)
             {
                 // A sheet sits at the bottom and lists one button per label, plus a cancel button,
                 // instead of the three fixed buttons.
@@ -129,7 +129,7 @@ namespace TelmeTia.Utilities.Dialog
                 int i = 0;
                 // Each label gets its own row, and its Tag holds its index, so the callback
                 // reports 0 for the first label.
-                for (i = 0; i < paramters.buttonLable.Length; i++)
+                for (i = 0; i < parameters.buttonLabel.Length; i++)
                 {
                     rowDefinition = new RowDefinition();
                     NDbuttonArray.RowDefinitions.Add(rowDefinition);
@@ -137,7 +137,7 @@ namespace TelmeTia.Utilities.Dialog
                     Button btn = new Button();
                     btn.Tag = i;
                     btn.Height = 72;
-                    btn.Content = paramters.buttonLable[i];
+                    btn.Content = parameters.buttonLabel[i];
                     btn.Margin = new Thickness(20, 10, 20, 10);
                     btn.HorizontalAlignment = HorizontalAlignment.Stretch;
                     btn.Click += btn_Click;
@@ -150,17 +150,17 @@ namespace TelmeTia.Utilities.Dialog
                 rowDefinition = new RowDefinition();
                 NDbuttonArray.RowDefinitions.Add(rowDefinition);
 
-                Button btn_canel = new Button();
-                btn_canel.Content = paramters.buttonCancel;
+                Button btn_cancel = new Button();
+                btn_cancel.Content = parameters.buttonCancel;
                 // After the loop, i equals the number of labels. With three labels, cancel gets
                 // Tag 3 and goes in row 3, just after the last label.
-                btn_canel.Tag = i;
-                btn_canel.Height = 72;
-                btn_canel.Margin = new Thickness(20, 10, 20, 10);
-                btn_canel.HorizontalAlignment = HorizontalAlignment.Stretch;
-                btn_canel.Click += btn_Click;
-                NDbuttonArray.Children.Add(btn_canel);
-                Grid.SetRow(btn_canel, i);
+                btn_cancel.Tag = i;
+                btn_cancel.Height = 72;
+                btn_cancel.Margin = new Thickness(20, 10, 20, 10);
+                btn_cancel.HorizontalAlignment = HorizontalAlignment.Stretch;
+                btn_cancel.Click += btn_Click;
+                NDbuttonArray.Children.Add(btn_cancel);
+                Grid.SetRow(btn_cancel, i);
             }
             //如果是其他Dialog
             else
@@ -170,7 +170,7 @@ namespace TelmeTia.Utilities.Dialog
                 NDcontent.Text = dialogArgs.message;
 
                 //type 2 表示带文本框
-                if (dialogArgs.type == (int)DialogType.PromptDialog)
+                if (dialogArgs.type == DialogType.PromptDialog)
                 {
                     //设置可见性
                     NDtext.Visibility = Visibility.Visible;
@@ -186,22 +186,22 @@ namespace TelmeTia.Utilities.Dialog
                 //0:Alert
                 //1:Confirm
                 //2:Prompt
-                if (dialogArgs.type == (int)DialogType.AlertDialog)
+                if (dialogArgs.type == DialogType.AlertDialog)
                 {
-                    // An alert reads buttonLable[0], so its labels must have at least one entry.
+                    // An alert reads buttonLabel[0], so its labels must have at least one entry.
                     buttonCount = 1;
                 }
-                else if (dialogArgs.type == (int)DialogType.ConfirmDialog)
+                else if (dialogArgs.type == DialogType.ConfirmDialog)
                 {
                     //如果按钮params长度大于0
-                    if (dialogArgs.buttonLable.Length > 0)
+                    if (dialogArgs.buttonLabel.Length > 0)
                     {
                         //如果按钮Params小于4
-                        if (dialogArgs.buttonLable.Length < 4)
+                        if (dialogArgs.buttonLabel.Length < 4)
                         {
                             // A confirm shows at most three buttons. Five labels give three
                             // buttons, and only the first three labels are used.
-                            buttonCount = dialogArgs.buttonLable.Length;
+                            buttonCount = dialogArgs.buttonLabel.Length;
                         }
                         //如果不小于4 限制3个
                         else
@@ -217,9 +217,9 @@ namespace TelmeTia.Utilities.Dialog
                         buttonCount = 0;
                     }
                 }
-                else if (dialogArgs.type == (int)DialogType.PromptDialog)
+                else if (dialogArgs.type == DialogType.PromptDialog)
                 {
-                    // A prompt always uses two buttons, so buttonLable must hold at least two
+                    // A prompt always uses two buttons, so buttonLabel must hold at least two
                     // entries.
                     buttonCount = 2;
                 }
@@ -232,7 +232,7 @@ namespace TelmeTia.Utilities.Dialog
                     NDbutton2.Visibility = Visibility.Visible;
                     NDbutton3.Visibility = Visibility.Collapsed;
                     NDbutton2.Tag = 0;
-                    NDbutton2.Content = dialogArgs.buttonLable[0];
+                    NDbutton2.Content = dialogArgs.buttonLabel[0];
                     NDbutton2.Click += btn_Click;
                 }
                 //给出两个按钮情况
@@ -245,8 +245,8 @@ namespace TelmeTia.Utilities.Dialog
                     NDbutton3.Visibility = Visibility.Visible;
                     NDbutton1.Tag = 0;
                     NDbutton3.Tag = 1;
-                    NDbutton1.Content = dialogArgs.buttonLable[0];
-                    NDbutton3.Content = dialogArgs.buttonLable[1];
+                    NDbutton1.Content = dialogArgs.buttonLabel[0];
+                    NDbutton3.Content = dialogArgs.buttonLabel[1];
 
                     NDbutton1.Click += btn_Click;
                     NDbutton3.Click += btn_Click;
@@ -260,9 +260,9 @@ namespace TelmeTia.Utilities.Dialog
                     NDbutton1.Tag = 0;
                     NDbutton2.Tag = 1;
                     NDbutton3.Tag = 2;
-                    NDbutton1.Content = dialogArgs.buttonLable[0];
-                    NDbutton2.Content = dialogArgs.buttonLable[1];
-                    NDbutton3.Content = dialogArgs.buttonLable[2];
+                    NDbutton1.Content = dialogArgs.buttonLabel[0];
+                    NDbutton2.Content = dialogArgs.buttonLabel[1];
+                    NDbutton3.Content = dialogArgs.buttonLabel[2];
 
                     NDbutton1.Click += btn_Click;
                     NDbutton2.Click += btn_Click;
@@ -299,7 +299,7 @@ namespace TelmeTia.Utilities.Dialog
         public void show()
         {
             //如果是操作单，上移显示
-            if (paramters.type == (int)DialogType.Sheet)
+            if (parameters.type == DialogType.Sheet)
             {
                 //渲染控件，获得应有的大小
                 dialogControl.Measure(parentElement.DesiredSize);
@@ -401,14 +401,14 @@ namespace TelmeTia.Utilities.Dialog
             }
 
             //获取输入框的值
-            if (paramters.type == (int)DialogType.PromptDialog)
+            if (parameters.type == DialogType.PromptDialog)
             {
                 // Only a prompt reports text. The other types pass an empty string.
                 value = NDtext.Text;
             }
 
 
-            if (paramters.type == (int)DialogType.Sheet)
+            if (parameters.type == DialogType.Sheet)
             {
                 // A sheet lives inside the canvas added by show, so the canvas is found by name
                 // and removed with the dialog inside it.
@@ -438,11 +438,11 @@ namespace TelmeTia.Utilities.Dialog
             }
 
             //执行回调函数
-            if (dq != null)
+            if (callback != null)
             {
                 // The callback runs last, after the UI has been restored, so it can open another
                 // dialog on a clean tree.
-                dq((int)paramters.type, index, value);
+                callback(parameters.type, index, value);
             }
         }
 
