@@ -16,7 +16,7 @@ namespace TelmeTia.EUEx
         private const string PlatformCB = "uexWidgetOne.cbGetPlatform";
         const string WidgetNumberCB = "uexWidgetOne.cbGetWidgetNumber";
         const string WidgetInfoCB = "uexWidgetOne.cbGetWidgetInfo";
-        const string CurrentWidgetIfoCB = "uexWidgetOne.cbGetCurrentWidgetInfo";
+        const string CurrentWidgetInfoCB = "uexWidgetOne.cbGetCurrentWidgetInfo";
         const string CleanCacheCB = "uexWidgetOne.cbCleanCache";
         const string MainWidgetIdCB = "uexWidgetOne.cbGetMainWidgetId";
 
@@ -103,7 +103,7 @@ namespace TelmeTia.EUEx
 
                 // This is the only callback here passed true as its last argument; the others pass
                 // false.
-                var cb = new ScriptCallback(CurrentWidgetIfoCB, callbackParams, true);
+                var cb = new ScriptCallback(CurrentWidgetInfoCB, callbackParams, true);
                 this.DispatchEUExCallback(cb);
             }
             catch (Exception)
