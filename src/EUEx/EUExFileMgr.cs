@@ -1498,9 +1498,9 @@ namespace TelmeTia.EUEx
                 end++;
 
                 IBuffer tempBuffer = new Windows.Storage.Streams.Buffer((uint)byteData.Length - 1);
-                byteData.CopyTo(0, tempBuffer, 0, (((int)byteData.Length) - 1));
+                byteData.CopyTo(0, tempBuffer, 0, byteData.Length - 1);
 
-                byte[] tempByte = tempBuffer.ToArray(0, (((int)byteData.Length) - 1));
+                byte[] tempByte = tempBuffer.ToArray(0, byteData.Length - 1);
                 int temp = 0;
                 RemoveExtraBytes(tempByte, ref temp, ref end);
             }
