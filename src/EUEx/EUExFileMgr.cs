@@ -997,12 +997,12 @@ namespace TelmeTia.EUEx
             {
                 String[] paramArray = this.GetParameters(inParameters);
                 string id = null;
-                string dataType = null;
+                string mode = null;
                 string data = null;
                 if (paramArray.Length >= 3)
                 {
                     id = paramArray[0];//UWP新增参数,Windows平台特有
-                    dataType = paramArray[1];
+                    mode = paramArray[1];
                     data = paramArray[2];
                 }
                 else
@@ -1014,9 +1014,9 @@ namespace TelmeTia.EUEx
                     if (this.FileInfoDic.ContainsKey(id))
                     {
                         IRandomAccessStream stream = this.FileInfoDic[id].FileStream;
-                        int type = Convert.ToInt32(dataType);
+                        int writeMode = Convert.ToInt32(mode);
                         ulong position = 0;
-                        if (type == 0) //数据是字符
+                        if (writeMode == 0) //数据是字符
                         {
                             stream.Size = 0;//清空
                             position = 0;
