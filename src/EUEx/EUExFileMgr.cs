@@ -631,19 +631,19 @@ namespace TelmeTia.EUEx
             try
             {
                 String[] paramArray = this.GetParameters(inParameters);
-                string ID = "";
+                string id = "";
                 string filePath = null;
                 if (paramArray.Length >= 1)
                 {
                     filePath = paramArray[0];//UWP新增参数,Windows平台特有
                     if (paramArray.Length > 1)
                     {
-                        ID = paramArray[0];
+                        id = paramArray[0];
                         filePath = paramArray[1];
                     }
                     else
                     {
-                        ID = "";
+                        id = "";
                     }
                 }
                 else
@@ -662,14 +662,14 @@ namespace TelmeTia.EUEx
                         {
 
 
-                            object[] cbArray = { ID, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_True };
+                            object[] cbArray = { id, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_True };
                             ScriptCallback callback = new ScriptCallback(FileExistByPathCB, cbArray);
                             this.DispatchEUExCallback(callback);
 
                         }
                         else
                         {
-                            object[] cbArray = { ID, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_False };
+                            object[] cbArray = { id, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_False };
                             ScriptCallback callback = new ScriptCallback(FileExistByPathCB, cbArray);
                             this.DispatchEUExCallback(callback);
 
@@ -765,8 +765,8 @@ namespace TelmeTia.EUEx
                 {
 
                     string tmpPath = FileSystem.GetActualPath("ms-appdata:///Tmp");
-                    bool isFileTmpPath = await FileSystem.isFolderExitByPath(tmpPath);
-                    if (!isFileTmpPath)
+                    bool hasTmpFolder = await FileSystem.isFolderExitByPath(tmpPath);
+                    if (!hasTmpFolder)
                     {//如果临时文件夹没有创建则创建
                         await FileSystem.CreateDir(tmpPath);
                     }
@@ -860,9 +860,9 @@ namespace TelmeTia.EUEx
                             sb.Append(i);
                             sb.Append("\":\"");
                             // 转义双反斜杠
-                            string temp1 = files[i].Path.Replace("\\", "\\\\");
+                            string escapedPath = files[i].Path.Replace("\\", "\\\\");
 
-                            sb.Append(temp1);
+                            sb.Append(escapedPath);
                             sb.Append("\"");
                             sb.Append(",");
                         }
@@ -1062,11 +1062,11 @@ namespace TelmeTia.EUEx
             {
                 String[] paramArray = this.GetParameters(inParameters);
                 string id = null;
-                string Length = null;
+                string length = null;
                 if (paramArray.Length >= 2)
                 {
                     id = paramArray[0];
-                    Length = paramArray[1];
+                    length = paramArray[1];
                 }
                 else
                 {
@@ -1078,13 +1078,13 @@ namespace TelmeTia.EUEx
                     {
                         IRandomAccessStream stream = this.FileInfoDic[id].FileStream;
                         uint ulength = 0;
-                        if (Length.Equals("-1"))
+                        if (length.Equals("-1"))
                         {
                             ulength = (uint)stream.Size;
                         }
                         else                        
                         {
-                            ulength = (uint)Convert.ToInt32(Length);
+                            ulength = (uint)Convert.ToInt32(length);
                         }
                         if (ulength > stream.Size)
                             ulength = (uint)stream.Size;
