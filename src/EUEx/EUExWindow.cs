@@ -321,7 +321,7 @@ namespace TelmeTia.EUEx
             int iAnimId = 0;
             int.TryParse(animId, out iAnimId);
             // execScript takes an array, so the single script is wrapped in a one-element array.
-            string[] inFrom = new string[] {
+            string[] scriptArray = new string[] {
                 script
             };
             // An empty name, or the caller's own window name, runs the script in the calling
@@ -329,14 +329,14 @@ namespace TelmeTia.EUEx
             // happens if no window has that name.
             if (string.IsNullOrEmpty(wndName) || wndName.Equals(control.window.openParams.wndName))
             {
-                control.window.execScript(iAnimId, inFrom);
+                control.window.execScript(iAnimId, scriptArray);
             }
             else
             {
                 EWindow eWindow = widgetMgr.currentWidget.windowsHistory.GetWindowByName(wndName);
                 if (eWindow != null)
                 {
-                    eWindow.execScript(iAnimId, inFrom);
+                    eWindow.execScript(iAnimId, scriptArray);
                 }
             }
         }
@@ -462,12 +462,12 @@ namespace TelmeTia.EUEx
             {
                 if (type == 1)
                 {
-                    object[] pop = new object[] {
+                    object[] callbackParams = new object[] {
                         "",
                         EUExConstants.Constant_CallbackDataType_Int,
                         btn
                     };
-                    ScriptCallback scb = new ScriptCallback(confirmCB, pop);
+                    ScriptCallback scb = new ScriptCallback(confirmCB, callbackParams);
                     DispatchEUExCallback(scb);
                 }
                 else if (type == 2)
@@ -480,22 +480,22 @@ namespace TelmeTia.EUEx
                     inParam += ",\"value\":\"";
                     inParam += EscapeJsonString(msg);
                     inParam += "\"}";
-                    object[] pop = new object[] {
+                    object[] callbackParams = new object[] {
                         "",
                         EUExConstants.Constant_CallbackDataType_Json,
                         inParam
                     };
-                    ScriptCallback scb = new ScriptCallback(promptCB, pop);
+                    ScriptCallback scb = new ScriptCallback(promptCB, callbackParams);
                     DispatchEUExCallback(scb);
                 }
                 else if (type == 3)
                 {
-                    object[] pop = new object[] {
+                    object[] callbackParams = new object[] {
                         "",
                         EUExConstants.Constant_CallbackDataType_Int,
                         btn
                     };
-                    ScriptCallback scb = new ScriptCallback(actionSheetCB, pop);
+                    ScriptCallback scb = new ScriptCallback(actionSheetCB, callbackParams);
                     DispatchEUExCallback(scb);
                 }
             }
@@ -617,11 +617,11 @@ namespace TelmeTia.EUEx
                 message = inMsg,
                 buttonLable = buttonLable
                 };
-            ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
+            ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             // The modal state is set before show(), and mdDialogCB clears it when the dialog
             // finishes.
             control.window.IsInModelDialog = true;
-            md1.show();
+            dialog.show();
         }
 
         public void confirm(string inParameters)
@@ -672,9 +672,9 @@ namespace TelmeTia.EUEx
                 message = inMsg,
                 buttonLable = buttonLable
             };
-            ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
+            ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
-            md1.show();
+            dialog.show();
         }
 
         public void prompt(string inParameters)
@@ -730,9 +730,9 @@ namespace TelmeTia.EUEx
                 inputText = inDefaultValue,
                 buttonLable = inButtonLable
             };
-            ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
+            ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
-            md1.show();
+            dialog.show();
         }
 
         public void actionSheet(string inParameters)
@@ -782,9 +782,9 @@ namespace TelmeTia.EUEx
                 buttonLable = buttonLable,
                 buttonCancel = inCancelTitle
             };
-            ModelDialog md1 = new ModelDialog(control, dlgArgs, mdDialogCB);
+            ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
-            md1.show();
+            dialog.show();
         }
 
         public void toast(string inParameters)
@@ -836,23 +836,23 @@ namespace TelmeTia.EUEx
             // background.
             if (control.window.widget == widgetMgr.currentWidget && control.window.widget.windowsHistory.GetCurrent() == control.window)
             {
-                object[] pop = new object[] {
+                object[] callbackParams = new object[] {
                     "",
                     EUExConstants.Constant_CallbackDataType_Int,
                     EUExConstants.Constant_WindowStateForeGround
                 };
-                ScriptCallback scb = new ScriptCallback(getStateCB, pop);
+                ScriptCallback scb = new ScriptCallback(getStateCB, callbackParams);
                 DispatchEUExCallback(scb);
             }
             else
             {
                 //background
-                object[] pop = new object[] {
+                object[] callbackParams = new object[] {
                     "",
                     EUExConstants.Constant_CallbackDataType_Int,
                     EUExConstants.Constant_UexWindowState_BackGround
                 };
-                ScriptCallback scb = new ScriptCallback(getStateCB, pop);
+                ScriptCallback scb = new ScriptCallback(getStateCB, callbackParams);
                 DispatchEUExCallback(scb);
             }
         }
@@ -865,12 +865,12 @@ namespace TelmeTia.EUEx
         public string getUrlQuery(string inParameters)
         {
             string query = control.getUrlQuery();
-            object[] pop = new object[] {
+            object[] callbackParams = new object[] {
                 "",
                 EUExConstants.Constant_CallbackDataType_Text,
                 query
             };
-            ScriptCallback scb = new ScriptCallback(getUrlQueryCB, pop);
+            ScriptCallback scb = new ScriptCallback(getUrlQueryCB, callbackParams);
             DispatchEUExCallback(scb);
             return query;
         }
