@@ -1373,37 +1373,37 @@ namespace TelmeTia.EUEx
                 return;
             }
 
-            float iSx;
-            if (!float.TryParse(sx, out iSx))
+            float scaleX;
+            if (!float.TryParse(sx, out scaleX))
             {
-                iSx = 0f;
+                scaleX = 0f;
             }
-            float iSy;
-            if (!float.TryParse(sy, out iSy))
+            float scaleY;
+            if (!float.TryParse(sy, out scaleY))
             {
-                iSy = 0f;
+                scaleY = 0f;
             }
-            float iSz;
-            if (!float.TryParse(sz, out iSz))
+            float scaleZ;
+            if (!float.TryParse(sz, out scaleZ))
             {
-                iSz = 0f;
+                scaleZ = 0f;
             }
             // Scale factors are not scaled by the browser scale. A factor that does not parse, or
             // a negative one, becomes 0.
-            if (iSx < 0f)
+            if (scaleX < 0f)
             {
-                iSx = 0f;
+                scaleX = 0f;
             }
-            if (iSy < 0f)
+            if (scaleY < 0f)
             {
-                iSy = 0f;
+                scaleY = 0f;
             }
-            if (iSz < 0f)
+            if (scaleZ < 0f)
             {
-                iSz = 0f;
+                scaleZ = 0f;
             }
 
-            control.MakeScale(iSx, iSy, iSz);
+            control.MakeScale(scaleX, scaleY, scaleZ);
         }
 
         public void makeRotate(string inParameters)
