@@ -29,8 +29,8 @@ namespace TelmeTia.EUEx
             catch
             {
                 // The first slot is an empty string here, not 0 as in the other error callbacks.
-                object[] bo = new object[] { "", EUExErrCode.ERRCODE_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
-                ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
+                object[] callbackParams = new object[] { "", EUExErrCode.ERRCODE_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
+                ScriptCallback sc = new ScriptCallback(ErrorCB, callbackParams, false);
                 DispatchEUExCallback(sc);
                 return;
             }
@@ -55,8 +55,8 @@ namespace TelmeTia.EUEx
             }
             catch
             {
-                object[] bo = new object[] { "", EUExErrCode.ERRCODE_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
-                ScriptCallback sc = new ScriptCallback(ErrorCB, bo, false);
+                object[] callbackParams = new object[] { "", EUExErrCode.ERRCODE_1030201, EUExErrCode.ERRCODE_DESCRIPT_1030201 };
+                ScriptCallback sc = new ScriptCallback(ErrorCB, callbackParams, false);
                 DispatchEUExCallback(sc);
                 return;
             }
@@ -73,8 +73,8 @@ namespace TelmeTia.EUEx
             // Builds single-quoted JSON with every value as a string, e.g. 2013-05-07 gives {
             // 'year':'2013', 'month':'5', 'day':'7' }; month and day are not zero-padded.
             string parameters = "{ 'year':'" + dt.Year + "', 'month':'" + dt.Month + "', 'day':'" + dt.Day + "' }";
-            object[] bo = new object[] { "", EUExConstants.Constant_CallbackDataType_Json, parameters };
-            ScriptCallback sc = new ScriptCallback(OpenDatePickerCB, bo, false);
+            object[] callbackParams = new object[] { "", EUExConstants.Constant_CallbackDataType_Json, parameters };
+            ScriptCallback sc = new ScriptCallback(OpenDatePickerCB, callbackParams, false);
             DispatchEUExCallback(sc);
         }
 
@@ -82,8 +82,8 @@ namespace TelmeTia.EUEx
         {
             // 9:05 gives { 'hour':'9', 'minute':'5' }.
             string parameters = "{ 'hour':'" + dt.Hour + "', 'minute':'" + dt.Minute + "' }";
-            object[] bo = new object[] { "", EUExConstants.Constant_CallbackDataType_Json, parameters };
-            ScriptCallback sc = new ScriptCallback(OpenTimePickerCB, bo, false);
+            object[] callbackParams = new object[] { "", EUExConstants.Constant_CallbackDataType_Json, parameters };
+            ScriptCallback sc = new ScriptCallback(OpenTimePickerCB, callbackParams, false);
             DispatchEUExCallback(sc);
         }
     }
