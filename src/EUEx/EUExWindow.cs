@@ -460,7 +460,7 @@ namespace TelmeTia.EUEx
         {
             if (btn != -2 && btn != -1)
             {
-                if (type == 1)
+                if (type == DialogType.DIALOG_TYPE_CONFIRM)
                 {
                     object[] callbackParams = new object[] {
                         "",
@@ -470,7 +470,7 @@ namespace TelmeTia.EUEx
                     ScriptCallback scb = new ScriptCallback(confirmCB, callbackParams);
                     DispatchEUExCallback(scb);
                 }
-                else if (type == 2)
+                else if (type == DialogType.DIALOG_TYPE_PROMPT)
                 {
                     // Builds {"num":<btn>,"value":"<escaped msg>"} by hand. The message must go
                     // through EscapeJsonString, or a quote or newline typed into the prompt would
@@ -488,7 +488,7 @@ namespace TelmeTia.EUEx
                     ScriptCallback scb = new ScriptCallback(promptCB, callbackParams);
                     DispatchEUExCallback(scb);
                 }
-                else if (type == 3)
+                else if (type == DialogType.DIALOG_TYPE_ACTION)
                 {
                     object[] callbackParams = new object[] {
                         "",
