@@ -27,7 +27,7 @@ namespace TelmeTia.EUEx
         private EWidgetsMgr widgetMgr = WidgetOne.widgetsMgr;
 
         /// <summary>
-        /// Set from outside this class; nothing in this file reads or writes it.
+        /// Public, but nothing in the engine reads or writes it.
         /// </summary>
         public bool didShowKeyboard = false;
 
