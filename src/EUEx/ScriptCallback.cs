@@ -1,4 +1,5 @@
-using Windows.UI.Xaml;using TelmeTia.Utilities;
+using Windows.UI.Xaml;
+using TelmeTia.Utilities;
 using System;
 using System.Globalization;
 
