@@ -77,7 +77,7 @@ namespace TelmeTia.EUEx
                         string actualPath = FileSystem.GetActualPath(this.control , absolutePath);
                         // If the local file is missing, the element is still added to the grid
                         // with no Source, so play does nothing audible.
-                        if (await FileSystem.isFileExitByPath(actualPath))
+                        if (await FileSystem.isFileExistByPath(actualPath))
                         {
                             
                             Uri uri = new Uri(actualPath, UriKind.RelativeOrAbsolute);
@@ -260,7 +260,7 @@ namespace TelmeTia.EUEx
                     else
                     {
                         string actualPath = FileSystem.GetActualPath(this.control , splits[pathIndex]);
-                        if (await FileSystem.isFileExitByPath(actualPath))
+                        if (await FileSystem.isFileExistByPath(actualPath))
                         {
                             StorageFile sFile = await Windows.Storage.StorageFile.GetFileFromPathAsync(actualPath);
                             // Hands the file to the system's default handler rather than playing
@@ -432,7 +432,7 @@ namespace TelmeTia.EUEx
                     else
                     {
                         string actualPath = FileSystem.GetActualPath(this.control , path);
-                        if (await FileSystem.isFileExitByPath(actualPath))
+                        if (await FileSystem.isFileExistByPath(actualPath))
                         {
                             Uri uri = new Uri(actualPath, UriKind.RelativeOrAbsolute);
                             medi.Source = uri;

@@ -102,7 +102,7 @@ namespace TelmeTia.EUEx
                 {
                     string localPath = FileSystem.GetActualPath(control, strLocalPath);
                     string dir = System.IO.Path.GetDirectoryName(localPath);
-                    bool dirExists = await FileSystem.isFolderExitByPath(dir);
+                    bool dirExists = await FileSystem.isFolderExistByPath(dir);
                     if (!dirExists)
                     {
                         await FileSystem.CreateDir(dir);

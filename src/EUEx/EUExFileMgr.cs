@@ -167,7 +167,7 @@ namespace TelmeTia.EUEx
                     string refFolderPath = System.IO.Path.GetDirectoryName(actualPath);
 
                     {//如果参考的UWP文件夹不存在，则先创建文件夹
-                        bool hasFolder = (await FileSystem.isFolderExitByPath(refFolderPath));//因为uex.filemgr.createFile只想创建文件,不想创建文件夹
+                        bool hasFolder = (await FileSystem.isFolderExistByPath(refFolderPath));//因为uex.filemgr.createFile只想创建文件,不想创建文件夹
                         if (!hasFolder)
                             await FileSystem.CreateDir(refFolderPath);
                     }
@@ -231,7 +231,7 @@ namespace TelmeTia.EUEx
 
                     {
                         string folderPath = FileSystem.GetActualPath(control, path);
-                        if (!await FileSystem.isFolderExitByPath(folderPath))
+                        if (!await FileSystem.isFolderExistByPath(folderPath))
                         {//如果参考的UWP文件夹不存在，则先创建文件夹
                             if (!await FileSystem.CreateDir(folderPath))
                             {
@@ -314,7 +314,7 @@ namespace TelmeTia.EUEx
                             {//打开文件模式--创建并写
                                 string refFolderPath = System.IO.Path.GetDirectoryName(actualPath);
                                 {//如果参考的UWP文件夹不存在，则先创建文件夹    
-                                    bool hasFolder = await FileSystem.isFolderExitByPath(refFolderPath);
+                                    bool hasFolder = await FileSystem.isFolderExistByPath(refFolderPath);
                                     if (!hasFolder)
                                         await FileSystem.CreateDir(refFolderPath);
                                 }
@@ -327,7 +327,7 @@ namespace TelmeTia.EUEx
                             if ((iMode & EUExConstants.Constant_FileOpenMode_Write) == EUExConstants.Constant_FileOpenMode_Write)
                                 winMode = Windows.Storage.FileAccessMode.ReadWrite;//写模式
 
-                            if (await FileSystem.isFileExitByPath(actualPath))
+                            if (await FileSystem.isFileExistByPath(actualPath))
                             {
                                 StorageFile existingFile = await StorageFile.GetFileFromPathAsync(actualPath);
                                 IRandomAccessStream fileStream = await existingFile.OpenAsync(winMode);//文件流                            
@@ -383,13 +383,13 @@ namespace TelmeTia.EUEx
                 {
                     {
                         string actualPath = FileSystem.GetActualPath(control, filePath);
-                        if (await FileSystem.isFileExitByPath(actualPath))
+                        if (await FileSystem.isFileExistByPath(actualPath))
                         {
 
                             StorageFile existingFile = await StorageFile.GetFileFromPathAsync(actualPath);
                             await existingFile.DeleteAsync();//delete存储的访问权限
 
-                            if (await FileSystem.isFileExitByPath(actualPath))//删除失败
+                            if (await FileSystem.isFileExistByPath(actualPath))//删除失败
                             {
                                 object[] cbArray = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
                                 ScriptCallback callback = new ScriptCallback(DeleteFileByPathCB, cbArray);
@@ -450,7 +450,7 @@ namespace TelmeTia.EUEx
                     string actualPath = this.FileInfoDic[id].FilePath;
 
                     {
-                        if (await FileSystem.isFileExitByPath(actualPath))
+                        if (await FileSystem.isFileExistByPath(actualPath))
                         {
 
                             if (this.FileInfoDic[id].FileStream != null)
@@ -459,7 +459,7 @@ namespace TelmeTia.EUEx
                             StorageFile existingFile = await StorageFile.GetFileFromPathAsync(actualPath);
                             await existingFile.DeleteAsync();//delete存储的访问权限
 
-                            if (await FileSystem.isFileExitByPath(actualPath))//删除失败
+                            if (await FileSystem.isFileExistByPath(actualPath))//删除失败
                             {
                                 object[] cbArray = { id, EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_CallbackIntValue_Failed };
                                 ScriptCallback callback = new ScriptCallback(DeleteFileByIDCB, cbArray);
@@ -525,8 +525,8 @@ namespace TelmeTia.EUEx
 
 
                     string actualPath = FileSystem.GetActualPath(control, filePath);
-                    bool isFile = await FileSystem.isFileExitByPath(actualPath);
-                    bool isfolder = await FileSystem.isFolderExitByPath(actualPath);
+                    bool isFile = await FileSystem.isFileExistByPath(actualPath);
+                    bool isfolder = await FileSystem.isFolderExistByPath(actualPath);
                     if (isFile)
                     {
                         object[] cbArray = { "", EUExConstants.Constant_CallbackDataType_Int, EUExConstants.Constant_FileMgr_isFile };
@@ -587,8 +587,8 @@ namespace TelmeTia.EUEx
                     else
                     {
                         string actualPath = this.FileInfoDic[id].FilePath ?? this.FileInfoDic[id].FolderPath;
-                        bool isFile = await FileSystem.isFileExitByPath(actualPath);
-                        bool isfolder = await FileSystem.isFolderExitByPath(actualPath);
+                        bool isFile = await FileSystem.isFileExistByPath(actualPath);
+                        bool isfolder = await FileSystem.isFolderExistByPath(actualPath);
 
                         if (isFile)
                         {
@@ -656,7 +656,7 @@ namespace TelmeTia.EUEx
                     {
                         string actualPath = FileSystem.GetActualPath(control, filePath);
 
-                        bool isExist = await FileSystem.isFileExitByPath(actualPath);
+                        bool isExist = await FileSystem.isFileExistByPath(actualPath);
 
                         if (isExist)
                         {
@@ -707,7 +707,7 @@ namespace TelmeTia.EUEx
                     {
 
                         string actualPath = this.FileInfoDic[id].FilePath;
-                        bool isExist = await FileSystem.isFileExitByPath(actualPath);
+                        bool isExist = await FileSystem.isFileExistByPath(actualPath);
 
                         if (isExist)
                         {
@@ -765,7 +765,7 @@ namespace TelmeTia.EUEx
                 {
 
                     string tmpPath = FileSystem.GetActualPath("ms-appdata:///Tmp");
-                    bool hasTmpFolder = await FileSystem.isFolderExitByPath(tmpPath);
+                    bool hasTmpFolder = await FileSystem.isFolderExistByPath(tmpPath);
                     if (!hasTmpFolder)
                     {//如果临时文件夹没有创建则创建
                         await FileSystem.CreateDir(tmpPath);
@@ -790,7 +790,7 @@ namespace TelmeTia.EUEx
                     // Waiting the latest file was returned.
                     //
                     StorageFile storeFile = null;
-                    if (await FileSystem.isFileExitByPath(tmpPath + "\\" + System.IO.Path.GetFileName(file.Name)))
+                    if (await FileSystem.isFileExistByPath(tmpPath + "\\" + System.IO.Path.GetFileName(file.Name)))
                     {
                         StorageFile targetFile = await StorageFile.GetFileFromPathAsync(tmpPath + "\\" + System.IO.Path.GetFileName(file.Name));
                         await targetFile.DeleteAsync();                        
@@ -1318,7 +1318,7 @@ namespace TelmeTia.EUEx
                 {
                     if (this.FileInfoDic.ContainsKey(id))
                     {
-                        if (await FileSystem.isFileExitByPath(this.FileInfoDic[id].FilePath))
+                        if (await FileSystem.isFileExistByPath(this.FileInfoDic[id].FilePath))
                         {
                             object[] cbArray = { "", EUExConstants.Constant_CallbackDataType_Int, this.FileInfoDic[id].Position };
                             ScriptCallback callback = new ScriptCallback(GetReaderOffsetCB, cbArray);

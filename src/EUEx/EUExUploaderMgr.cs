@@ -99,7 +99,7 @@ namespace TelmeTia.EUEx
                     return;
 
                 string filePath = Platform.FileSystem.GetActualPath(control, srcPath);
-                bool fileExists = await Platform.FileSystem.isFileExitByPath(filePath);
+                bool fileExists = await Platform.FileSystem.isFileExistByPath(filePath);
                 if (!fileExists)
                 {
                     object[] error = { opCode, EUExErrCode.ERRCODE_1200202, EUExErrCode.ERRCODE_DESCRIPT_1200202 };

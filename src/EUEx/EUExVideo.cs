@@ -26,7 +26,7 @@ namespace TelmeTia.EUEx
                 if (!srcPath.StartsWith("http://"))
                 {
                     var path = Platform.FileSystem.GetActualPath(control, srcPath);
-                    var fileExists = await Platform.FileSystem.isFileExitByPath(path);
+                    var fileExists = await Platform.FileSystem.isFileExistByPath(path);
                     // A missing file does nothing and sends no error to the page.
                     if (fileExists)
                     {

@@ -507,7 +507,7 @@ namespace TelmeTia.EUEx
                 //文件的实际物理位置
                 string actualPath = FileSystem.GetActualPath(fullName);
                 //判断文件是否存在
-                bool fileExists = await FileSystem.isFileExitByPath(actualPath);
+                bool fileExists = await FileSystem.isFileExistByPath(actualPath);
                 if (fileExists)
                 {
                     //根据文件路径获取文件对象

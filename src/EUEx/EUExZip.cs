@@ -50,7 +50,7 @@ namespace TelmeTia.EUEx
                 string dest = FileSystem.GetActualPath(control, inDest);
                 // If both checks were true, the folder branch runs second and its bytes replace
                 // the file result.
-                bool isfile = await FileSystem.isFileExitByPath(source), isfolder = await FileSystem.isFolderExitByPath(source);
+                bool isfile = await FileSystem.isFileExistByPath(source), isfolder = await FileSystem.isFolderExistByPath(source);
                 byte[] bytes = null;
                 // A missing source reports failure through the callback, not an exception.
                 if (!(isfile || isfolder))
@@ -75,7 +75,7 @@ namespace TelmeTia.EUEx
                 // CreateFileAsync needs an existing parent folder, so the destination's directory
                 // is created first.
                 string directoryname = Path.GetDirectoryName(dest);
-                bool dirExists = await FileSystem.isFolderExitByPath(directoryname);
+                bool dirExists = await FileSystem.isFolderExistByPath(directoryname);
                 if (!dirExists)
                 {
                     await FileSystem.CreateDir(directoryname);
@@ -115,13 +115,13 @@ namespace TelmeTia.EUEx
             {
                 string source = FileSystem.GetActualPath(control, inSource);
                 string dest = FileSystem.GetActualPath(control, inDest);
-                bool isfile = await FileSystem.isFileExitByPath(source);
+                bool isfile = await FileSystem.isFileExistByPath(source);
                 if (isfile)
                 {
                     StorageFile file = await StorageFile.GetFileFromPathAsync(source);
                     // The destination folder is created if needed, so extraction can target a new
                     // path.
-                    bool dirExists = await FileSystem.isFolderExitByPath(dest);
+                    bool dirExists = await FileSystem.isFolderExistByPath(dest);
                     if (!dirExists)
                     {
                         await FileSystem.CreateDir(dest);

@@ -244,7 +244,7 @@ namespace TelmeTia.Engineer
         //创建一个widget
         async private Task<EWidget> CreateWidget(String path)
         {
-            if (!await FileSystem.isFileExitByPath( path))
+            if (!await FileSystem.isFileExistByPath( path))
             {
                 return null;
             }

@@ -265,7 +265,7 @@ namespace TelmeTia.Platform
             catch (Exception) { return false; }
         }
 
-        public static async Task<bool> isFileExitByPath(string path)
+        public static async Task<bool> isFileExistByPath(string path)
         {
             bool result = false;
             try
@@ -284,7 +284,7 @@ namespace TelmeTia.Platform
 
         }
 
-        public static async Task<bool> isFolderExitByPath(string path)
+        public static async Task<bool> isFolderExistByPath(string path)
         {
             bool result = false;
             try

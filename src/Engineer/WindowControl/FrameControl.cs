@@ -445,7 +445,7 @@ namespace TelmeTia.Engineer.WindowControl
                     if ((controlArgs.flag & EUEx.EUExConstants.Constant_UexWindowFlag_Obfuscation) == EUEx.EUExConstants.Constant_UexWindowFlag_Obfuscation)
                     {
                         string uri = GetActualUrl(startUrl);
-                        if (await Platform.FileSystem.isFileExitByPath(uri))
+                        if (await Platform.FileSystem.isFileExistByPath(uri))
                         {
                             string str = await EUEx.EUExEncrypt.fileDecode(uri);
                             string html = str;
