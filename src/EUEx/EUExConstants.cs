@@ -55,7 +55,7 @@ namespace TelmeTia.EUEx
         public static int Constant_UexWindowAnimalId_DownToUp = 4;
         public static int Constant_UexWindowAnimalId_FadeOutFadeIn = 5;
         public static int Constant_UexWindowAnimalId_LeftFlip = 6;
-        public static int Constant_UexWindowAnimalId_RigthFlip = 7;
+        public static int Constant_UexWindowAnimalId_RightFlip = 7;
         public static int Constant_UexWindowAnimalId_Ripple = 8;
         public static int Constant_UexWindowAnimalId_LeftToRightMoveIn = 9;
         public static int Constant_UexWindowAnimalId_RightToLeftMoveIn = 10;
@@ -109,7 +109,7 @@ namespace TelmeTia.EUEx
         public static int Constant_OrientationLandscapeRight = 8;
 
         //重力传感器
-        public static int Constant_SensorTypeAcclerometer = 1;
+        public static int Constant_SensorTypeAccelerometer = 1;
         public static int Constant_SensorTypeOrientation = 2;
         public static int Constant_SensorTypeMagnetic = 3;
         public static int Constant_SensorTypeTemperature = 4;

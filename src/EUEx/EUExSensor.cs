@@ -109,7 +109,7 @@ namespace TelmeTia.EUEx
 
             // Unknown sensor types report error 1170101 with the offending type as the first
             // callback argument.
-            if ((sensorType != EUExConstants.Constant_SensorTypeAcclerometer) && (sensorType != EUExConstants.Constant_SensorTypeLight) && (sensorType != EUExConstants.Constant_SensorTypeMagnetic) && (sensorType != EUExConstants.Constant_SensorTypeOrientation) && (sensorType != EUExConstants.Constant_SensorTypePressure) && (sensorType != EUExConstants.Constant_SensorTypeTemperature))
+            if ((sensorType != EUExConstants.Constant_SensorTypeAccelerometer) && (sensorType != EUExConstants.Constant_SensorTypeLight) && (sensorType != EUExConstants.Constant_SensorTypeMagnetic) && (sensorType != EUExConstants.Constant_SensorTypeOrientation) && (sensorType != EUExConstants.Constant_SensorTypePressure) && (sensorType != EUExConstants.Constant_SensorTypeTemperature))
             {
                 ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
                 DispatchEUExCallback(cb);
@@ -146,7 +146,7 @@ namespace TelmeTia.EUEx
                 reportInterval = 100;
             }
 
-            if (sensorType == EUExConstants.Constant_SensorTypeAcclerometer)
+            if (sensorType == EUExConstants.Constant_SensorTypeAccelerometer)
             {
                 // GetDefault returns null when the device has no such sensor; that case reports
                 // error 1170108 rather than 1170101.
@@ -270,14 +270,14 @@ namespace TelmeTia.EUEx
                 return;
             }
 
-            if ((sensorType != EUExConstants.Constant_SensorTypeAcclerometer) && (sensorType != EUExConstants.Constant_SensorTypeLight) && (sensorType != EUExConstants.Constant_SensorTypeMagnetic) && (sensorType != EUExConstants.Constant_SensorTypeOrientation) && (sensorType != EUExConstants.Constant_SensorTypePressure) && (sensorType != EUExConstants.Constant_SensorTypeTemperature))
+            if ((sensorType != EUExConstants.Constant_SensorTypeAccelerometer) && (sensorType != EUExConstants.Constant_SensorTypeLight) && (sensorType != EUExConstants.Constant_SensorTypeMagnetic) && (sensorType != EUExConstants.Constant_SensorTypeOrientation) && (sensorType != EUExConstants.Constant_SensorTypePressure) && (sensorType != EUExConstants.Constant_SensorTypeTemperature))
             {
                 ScriptCallback cb = new ScriptCallback(EUExSensor.ErrorCB, new Object[] { sensorType, EUExErrCode.ERRCODE_1170101, EUExErrCode.ERRCODE_DESCRIPT_1170101 }, false);
                 DispatchEUExCallback(cb);
                 return;
             }
 
-            if (sensorType == EUExConstants.Constant_SensorTypeAcclerometer)
+            if (sensorType == EUExConstants.Constant_SensorTypeAccelerometer)
             {
                 // The ReadingChanged handler is removed, which stops the readings.
                 if (accelerometer != null) accelerometer.ReadingChanged -= accelerometerChanged;

@@ -262,7 +262,7 @@ namespace TelmeTia.Engineer
 							aniId = EUExConstants.Constant_UexWindowAnimalId_FadeOutFadeIn;
 							break;
 						case 6:
-							aniId = EUExConstants.Constant_UexWindowAnimalId_RigthFlip;
+							aniId = EUExConstants.Constant_UexWindowAnimalId_RightFlip;
 							break;
 						case 7:
 							aniId = EUExConstants.Constant_UexWindowAnimalId_LeftFlip;

@@ -197,7 +197,7 @@ namespace TelmeTia.Utilities
    
             // The left and right flip ids are folded into the "no animation" path, so they call
             // back at once without building any storyboard.
-            if (aniId == EUExConstants.Constant_UexWindowAnimalId_LeftFlip || aniId == EUExConstants.Constant_UexWindowAnimalId_RigthFlip)
+            if (aniId == EUExConstants.Constant_UexWindowAnimalId_LeftFlip || aniId == EUExConstants.Constant_UexWindowAnimalId_RightFlip)
             {
                 aniId = EUExConstants.Constant_UexWindowAnimalId_None;
             }
@@ -234,7 +234,7 @@ namespace TelmeTia.Utilities
             {
                 AnimalHelper.LeftFlipAnimation(inObj, outObj, aniDuration, out inStoryboard, out outStoryboard);
             }
-            else if (aniId == EUExConstants.Constant_UexWindowAnimalId_RigthFlip)
+            else if (aniId == EUExConstants.Constant_UexWindowAnimalId_RightFlip)
             {
                 AnimalHelper.RightFlipAnimation(inObj, outObj, aniDuration, out inStoryboard, out outStoryboard);
             }
