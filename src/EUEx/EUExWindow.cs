@@ -600,12 +600,12 @@ namespace TelmeTia.EUEx
                 inMsg = msg;
             }
             // The alert always has one button. If no label is given, that button's label is "".
-            string[] buttonLable = new string[] {
+            string[] buttonLabel = new string[] {
                 ""
             };
             if (!string.IsNullOrWhiteSpace(cmdLabel))
             {
-                buttonLable = new string[] {
+                buttonLabel = new string[] {
                     cmdLabel
                 };
             }
@@ -615,7 +615,7 @@ namespace TelmeTia.EUEx
                 type = DialogType.DIALOG_TYPE_ALERT,
                 title = inTitle,
                 message = inMsg,
-                buttonLabel = buttonLable
+                buttonLabel = buttonLabel
                 };
             ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             // The modal state is set before show(), and mdDialogCB clears it when the dialog
@@ -655,10 +655,10 @@ namespace TelmeTia.EUEx
             // Button labels come as one comma-separated string, so a label cannot contain a comma.
             // For example, "OK,Cancel" gives two buttons. An empty or whitespace list stops the
             // call, so no dialog opens and no callback is sent.
-            string[] buttonLable = new string[] { };
+            string[] buttonLabel = new string[] { };
             if (!string.IsNullOrWhiteSpace(buttonLabels))
             {
-                buttonLable = buttonLabels.Split(',');
+                buttonLabel = buttonLabels.Split(',');
             }
             else
             {
@@ -670,7 +670,7 @@ namespace TelmeTia.EUEx
                 type = DialogType.DIALOG_TYPE_CONFIRM,
                 title = inTitle,
                 message = inMsg,
-                buttonLabel = buttonLable
+                buttonLabel = buttonLabel
             };
             ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
@@ -712,10 +712,10 @@ namespace TelmeTia.EUEx
             {
                 inDefaultValue = "";
             }
-            string[] inButtonLable = new string[] { };
+            string[] inButtonLabel = new string[] { };
             if (!string.IsNullOrWhiteSpace(buttonLabels))
             {
-                inButtonLable = buttonLabels.Split(',');
+                inButtonLabel = buttonLabels.Split(',');
             }
             else
             {
@@ -728,7 +728,7 @@ namespace TelmeTia.EUEx
                 title = inTitle,
                 message = inMsg,
                 inputText = inDefaultValue,
-                buttonLabel = inButtonLable
+                buttonLabel = inButtonLabel
             };
             ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
             control.window.IsInModelDialog = true;
@@ -758,12 +758,12 @@ namespace TelmeTia.EUEx
             {
                 inTitle = title;
             }
-            string[] buttonLable = new string[] { };
+            string[] buttonLabel = new string[] { };
             // If there are no option titles, the action sheet is not shown. The cancel title is
             // optional and is stored as "" when missing.
             if (!string.IsNullOrWhiteSpace(buttonTitles))
             {
-                buttonLable = buttonTitles.Split(',');
+                buttonLabel = buttonTitles.Split(',');
             }
             else
             {
@@ -779,7 +779,7 @@ namespace TelmeTia.EUEx
             {
                 type = DialogType.DIALOG_TYPE_ACTION,
                 title = inTitle,
-                buttonLabel = buttonLable,
+                buttonLabel = buttonLabel,
                 buttonCancel = inCancelTitle
             };
             ModelDialog dialog = new ModelDialog(control, dlgArgs, mdDialogCB);
