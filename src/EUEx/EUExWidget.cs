@@ -36,36 +36,36 @@ namespace TelmeTia.EUEx
         public void startWidget(string inParameters)
         {
             string widgetId;
-            string pageName;
+            string animDuration;
             string opener;
             string data;
-            string animDuration;
+            string animId;
             string[] paras = GetParameters(inParameters);
             if (paras.Length >= 4)
             {
                 widgetId = paras[0];
-                animDuration = paras[1];
+                animId = paras[1];
                 opener = paras[2];
                 data = paras[3];
                 if (paras.Length >= 5)
                 {
-                    pageName = paras[4];
+                    animDuration = paras[4];
                 }
                 else
-                    pageName = "";
+                    animDuration = "";
             }
             else
                 return;
-            // The result is discarded. This only makes a non-numeric duration throw before the
+            // The result is discarded. This only makes a non-numeric animation id throw before the
             // widget is looked up.
-            Convert.ToInt32(animDuration);
+            Convert.ToInt32(animId);
 
             EWidget widget = widgetMgr.GetWidgetById(widgetId);
             if (widget == null)
             {
                 return;
             }
-            widget.SetWidgetStartInfo(data, opener, animDuration, pageName);
+            widget.SetWidgetStartInfo(data, opener, animId, animDuration);
 
             // This page's handlers are removed before they are added, so a repeated start (one that
             // the stack refuses, too) does not stack duplicate callbacks.
